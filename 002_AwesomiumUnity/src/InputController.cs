@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Awesomium.Core;
-using MonoInternal;
 using UnityEngine;
 
 namespace Awesomium.Unity {

@@ -7,8 +7,16 @@ namespace Awesomium.Unity
     /// Provides components and utilities that integrate Awesomium with
     /// Unity.
     /// </summary>
-    public static class Mono
+    public static class MonoInternal
     {
+        public static event EventHandler Added;
+
+        public static void OnAdded(object sender, EventArgs e)
+        {
+            var added = Added;
+            if (added != null) added(sender, e);
+        }
+
         /// <summary>
         /// Acts as the base-class for all Awesomium MonoBehaviors.
         /// </summary>

@@ -399,5 +399,24 @@ namespace Awesomium.Unity {
         {
             return gameObject.GetComponent<WebUIComponent> ();
         }
+
+        public static bool IsWindows {
+            get { return System.Runtime.InteropServices.RuntimeInformation.IsOSPlatform (System.Runtime.InteropServices.OSPlatform.Windows); }
+        }
+
+        public static bool IsZero (System.IntPtr ptr)
+        {
+            return ptr == System.IntPtr.Zero;
+        }
+
+        public static System.Runtime.InteropServices.HandleRef ToHandleRef (System.IntPtr ptr, object wrapper)
+        {
+            return new System.Runtime.InteropServices.HandleRef (wrapper, ptr);
+        }
+
+        public static System.Runtime.InteropServices.HandleRef ToHandleRef (System.IntPtr ptr)
+        {
+            return new System.Runtime.InteropServices.HandleRef (null, ptr);
+        }
     }
 }

@@ -1,0 +1,212 @@
+// The web-view library's jobs W1-W6 (JOBS.md), run through its own code on the Unity and web-engine stand-ins.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Awesomium.Core;
+using Awesomium.Unity;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public abstract class WebViewScene : IDisposable
+{
+    protected WebViewScene() { Player.Reset(); }
+
+    public void Dispose()
+    {
+        Player.Quit();
+        if (WebCore.IsLive) WebCore.Shutdown();
+        WebCore.AutoUpdatePeriod = 20;
+    }
+
+    // A web view shown on a RawImage covering width x height screen pixels from (x, y).
+    protected static T View<T>(string name, string url, int width = 16, int height = 8, float x = 0, float y = 0, float z = 0) where T : WebUIComponent
+    {
+        var g = new GameObject(name);
+        g.AddComponent<RawImage>();
+        g.transform.position = new Vector3(x, y, z);
+        var web = g.AddComponent<T>();
+        web.width = width;
+        web.height = height;
+        web.source = url;
+        return web;
+    }
+
+    protected static WebUIComponent View(string name, string url, int width = 16, int height = 8, float x = 0, float y = 0, float z = 0)
+    {
+        return View<WebUIComponent>(name, url, width, height, x, y, z);
+    }
+
+    protected static void Loaded(WebUIComponent web)
+    {
+        Assert.True(Player.RunUntil(() => web.IsLive && web.GetComponent<RawImage>().texture == web.Surface.Texture, 60));
+    }
+}
+
+[Collection("Unity")]
+public class WebViewJobTests : WebViewScene
+{
+    [Fact]
+    public void W1_HelperTicksWebCoreEveryPeriodAndQuitShutsItDown()
+    {
+        WebCore.AutoUpdatePeriod = 200;
+        var web = View("Page", "http://127.0.0.1/one");
+        Player.Frame();
+        Assert.NotNull(GameObject.Find(WebCoreHelper.CORE_HELPER));
+        Loaded(web);
+
+        var first = web.Surface.Texture.GetPixels32()[0];
+        web.WebView.Source = new Uri("http://127.0.0.1/two");
+        int frames = 0;
+        while (web.Surface.Texture.GetPixels32()[0].Equals(first) && frames < 30) { Player.Frame(); frames++; }
+        Assert.InRange(frames, 5, 7); // the next tick comes 0.2 s (6 frames of 1/30 s) after the last
+
+        var manual = new GameObject("Manual").AddComponent<WebCoreHelper>();
+        Player.Frame();
+        Assert.True(manual == null);
+
+        Player.Quit();
+        Player.Frame();
+        Assert.False(WebCore.IsLive);
+        Assert.Null(GameObject.Find(WebCoreHelper.CORE_HELPER));
+        Assert.Null(GameObject.Find(InputController.INPUT_CONTROLLER));
+    }
+
+    [Fact]
+    public void W2_PageBecomesTheTargetTextureAndIsSaved()
+    {
+        var web = View("Page", "http://127.0.0.1/page", 16, 40);
+        Loaded(web);
+        var surface = web.Surface;
+        Assert.Equal(new[] { 16, 40, 64 }, new[] { surface.Texture.width, surface.Texture.height, surface.RowSpan });
+        Assert.False(surface.IsDirty);
+        Assert.NotEqual(IntPtr.Zero, surface.Buffer);
+        Assert.Equal(255, surface.GetAlphaAtPoint(3, 3));
+
+        string dir = Path.Combine(Path.GetTempPath(), "webview-tests-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(dir);
+        Assert.True(surface.SaveToPNG(Path.Combine(dir, "page.png"), true));
+        var png = new Texture2D(2, 2);
+        png.LoadImage(File.ReadAllBytes(Path.Combine(dir, "page.png")));
+        Assert.Equal(surface.Texture.GetPixels32(), png.GetPixels32());
+        Assert.True(surface.SaveToJPEG(Path.Combine(dir, "page.jpg"), 80));
+        var jpg = new Texture2D(2, 2);
+        Assert.True(jpg.LoadImage(File.ReadAllBytes(Path.Combine(dir, "page.jpg"))) && jpg.width == 16 && jpg.height == 40);
+        Assert.Throws<DirectoryNotFoundException>(() => surface.SaveToPNG(Path.Combine(dir, "missing", "page.png")));
+
+        var old = surface.Texture;
+        web.width = 24;
+        Loaded(web);
+        Player.Frames(2);
+        Assert.NotSame(old, surface.Texture);
+        Assert.Equal(24, web.GetComponent<RawImage>().texture.width);
+    }
+
+    [Fact]
+    public void W3_MouseKeyboardAndFocusReachTheViewUnderTheMouse()
+    {
+        var focus = new List<string>();
+        ComponentFocusedEventHandler onFocus = e => focus.Add(e.View.name + (e.Unfocus ? "-" : "+"));
+        InputController.Focus += onFocus;
+        var a = View("A", "http://127.0.0.1/a", 16, 40, 0, 0);
+        var b = View("B", "http://127.0.0.1/b", 16, 40, 100, 0);
+        Loaded(a);
+        Loaded(b);
+        try
+        {
+            Player.MousePosition = new Vector3(5, 5, 0);
+            Player.Frames(2);
+            Assert.Equal(new Vector2(8, 0), Player.CursorHotspot);
+            Assert.Equal(32, Player.CursorTexture.width);
+
+            Player.SetMouseButton(0, true);
+            Player.Frames(2);
+            Player.SetMouseButton(0, false);
+            Player.Frame();
+            Player.MousePosition = new Vector3(105, 5, 0);
+            Player.SetMouseButton(0, true);
+            Player.Frames(2);
+            Assert.Equal(new[] { "A+", "A-", "B+" }, focus);
+
+            var row8 = b.Surface.Texture.GetPixels32()[(40 - 1 - 8) * 16];
+            var aRow8 = a.Surface.Texture.GetPixels32()[(40 - 1 - 8) * 16];
+            Player.SendKey(KeyCode.DownArrow);
+            Player.Frame();
+            Assert.NotEqual(row8, b.Surface.Texture.GetPixels32()[(40 - 1 - 8) * 16]);
+            Assert.Equal(aRow8, a.Surface.Texture.GetPixels32()[(40 - 1 - 8) * 16]);
+
+            Player.MousePosition = new Vector3(500, 500, 0);
+            Player.Frames(2);
+            Assert.Null(Player.CursorTexture);
+        }
+        finally { InputController.Focus -= onFocus; }
+    }
+
+    class AcceptingScript : WebUIScript
+    {
+        public WebUIComponent sender;
+        protected override void OnShowCreatedWebView(WebUIComponent sender, ShowCreatedWebViewEventArgs e) { this.sender = sender; }
+    }
+
+    class RefusingScript : WebUIScript { }
+
+    [Fact]
+    public void W4_PopupsAreRefusedUnlessAScriptAcceptsThem()
+    {
+        var web = View("Page", "http://127.0.0.1/page");
+        var refusing = web.gameObject.AddComponent<RefusingScript>();
+        Loaded(web);
+        Assert.True(refusing.hasLiveWebUI);
+        Assert.False(web.WebView.CreatePopup("pop.html"));
+
+        var other = View("Other", "http://127.0.0.1/other");
+        var accepting = other.gameObject.AddComponent<AcceptingScript>();
+        Loaded(other);
+        Assert.True(other.WebView.CreatePopup("pop.html"));
+        Assert.Same(other, accepting.sender);
+
+        UnityEngine.Object.Destroy(web);
+        Player.Frame();
+        Assert.False(refusing.hasLiveWebUI);
+    }
+
+    [Fact]
+    public void W5_BuiltInImagesLoad()
+    {
+        Assert.Equal(FilterMode.Point, InternalTextures.GetLogo().filterMode);
+        Vector2 hotspot;
+        var hand = InternalTextures.GetCursorTexture(CursorType.Hand, out hotspot);
+        Assert.Equal(new Vector2(8, 0), hotspot);
+        Assert.Equal(32, hand.width);
+        var png = InternalTextures.GetPNG(64, 32);
+        Assert.Same(png, InternalTextures.GetPNG(20, 10));
+        foreach (var t in new[] { png, InternalTextures.GetJPG(64, 32), InternalTextures.GetError(64, 32) })
+            Assert.True(t.GetPixels32()[0].r > 250); // the placeholder images are white
+    }
+
+    class MessageProbe : MonoInternal.Component
+    {
+        public int updates;
+        protected override void Update() { updates++; }
+        public void Added() { Reset(); }
+    }
+
+    [Fact]
+    public void W6_MessagesAreOverridableAndResetSendsAdded()
+    {
+        var probe = new GameObject("Probe").AddComponent<MessageProbe>();
+        object sender = null;
+        EventHandler added = (s, e) => sender = s;
+        MonoInternal.Added += added;
+        try
+        {
+            Player.Frames(2);
+            Assert.Equal(2, probe.updates);
+            probe.Added();
+            Assert.Null(sender);
+            Player.Frame();
+            Assert.Same(probe, sender);
+        }
+        finally { MonoInternal.Added -= added; }
+    }
+}
