@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;
-using com.google.zxing;
 
 /// <summary>
 /// 铺贴效果控制

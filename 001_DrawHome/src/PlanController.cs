@@ -4,7 +4,6 @@ using System.IO;
 using System;
 using System.Xml;
 using System.Collections.Generic;
-using VRDataBaseAccess;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using DrawHome;

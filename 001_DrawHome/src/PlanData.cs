@@ -2,7 +2,6 @@ using UnityEngine.Networking;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
-using Mono.Data.Sqlite;
 using System.Security.Cryptography;
 using System.IO.Compression;
 using ICSharpCode.SharpZipLib.Zip;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using SimpleJSON;
 using DG.Tweening;
 public class PrintItem : MonoBehaviour
 {

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
-using Mono.Data.Sqlite;
 
 /// <summary>
 /// Scene record. ToString returns Scene_ID, not Scene_Number.

@@ -1,0 +1,7 @@
+/// <summary>
+/// Product series opened in a stone-matching (PSB) scene; saved with the plan as psbparent.
+/// </summary>
+public class PSBLoadProduct
+{
+    public static string ParentName = string.Empty;
+}

@@ -1,0 +1,202 @@
+using UnityEngine;
+using UnityEngine.UI;
+using System.IO;
+using System.Collections;
+
+/// <summary>
+/// 图片列表查看(显示startIndex项)
+/// </summary>
+public class uguiShowImageList : MonoBehaviour
+{
+    public class ImageItem
+    {
+        public string Caption;
+        public string ImagePath;
+
+        public ImageItem(string caption, string imagePath)
+        {
+            Caption = caption;
+            ImagePath = imagePath;
+        }
+    }
+
+    public static uguiShowImageList Init;
+    public GameObject Panel;
+    public Image ShowImage;
+    public Text Caption;
+
+    void Awake()
+    {
+        Init = this;
+    }
+
+    public static void Show(ArrayList items, int startIndex)
+    {
+        ImageItem item = (ImageItem)items[startIndex];
+        Texture2D texture = new Texture2D(1, 1);
+        texture.LoadImage(File.ReadAllBytes(item.ImagePath));
+        Init.ShowImage.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
+        Init.Caption.text = item.Caption;
+        Init.Panel.SetActive(true);
+    }
+}
+
+/// <summary>
+/// 查看单张大图
+/// </summary>
+public class uguiShowProduct : MonoBehaviour
+{
+    public static uguiShowProduct Init;
+    public GameObject Panel;
+    public Image ShowImage;
+    public Text Caption;
+
+    void Awake()
+    {
+        Init = this;
+    }
+
+    public static void Show(Sprite image, string caption)
+    {
+        Init.ShowImage.sprite = image;
+        Init.Caption.text = caption;
+        Init.Panel.SetActive(true);
+    }
+}
+
+/// <summary>
+/// 计算器
+/// </summary>
+public class JSQView : MonoBehaviour
+{
+    public static JSQView Init;
+    public GameObject Panel;
+
+    void Awake()
+    {
+        Init = this;
+    }
+
+    public static void Show()
+    {
+        Init.Panel.SetActive(true);
+    }
+}
+
+/// <summary>
+/// 帮助：Panel下与帮助名同名的子物体显示
+/// </summary>
+public class HelpController : MonoBehaviour
+{
+    public static HelpController Init;
+    public GameObject Panel;
+
+    void Awake()
+    {
+        Init = this;
+    }
+
+    public static void HelpShow(string helpName)
+    {
+        Init.Panel.SetActive(true);
+        for (int i = 0; i < Init.Panel.transform.childCount; i++)
+        {
+            Transform help = Init.Panel.transform.GetChild(i);
+            help.gameObject.SetActive(help.name == helpName);
+        }
+    }
+}
+
+/// <summary>
+/// 打印列表
+/// </summary>
+public class PrintListController : MonoBehaviour
+{
+    public static PrintListController Init;
+    public GameObject Panel;
+
+    void Awake()
+    {
+        Init = this;
+    }
+
+    public static void Show()
+    {
+        Init.Panel.SetActive(true);
+    }
+}
+
+/// <summary>
+/// 发起订单
+/// </summary>
+public class ItemOrderController : MonoBehaviour
+{
+    public static ItemOrderController Init;
+    public GameObject Panel;
+    public Text OrderText;                              //订单信息
+    public Text ProductText;                            //产品名称
+
+    void Awake()
+    {
+        Init = this;
+    }
+
+    public static void Show(string orderInfo, string productId)
+    {
+        Init.OrderText.text = orderInfo;
+        Init.ProductText.text = GlobalClass.Products[productId].Name;
+        Init.Panel.SetActive(true);
+    }
+}
+
+/// <summary>
+/// 主菜单
+/// </summary>
+public class MenuController : MonoBehaviour
+{
+    public static MenuController Init;
+    public Canvas UICanvas;                             //主界面
+    public Toggle PeiZhuanToggle;                       //铺贴界面
+
+    void Awake()
+    {
+        Init = this;
+    }
+
+    /// <summary>
+    /// 进入铺贴界面(产品为LoadProduct.ProductId)
+    /// </summary>
+    public void SelectPeiZhuan()
+    {
+        PeiZhuanToggle.isOn = true;
+    }
+}
+
+/// <summary>
+/// 免费用户产品编辑
+/// </summary>
+public static class EditProduct
+{
+    /// <summary>
+    /// 没有用户自己添加的产品
+    /// </summary>
+    public static bool IsAllDefault
+    {
+        get
+        {
+            foreach (ProductData data in GlobalClass.Products.Values)
+            {
+                if (data.ParentId == GlobalClass.UserProductPid)
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+    }
+
+    public static void ShowEditProduct(RectTransform panel)
+    {
+        panel.gameObject.SetActive(true);
+    }
+}

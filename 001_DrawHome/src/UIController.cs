@@ -1,0 +1,116 @@
+using UnityEngine;
+using UnityEngine.UI;
+using System;
+using System.Collections.Generic;
+
+/// <summary>
+/// 铺贴界面UI
+/// </summary>
+public class UIController : MonoBehaviour
+{
+    public static UIController UIObject;
+    public float AnimSpeed = 0.3f;                      //面板动画时间
+    public float ShowPanelPosY;                         //面板显示位置
+    public Button ChexiaoBtn;                           //撤销
+    public Button HuanyuanBtn;                          //还原
+    public Toggle QuanjingBtn;                          //全景
+    public GameObject VRButton;                         //VR按钮(带ButtonClick)
+    public GameObject CombinationPanel;                 //组合铺贴面板
+    public Dictionary<string, AssetBundle> TextureAssetBundles = new Dictionary<string, AssetBundle>();
+
+    void Awake()
+    {
+        UIObject = this;
+    }
+
+    /// <summary>
+    /// 关闭组合铺贴
+    /// </summary>
+    public void Combination_Canel()
+    {
+        CombinationPanel.SetActive(false);
+    }
+}
+
+/// <summary>
+/// 画布缩放：屏幕像素与UI单位的换算(与CanvasScaler的宽高匹配方式相同)
+/// </summary>
+public class UICanvesScaler : MonoBehaviour
+{
+    public Vector2 ReferenceResolution = new Vector2(1024, 768);
+    public float MatchWidthOrHeight = 1;
+
+    private float Scale
+    {
+        get
+        {
+            float w = Mathf.Log(Screen.width / ReferenceResolution.x, 2);
+            float h = Mathf.Log(Screen.height / ReferenceResolution.y, 2);
+            return Mathf.Pow(2, Mathf.Lerp(w, h, MatchWidthOrHeight));
+        }
+    }
+
+    public Vector2 GetUIAreaSize()
+    {
+        return new Vector2(Screen.width, Screen.height) / Scale;
+    }
+
+    public Vector2 PointToScreenPoint(Vector2 point)
+    {
+        return point / Scale;
+    }
+}
+
+/// <summary>
+/// 列表项事件：自身按钮点击(OnClick)，子按钮(如Close)点击时传出自身按钮(OnButtonClick)
+/// </summary>
+public class UIEvent : MonoBehaviour
+{
+    public event Action<GameObject> OnClick;
+    public event Action<Button> OnButtonClick;
+
+    void Awake()
+    {
+        Button self = GetComponent<Button>();
+        foreach (Button btn in GetComponentsInChildren<Button>(true))
+        {
+            if (btn == self)
+            {
+                btn.onClick.AddListener(() => { if (OnClick != null) OnClick(gameObject); });
+            }
+            else
+            {
+                btn.onClick.AddListener(() => { if (OnButtonClick != null) OnButtonClick(self); });
+            }
+        }
+    }
+}
+
+/// <summary>
+/// Toggle值改变事件
+/// </summary>
+public class ToggleValueChange : MonoBehaviour
+{
+    public event Action<Toggle> ValueChange;
+
+    void Awake()
+    {
+        Toggle tog = GetComponent<Toggle>();
+        tog.onValueChanged.AddListener((bool isOn) => { if (ValueChange != null) ValueChange(tog); });
+    }
+}
+
+/// <summary>
+/// 按钮点击事件
+/// </summary>
+public class ButtonClick : MonoBehaviour
+{
+    public delegate void ButtonClickEventHandler(Button Btn);
+    public event ButtonClickEventHandler ButtonOnClick;
+
+    void Awake()
+    {
+        Button btn = GetComponent<Button>();
+        btn.onClick.AddListener(() => { if (ButtonOnClick != null) ButtonOnClick(btn); });
+    }
+}
