@@ -19,9 +19,8 @@ public static class ImageViewer
 
     public static void GetImageForPhoto(Action<Texture2D> onLoaded, GameObject sender)
     {
-        string path = Environment.GetEnvironmentVariable("DRAWHOME_PHOTO");
-        Texture2D texture = new Texture2D(2, 2);
-        onLoaded(File.Exists(path) && texture.LoadImage(File.ReadAllBytes(path)) ? texture : null);
+        string path = GlobalClass.Setting("DRAWHOME_PHOTO", string.Empty);
+        onLoaded(File.Exists(path) ? ImageTool.LoadTexture2DByPath(path, false) : null);
     }
 }
 
@@ -30,7 +29,7 @@ public static class ASRController
 {
     public static void Show(InputField target)
     {
-        target.text = Environment.GetEnvironmentVariable("DRAWHOME_ASR_TEXT") ?? string.Empty;
+        target.text = GlobalClass.Setting("DRAWHOME_ASR_TEXT", string.Empty);
         Debug.Log("[ASR] " + target.text);
     }
 }
@@ -52,7 +51,7 @@ public static class PrintProductController
     {
         CreateImageView.Creat(QRTool.CreatQRTextureForString(url), brandName + "--" + productName + " " + size, (Texture2D page) =>
         {
-            string folder = Environment.GetEnvironmentVariable("DRAWHOME_PRINTER") ?? Application.persistentDataPath + "/Print";
+            string folder = GlobalClass.Setting("DRAWHOME_PRINTER", Application.persistentDataPath + "/Print");
             Directory.CreateDirectory(folder);
             File.WriteAllBytes(folder + "/" + productName + ".jpg", page.EncodeToJPG(100));
             Debug.Log("[Printer] " + page.name);

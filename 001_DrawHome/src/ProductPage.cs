@@ -24,9 +24,7 @@ public class ProductPage : MonoBehaviour
             go.transform.Find("Text").GetComponent<Text>().text = data.Name;
             if (File.Exists(data.MinPath))
             {
-                Texture2D texture = new Texture2D(1, 1);
-                texture.LoadImage(File.ReadAllBytes(data.MinPath));
-                go.transform.Find("Image").GetComponent<RawImage>().texture = texture;
+                go.transform.Find("Image").GetComponent<RawImage>().texture = ImageTool.LoadTexture2DByPath(data.MinPath, true);
             }
             Button btn = go.GetComponent<Button>();
             btn.onClick.AddListener(() => { if (Item_Click != null) Item_Click(btn); });

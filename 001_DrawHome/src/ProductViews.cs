@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using System.IO;
 using System.Collections;
 
 /// <summary>
@@ -33,9 +32,7 @@ public class uguiShowImageList : MonoBehaviour
     public static void Show(ArrayList items, int startIndex)
     {
         ImageItem item = (ImageItem)items[startIndex];
-        Texture2D texture = new Texture2D(1, 1);
-        texture.LoadImage(File.ReadAllBytes(item.ImagePath));
-        Init.ShowImage.sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.zero);
+        Init.ShowImage.sprite = ImageTool.LoadSpritByPath(item.ImagePath, true);
         Init.Caption.text = item.Caption;
         Init.Panel.SetActive(true);
     }

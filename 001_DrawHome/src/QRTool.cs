@@ -103,14 +103,8 @@ public class QRViewer : MonoBehaviour
 
     private static Texture2D GetCameraFrame()
     {
-        string path = Environment.GetEnvironmentVariable("DRAWHOME_CAMERA_IMAGE");
-        if (!File.Exists(path))
-        {
-            return null;
-        }
-        Texture2D frame = new Texture2D(2, 2);
-        frame.LoadImage(File.ReadAllBytes(path));
-        return frame;
+        string path = GlobalClass.Setting("DRAWHOME_CAMERA_IMAGE", string.Empty);
+        return File.Exists(path) ? ImageTool.LoadTexture2DByPath(path, false) : null;
     }
 }
 

@@ -209,6 +209,7 @@ namespace UnityEngine
             foreach (var kv in map.ToList())
                 if (kv.Key is Component) CopyFields(kv.Key, kv.Value, kv.Key.GetType(), map);
             var root = (GameObject)map[src];
+            Listeners.Bind(map, root);
             root.name = src.name + "(Clone)";
             var rt = root.m_t;
             rt.m_parent = null;

@@ -108,6 +108,7 @@ namespace UnityEngine
                 var t = FindType((string)c.Attribute("type"));
                 var comp = !typeof(MonoBehaviour).IsAssignableFrom(t) && g.GetComponent(t) is Component ex && ex.GetType() == t ? ex : g.AddComponent(t);
                 foreach (var f in c.Elements("Field")) Field(comp, f, dir, late);
+                Listeners.Read(comp, c);
                 var mats = c.Elements("Material").Select(m => Mat(m, dir)).ToArray();
                 if (mats.Length > 0 && comp is Renderer r) r.sharedMaterials = mats;
                 if (c.Element("Mesh") is XElement me)

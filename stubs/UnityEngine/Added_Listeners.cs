@@ -1,0 +1,67 @@
+// Stand-in for Unity's persistent (inspector-wired) UnityEvent listeners, read from view files and kept through Instantiate.
+//   <Component type="UnityEngine.UI.Button"><Listener event="onClick" target="Path/To/Object" type="ZFController" method="Close" arg="..."/></Component>
+// target: path below the prefab root ("." = root); absent = the first live object of that type, found at call time (another prefab's singleton).
+// arg: absent = the event's own value when the method takes one (dynamic), else none; "ref:Path" = object at that path; other text = constant.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Xml.Linq;
+using UnityEngine.Events;
+
+namespace UnityEngine
+{
+    static class Listeners
+    {
+        sealed class Spec { public string ev, target, type, method, arg; }
+        static readonly ConditionalWeakTable<Component, List<Spec>> specs = new ConditionalWeakTable<Component, List<Spec>>();
+
+        internal static void Read(Component comp, XElement c)
+        {
+            var l = c.Elements("Listener").Select(x => new Spec { ev = (string)x.Attribute("event"), target = (string)x.Attribute("target"), type = (string)x.Attribute("type"), method = (string)x.Attribute("method"), arg = (string)x.Attribute("arg") }).ToList();
+            if (l.Count > 0) specs.AddOrUpdate(comp, l);
+        }
+
+        internal static void Bind(Dictionary<object, object> map, GameObject root)
+        {
+            foreach (var kv in map)
+                if (kv.Key is Component src && specs.TryGetValue(src, out var l))
+                {
+                    var dst = (Component)kv.Value;
+                    specs.AddOrUpdate(dst, l);
+                    foreach (var s in l) Add(dst, s, root);
+                }
+        }
+
+        static void Add(Component comp, Spec s, GameObject root)
+        {
+            var ev = comp.GetType().GetProperty(s.ev)?.GetValue(comp) ?? comp.GetType().GetField(s.ev)?.GetValue(comp);
+            var t = Find(s.type);
+            var m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public).Where(x => x.Name == s.method).OrderByDescending(x => x.GetParameters().Length).First(x => x.GetParameters().Length <= 1);
+            var pt = m.GetParameters().FirstOrDefault()?.ParameterType;
+            GameObject At(string p) => p == "." ? root : root.transform.Find(p)?.gameObject;
+            Action<object> call = v =>
+            {
+                Object target = s.target == null ? Object.FindObjectOfType(t) : t == typeof(GameObject) ? At(s.target) : At(s.target)?.GetComponent(t);
+                if (!target) return;
+                object a = pt == null ? null : s.arg == null ? v : s.arg.StartsWith("ref:") ? Ref(At(s.arg.Substring(4)), pt) : View.Parse(s.arg, pt);
+                try { m.Invoke(target, pt == null ? null : new[] { a }); }
+                catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
+            };
+            var et = ev.GetType();
+            while (!et.IsGenericType && et.BaseType != typeof(UnityEventBase)) et = et.BaseType;
+            Delegate d = et.IsGenericType
+                ? (Delegate)typeof(Listeners).GetMethod(nameof(Act), BindingFlags.Static | BindingFlags.NonPublic).MakeGenericMethod(et.GetGenericArguments()).Invoke(null, new object[] { call })
+                : new UnityAction(() => call(null));
+            ev.GetType().GetMethod("AddListener").Invoke(ev, new object[] { d });
+        }
+
+        static UnityAction<T> Act<T>(Action<object> call) => v => call(v);
+
+        static object Ref(GameObject g, Type t) => g == null ? null : t == typeof(GameObject) ? g : (object)g.GetComponent(t);
+
+        static Type Find(string name) => name == "GameObject" ? typeof(GameObject)
+            : AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name)).FirstOrDefault(x => x != null) ?? throw new TypeLoadException("Listener type not found: " + name);
+    }
+}
