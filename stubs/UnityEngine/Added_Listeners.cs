@@ -1,8 +1,11 @@
-// Stand-in for Unity's persistent (inspector-wired) UnityEvent listeners, read from view files and kept through Instantiate.
+// Stand-in for Unity's persistent (inspector-wired) UnityEvent listeners and serialized object lists, read from view files and kept through Instantiate.
 //   <Component type="UnityEngine.UI.Button"><Listener event="onClick" target="Path/To/Object" type="ZFController" method="Close" arg="..."/></Component>
 // target: path below the prefab root ("." = root); absent = the first live object of that type, found at call time (another prefab's singleton).
 // arg: absent = the event's own value when the method takes one (dynamic), else none; "ref:Path" = object at that path; other text = constant.
+// event may also name a delegate field (Action<T>). A list of [Serializable] objects: <Field name="Points"><Item Text="a" Position="1,2"/></Field>.
+// A render texture asset: <Field name="targetTexture" renderTexture="800,800"/>.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -21,6 +24,24 @@ namespace UnityEngine
         {
             var l = c.Elements("Listener").Select(x => new Spec { ev = (string)x.Attribute("event"), target = (string)x.Attribute("target"), type = (string)x.Attribute("type"), method = (string)x.Attribute("method"), arg = (string)x.Attribute("arg") }).ToList();
             if (l.Count > 0) specs.AddOrUpdate(comp, l);
+            foreach (var f in c.Elements("Field").Where(x => x.Attribute("renderTexture") != null))
+            {
+                var wh = ((string)f.Attribute("renderTexture")).Split(',');
+                comp.GetType().GetProperty((string)f.Attribute("name")).SetValue(comp, new RenderTexture(int.Parse(wh[0]), int.Parse(wh[1]), 24));
+            }
+            foreach (var f in c.Elements("Field").Where(x => x.Elements("Item").Any()))
+            {
+                var fi = comp.GetType().GetField((string)f.Attribute("name"));
+                var list = (IList)Activator.CreateInstance(fi.FieldType);
+                var et = fi.FieldType.GetGenericArguments()[0];
+                foreach (var i in f.Elements("Item"))
+                {
+                    var o = Activator.CreateInstance(et);
+                    foreach (var a in i.Attributes()) et.GetField(a.Name.LocalName).SetValue(o, View.Parse(a.Value, et.GetField(a.Name.LocalName).FieldType));
+                    list.Add(o);
+                }
+                fi.SetValue(comp, list);
+            }
         }
 
         internal static void Bind(Dictionary<object, object> map, GameObject root)
@@ -36,7 +57,8 @@ namespace UnityEngine
 
         static void Add(Component comp, Spec s, GameObject root)
         {
-            var ev = comp.GetType().GetProperty(s.ev)?.GetValue(comp) ?? comp.GetType().GetField(s.ev)?.GetValue(comp);
+            var df = comp.GetType().GetField(s.ev);
+            var ev = comp.GetType().GetProperty(s.ev)?.GetValue(comp) ?? df?.GetValue(comp);
             var t = Find(s.type);
             var m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public).Where(x => x.Name == s.method).OrderByDescending(x => x.GetParameters().Length).First(x => x.GetParameters().Length <= 1);
             var pt = m.GetParameters().FirstOrDefault()?.ParameterType;
@@ -49,6 +71,12 @@ namespace UnityEngine
                 try { m.Invoke(target, pt == null ? null : new[] { a }); }
                 catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
             };
+            if (df != null && typeof(Delegate).IsAssignableFrom(df.FieldType))
+            {
+                var fn = typeof(Listeners).GetMethod(nameof(Fn), BindingFlags.Static | BindingFlags.NonPublic).MakeGenericMethod(df.FieldType.GetGenericArguments());
+                df.SetValue(comp, Delegate.Combine((Delegate)ev, (Delegate)fn.Invoke(null, new object[] { call })));
+                return;
+            }
             var et = ev.GetType();
             while (!et.IsGenericType && et.BaseType != typeof(UnityEventBase)) et = et.BaseType;
             Delegate d = et.IsGenericType
@@ -58,6 +86,7 @@ namespace UnityEngine
         }
 
         static UnityAction<T> Act<T>(Action<object> call) => v => call(v);
+        static Action<T> Fn<T>(Action<object> call) => v => call(v);
 
         static object Ref(GameObject g, Type t) => g == null ? null : t == typeof(GameObject) ? g : (object)g.GetComponent(t);
 
