@@ -1,0 +1,32 @@
+// The app's start (examples/DrawHome) as the tests drive it: one data folder and server port per test run.
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using DrawHomePlayer;
+using Xunit;
+
+[Collection("Unity")]
+public abstract class DrawHomeStart
+{
+    public static readonly string Data = Path.Combine(Path.GetTempPath(), "drawhome-tests-" + Environment.ProcessId);
+
+    static DrawHomeStart()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        Environment.SetEnvironmentVariable("DRAWHOME_PORT", ((IPEndPoint)listener.LocalEndpoint).Port.ToString());
+        listener.Stop();
+        Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", Data);
+    }
+
+    // The scene entered afresh, as the player does at start; returns what it printed.
+    protected readonly string Started = Commands.Start();
+
+    protected static string Run(params string[] lines)
+    {
+        string printed = "";
+        foreach (string line in lines) printed += Commands.Run(line);
+        return printed;
+    }
+}
