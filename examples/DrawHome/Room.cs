@@ -43,6 +43,9 @@ namespace DrawHomePlayer
             house.Find("Wall1_z").GetComponent<MeshRenderer>().sharedMaterial.mainTextureScale = new Vector2(6, 4);
             Surface(house, "Wall2", "wall", new Vector3(2, 0, 0), new[] { 0f, 0, -2, 0, 0, 2, 0, 3, 2, 0, 3, -2 }, 1);
             Surface(house, "Wall3", "beijingqiang", new Vector3(-2, 0, 0), new[] { 0f, 0, 2, 0, 0, -2, 0, 3, -2, 0, 3, 2 }, 1);
+            Surface(house, "Yaoxian1", "yaoxian", new Vector3(1.99f, 1, 0), new[] { 0f, 0, -2, 0, 0, 2, 0, 0.1f, 2, 0, 0.1f, -2 }, 0);
+            // A border line along the foot of Wall1: 4 m long (x scale), its texture repeats by length.
+            Surface(house, "Bodaxian1", "bodaxian", new Vector3(0, 0.05f, 1.99f), new[] { -0.5f, -0.05f, 0, 0.5f, -0.05f, 0, 0.5f, 0.05f, 0, -0.5f, 0.05f, 0 }, 0).transform.localScale = new Vector3(4, 1, 1);
 
             Transform pano = new GameObject("Panorama").transform;
             pano.SetParent(house, false);
@@ -62,7 +65,7 @@ namespace DrawHomePlayer
             // The layout share of this scene (layout 1 of SceneData.xml) with its panel.
             HXShare share = new GameObject("HXShare").AddComponent<HXShare>();
             share.HXId = "1";
-            share.HXNumber = "A001";
+            share.HXNumber = "H001";
             share.HXImagePath = GlobalClass.GetAssetBunlde_Path() + "/A001.jpg";
             share.ImageSize = "1024*512";
             share.HXPoints = new List<HXFPointInformation> { new HXFPointInformation { Text = "客厅", Position = "0.500,0.500" } };
