@@ -1,6 +1,9 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
+using System;
+using System.IO;
+using System.Xml;
 
 /// <summary>
 /// 图片列表查看(显示startIndex项)
@@ -166,14 +169,18 @@ public class MenuController : MonoBehaviour
     public void SelectPeiZhuan()
     {
         PeiZhuanToggle.isOn = true;
+        LoadProduct.LoadProductObject.SelectProduct(LoadProduct.ProductId);
     }
 }
 
 /// <summary>
-/// 免费用户产品编辑
+/// 免费用户产品编辑：名称、尺寸与相册图片存为"我的产品"(用户产品目录下的ProductData.xml)，再刷新产品目录
 /// </summary>
-public static class EditProduct
+public class EditProduct : MonoBehaviour
 {
+    public InputField NameField;
+    public InputField SizeField;
+
     /// <summary>
     /// 没有用户自己添加的产品
     /// </summary>
@@ -195,5 +202,34 @@ public static class EditProduct
     public static void ShowEditProduct(RectTransform panel)
     {
         panel.gameObject.SetActive(true);
+    }
+
+    public void Save_Click()
+    {
+        ImageViewer.GetImageForPhoto((Texture2D texture) =>
+        {
+            if (texture == null)
+            {
+                UguiMessageBox.Show("提示", "操作失败");
+                return;
+            }
+            string id = "U" + DateTime.Now.Ticks;
+            File.WriteAllBytes(GlobalClass.GetUserProduct_Path() + "/" + id + ".jpg", texture.EncodeToJPG(100));
+            string path = GlobalClass.GetUserProduct_Path() + "/ProductData.xml";
+            XmlDocument doc = new XmlDocument();
+            doc.XmlResolver = null;
+            doc.LoadXml(File.Exists(path) ? File.ReadAllText(path) : "<note/>");
+            XmlElement product = doc.CreateElement("product");
+            product.SetAttribute("id", id);
+            product.SetAttribute("parentid", GlobalClass.UserProductPid);
+            product.SetAttribute("type", "public");
+            product.SetAttribute("name", NameField.text);
+            product.SetAttribute("min", id + ".jpg");
+            product.SetAttribute("pav", id + ".jpg");
+            product.SetAttribute("size", SizeField.text);
+            doc.DocumentElement.AppendChild(product);
+            doc.Save(path);
+            Product.Init.UpdateData();
+        }, gameObject);
     }
 }
