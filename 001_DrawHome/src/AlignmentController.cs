@@ -324,6 +324,7 @@ public class AlignmentController : MonoBehaviour
         int height = Texture.height;
         // Width and height swap for a quarter turn, for example 300x200 becomes 200x300.
         Texture2D NewTexture2d = new Texture2D(height, width, Texture.format, false);
+        NewTexture2d.name = Texture.name;
         Color[] colors = Texture.GetPixels();
         Color[] ncolors = new Color[width * height];
         if (Direction == 1)     //顺时针旋转

@@ -77,10 +77,16 @@ namespace DrawHomePlayer
             foreach (IPointerClickHandler h in go.GetComponents<IPointerClickHandler>()) h.OnPointerClick(data);
         }
 
-        // The pointer over an object, at its screen position as the main camera sees it.
+        // The pointer over an object, at its screen position as the main camera sees it (a UI object: its canvas centred on the screen, scaled).
         static void Point(GameObject go)
         {
             Player.PointerOver = go;
+            UICanvesScaler ui = go.GetComponentInParent<UICanvesScaler>();
+            if (ui)
+            {
+                Player.MousePosition = new Vector3(Screen.width / 2, Screen.height / 2, 0) + (go.transform.position - ui.transform.position) / ui.PointToScreenPoint(Vector2.one).x;
+                return;
+            }
             Vector3 center = go.GetComponent<Renderer>() ? go.GetComponent<Renderer>().bounds.center : go.transform.position;
             Vector3 p = Camera.main ? Camera.main.WorldToScreenPoint(center) : Vector3.zero;
             Player.MousePosition = p.z > 0 ? new Vector3(p.x, p.y, 0) : new Vector3(Screen.width / 2, Screen.height / 2, 0);
@@ -94,7 +100,10 @@ namespace DrawHomePlayer
             foreach (IBeginDragHandler h in from.GetComponents<IBeginDragHandler>()) h.OnBeginDrag(data);
             Player.SetMouseButton(0, true);
             Player.Frames(2);
+            Vector2 start = Player.MousePosition;
             Point(to);
+            data.position = Player.MousePosition;
+            data.delta = data.position - start;
             foreach (IDragHandler h in from.GetComponents<IDragHandler>()) h.OnDrag(data);
             Player.Frames(2);
             foreach (IEndDragHandler h in from.GetComponents<IEndDragHandler>()) h.OnEndDrag(data);
@@ -160,7 +169,7 @@ namespace DrawHomePlayer
 
         static string Path(Transform t) => t.parent == null || t.parent.parent == null ? t.name : Path(t.parent) + "/" + t.name;
 
-        // What the 3D view shows of the room: each surface on layer House with its texture, tiling and grout vector.
+        // What the 3D view shows of the room: each surface on layer House with its texture, tiling, grout, offset and angle.
         static Dictionary<string, string> Surfaces()
         {
             Dictionary<string, string> d = new Dictionary<string, string>();
@@ -169,7 +178,7 @@ namespace DrawHomePlayer
                     if (r.gameObject.layer == LayerMask.NameToLayer("House"))
                     {
                         Material m = r.sharedMaterial;
-                        d[Path(r.transform)] = (m.mainTexture ? m.mainTexture.name : "no texture") + " tiling " + m.mainTextureScale.ToString("0.000") + " grout " + m.GetFloat("_OpenZF") + " " + m.GetVector("_ZhuanFeng").ToString("0.000") + " width " + m.GetFloat("_ZFWidth") + " colour " + m.GetColor("_ZFColor").ToString("0.00");
+                        d[Path(r.transform)] = (m.mainTexture ? m.mainTexture.name : "no texture") + " tiling " + m.mainTextureScale.ToString("0.000") + " grout " + m.GetFloat("_OpenZF") + " " + m.GetVector("_ZhuanFeng").ToString("0.000") + " width " + m.GetFloat("_ZFWidth") + " colour " + m.GetColor("_ZFColor").ToString("0.00") + " offset " + m.mainTextureOffset.ToString("0.000") + " angle " + m.GetFloat("_Angle");
                     }
             return d;
         }

@@ -2,7 +2,7 @@
 //   <Component type="UnityEngine.UI.Button"><Listener event="onClick" target="Path/To/Object" type="ZFController" method="Close" arg="..."/></Component>
 // target: path below the prefab root ("." = root); absent = the first live object of that type, found at call time (another prefab's singleton).
 // arg: absent = the event's own value when the method takes one (dynamic), else none; "ref:Path" = object at that path; other text = constant.
-// event may also name a delegate field (Action<T>). A list of [Serializable] objects: <Field name="Points"><Item Text="a" Position="1,2"/></Field>.
+// event may also name a delegate field (Action<T>), or a path through fields and list items ("triggers.0.callback"). A list of [Serializable] objects: <Field name="Points"><Item Text="a" Position="1,2"/></Field>.
 // A render texture asset: <Field name="targetTexture" renderTexture="800,800"/>.
 using System;
 using System.Collections;
@@ -58,7 +58,7 @@ namespace UnityEngine
         static void Add(Component comp, Spec s, GameObject root)
         {
             var df = comp.GetType().GetField(s.ev);
-            var ev = comp.GetType().GetProperty(s.ev)?.GetValue(comp) ?? df?.GetValue(comp);
+            var ev = s.ev.Split('.').Aggregate((object)comp, (o, n) => o is IList li ? li[int.Parse(n)] : o.GetType().GetProperty(n)?.GetValue(o) ?? o.GetType().GetField(n)?.GetValue(o));
             var t = Find(s.type);
             var m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public).Where(x => x.Name == s.method).OrderByDescending(x => x.GetParameters().Length).First(x => x.GetParameters().Length <= 1);
             var pt = m.GetParameters().FirstOrDefault()?.ParameterType;
