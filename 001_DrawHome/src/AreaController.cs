@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.UI;
 using System.Collections.Generic;
 
 /// <summary>
@@ -24,6 +25,19 @@ public class AreaController : MonoBehaviour
     public GameObject CreatSuperHP(RaycastHit hit)
     {
         return Creat(hit, 4);
+    }
+
+    //区域模式开关(Toggle名称为区域类型)，关闭回到正常铺贴
+    public void Creat_ValueChange(Toggle Tog)
+    {
+        if (Tog.isOn) AreaType = int.Parse(Tog.name);
+        TextureController.UserTexture.PM = Tog.isOn ? ProductModel.Creat : ProductModel.None;
+    }
+
+    //整块区域模式开关
+    public void SuperCreat_ValueChange(bool isOn)
+    {
+        TextureController.UserTexture.PM = isOn ? ProductModel.SuperCreat : ProductModel.None;
     }
 
     //在点击的位置创建区域，区域平面朝向墙面/地面的法线，墙上的区域高度方向朝上

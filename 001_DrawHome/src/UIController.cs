@@ -23,6 +23,17 @@ public class UIController : MonoBehaviour
         UIObject = this;
     }
 
+    //移动、旋转贴图开关
+    public void Move_ValueChange(bool isOn)
+    {
+        TextureController.UserTexture.IsMove = isOn;
+    }
+
+    public void Rotate_ValueChange(bool isOn)
+    {
+        TextureController.UserTexture.IsRotate = isOn;
+    }
+
     /// <summary>
     /// 关闭组合铺贴
     /// </summary>

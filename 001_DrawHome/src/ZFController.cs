@@ -333,7 +333,7 @@ public class ZFController : MonoBehaviour
 
         }
         // Area surfaces are always updated, whatever their _OpenZF value, and their AreaEntity.ZF
-        // is not updated here.
+        // records the values for saving.
         for (int i = 0; i < AreaController.Init.Areas.Count; i++)
         {
             AreaEntity[] Objs = AreaController.Init.Areas[i].GetComponentsInChildren<AreaEntity>();
@@ -345,6 +345,7 @@ public class ZFController : MonoBehaviour
                 TempMaterials.SetFloat("_ZFType", ZFType);
                 TempMaterials.SetFloat("_TypeDirection", TypeDirection);
                 TempMaterials.SetColor("_ZFColor", ZFColor[ColorIndex]);
+                Objs[j].ZF = GetZhuanFeng();
             }
         }
     }

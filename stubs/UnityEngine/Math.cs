@@ -170,7 +170,8 @@ namespace UnityEngine
             }
             set => this = Euler(value);
         }
-        static float Wrap(float a) { a %= 360; if (a < 0) a += 360; return a >= 359.9999f ? 0 : a; }
+        // Angles within float noise of a whole degree read back whole, so Euler/eulerAngles round-trip.
+        static float Wrap(float a) { a %= 360; if (a < 0) a += 360; float r = (float)Math.Round(a); if (Math.Abs(a - r) < 1e-3f) a = r; return a >= 359.9999f ? 0 : a; }
         public override bool Equals(object o) => o is Quaternion q && x.Equals(q.x) && y.Equals(q.y) && z.Equals(q.z) && w.Equals(q.w);
         public override int GetHashCode() => HashCode.Combine(x, y, z, w);
         public override string ToString() => "(" + Fmt.J("F1", x, y, z, w) + ")";

@@ -101,7 +101,7 @@ namespace UnityEngine.SceneManagement
         static SceneManager() => Init();
         internal static void Init() { active = new SceneData { name = "" }; scenes = new List<SceneData> { active }; }
         public static Scene GetActiveScene() => new Scene { d = active };
-        public static Scene GetSceneByName(string name) => new Scene { d = scenes.Find(s => s.name == name) };
+        public static Scene GetSceneByName(string name) => new Scene { d = name == "" ? null : scenes.Find(s => s.name == name) };
         public static bool SetActiveScene(Scene scene)
         {
             if (!scene.IsValid()) throw new ArgumentException("SceneManager.SetActiveScene failed; invalid scene");
