@@ -1,9 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-/// <summary>
-/// Border lines (objects tagged "bodaxian") that carry a product texture.
-/// </summary>
+// Border lines (objects tagged "bodaxian") that carry a product texture.
 public class BodaxianController : MonoBehaviour
 {
     public static BodaxianController Init;
@@ -15,9 +13,7 @@ public class BodaxianController : MonoBehaviour
             Init = this;
         }
     }
-    /// <summary>
-    /// 给波导线换贴图，已记录的波导线只更新贴图
-    /// </summary>
+    // 给波导线换贴图，已记录的波导线只更新贴图
     public void ChangeTexture(GameObject target, Texture2D texture)
     {
         if (texture == null)

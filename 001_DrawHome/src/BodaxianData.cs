@@ -1,9 +1,7 @@
 using UnityEngine;
 using System.Xml;
 
-/// <summary>
-/// One textured border line: the object name and its texture, whose name carries the product.
-/// </summary>
+// One textured border line: the object name and its texture, whose name carries the product.
 public class BodaxianData
 {
     public string Name;
@@ -27,10 +25,7 @@ public class BodaxianData
         return new BodaxianData(name, texture);
     }
 
-    /// <summary>
-    /// The texture repeats along the line once per texture width in millimetres (length in metres
-    /// is the object's x scale).
-    /// </summary>
+    // The texture repeats along the line once per texture width in millimetres (length in metres is the object's x scale).
     public static void SetLineTexture(GameObject line, Texture2D texture)
     {
         Material material = line.GetComponent<MeshRenderer>().material;

@@ -3,9 +3,7 @@ using UnityEngine.UI;
 using System;
 using System.IO;
 
-/// <summary>
-/// DIY界面
-/// </summary>
+// DIY界面
 public class DIYProcess : MonoBehaviour
 {
     public static DIYProcess Init;
@@ -22,20 +20,15 @@ public class DIYProcess : MonoBehaviour
         DIYProcessToggle.onValueChanged.AddListener((bool isOn) => DIYPanel.SetActive(isOn));
     }
 
-    /// <summary>
-    /// 保存为用户产品图片
-    /// </summary>
+    // 保存为用户产品图片
     public void UpLoadImage(Texture2D texture)
     {
-        Directory.CreateDirectory(GlobalClass.GetUserProduct_Path());
         File.WriteAllBytes(GlobalClass.GetUserProduct_Path() + "/" + texture.name + ".jpg", texture.EncodeToJPG(100));
         UguiNoticeBox.Show("保存成功");
     }
 }
 
-/// <summary>
-/// 图片变换：显示图片，确定后原样传回
-/// </summary>
+// 图片变换：显示图片，确定后原样传回
 public class TransFormController : MonoBehaviour
 {
     public static TransFormController Init;
@@ -65,10 +58,8 @@ public class TransFormController : MonoBehaviour
     }
 }
 
-/// <summary>
-/// 按摆放类型生成镜像拼接图：水平为上下两块，垂直为左右两块，全部为四块；
-/// horizontal/vertical为每块所取原图宽/高的比例(从接缝处量起)，结果缩放到size
-/// </summary>
+// 按摆放类型生成镜像拼接图：水平为上下两块，垂直为左右两块，全部为四块；
+// horizontal/vertical为每块所取原图宽/高的比例(从接缝处量起)，结果缩放到size
 public static class DIYProcessApplyTexture
 {
     public static void ShowAlignment(Texture2D original, Vector2 size, AlignmentController.AlignmentType type, float horizontal, float vertical, Action<Texture2D> onResult)

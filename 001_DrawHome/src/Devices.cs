@@ -59,9 +59,7 @@ public static class PrintProductController
     }
 }
 
-/// <summary>
-/// 图片检索：相册图片上传服务器(a=imageSearch)，回调"1*id-分数$id-分数..."或"-1*信息"
-/// </summary>
+// 图片检索：相册图片上传服务器(a=imageSearch)，回调"1*id-分数$id-分数..."或"-1*信息"
 public static class ImageSearchController
 {
     public static void Show(Action<string> onResult)

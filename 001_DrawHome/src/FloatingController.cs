@@ -1,8 +1,6 @@
 using UnityEngine;
 
-/// <summary>
-/// Floating window over the scene; hidden when a saved VR panorama opens.
-/// </summary>
+// Floating window over the scene; hidden when a saved VR panorama opens.
 public class FloatingController : MonoBehaviour
 {
     public static FloatingController Init;

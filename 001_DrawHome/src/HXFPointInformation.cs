@@ -1,6 +1,4 @@
-/// <summary>
-/// A point of a layout share, sent as "Text*Position".
-/// </summary>
+// A point of a layout share, sent as "Text*Position".
 [System.Serializable]
 public class HXFPointInformation
 {

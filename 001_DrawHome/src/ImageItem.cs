@@ -3,9 +3,7 @@ using UnityEngine.UI;
 using System.Collections;
 using System.IO;
 
-/// <summary>
-/// Thumbnail of a net plan item: shown from the user's cache folder, or downloaded and cached.
-/// </summary>
+// Thumbnail of a net plan item: shown from the user's cache folder, or downloaded and cached.
 public class ImageItem : MonoBehaviour
 {
     public string ImagePath;

@@ -3,9 +3,7 @@ using UnityEngine.UI;
 using System;
 using System.Collections.Generic;
 
-/// <summary>
-/// 菜单树节点(GlobalClass.ProductMenuNodes的元素)
-/// </summary>
+// 菜单树节点(GlobalClass.ProductMenuNodes的元素)
 public class TreeNode
 {
     public string Id;
@@ -20,9 +18,7 @@ public class TreeNode
     }
 }
 
-/// <summary>
-/// 菜单树中的一项(加在"Prefabs/TreeViewItem"实例上)
-/// </summary>
+// 菜单树中的一项(加在"Prefabs/TreeViewItem"实例上)
 public class TreeViewItem : MonoBehaviour
 {
     public TreeNode Data;
@@ -31,9 +27,7 @@ public class TreeViewItem : MonoBehaviour
     public List<TreeViewItem> Children = new List<TreeViewItem>();
 }
 
-/// <summary>
-/// 产品系列菜单树
-/// </summary>
+// 产品系列菜单树
 public class MyTreeView : MonoBehaviour
 {
     public RectTransform Content;                       //菜单列表

@@ -1,10 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>
-/// Order panel for a saved plan (customers): the order code from "ordergetcode", the plan and its
-/// screenshot.
-/// </summary>
+// Order panel for a saved plan (customers): the order code from "ordergetcode", the plan and its screenshot.
 public class OrderController : MonoBehaviour
 {
     public static OrderController Init;

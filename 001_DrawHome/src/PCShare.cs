@@ -1,9 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>
-/// Shows a share link on the PC: the link text and its QR code for a phone to scan.
-/// </summary>
+// Shows a share link on the PC: the link text and its QR code for a phone to scan.
 public class PCShare : MonoBehaviour
 {
     public static PCShare Init;

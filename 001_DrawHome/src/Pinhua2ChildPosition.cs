@@ -1,8 +1,6 @@
 using UnityEngine;
 
-/// <summary>
-/// ph02 inlay: like ph01 with a second border line (Bodaxian2) inside the first.
-/// </summary>
+// ph02 inlay: like ph01 with a second border line (Bodaxian2) inside the first.
 public class Pinhua2ChildPosition : PinhuaChildPosition
 {
     public Texture2D Bodaxian2;

@@ -1,9 +1,7 @@
 using UnityEngine;
 
-/// <summary>
-/// ph01 inlay: a flower piece framed by one border line with a corner tile in each corner.
-/// w, h and BodaxianWidth are metres; Angle is the flower piece's _Angle.
-/// </summary>
+// ph01 inlay: a flower piece framed by one border line with a corner tile in each corner.
+// w, h and BodaxianWidth are metres; Angle is the flower piece's _Angle.
 public class PinhuaChildPosition : MonoBehaviour
 {
     public Texture2D Zhuanjiao;
@@ -24,10 +22,8 @@ public class PinhuaChildPosition : MonoBehaviour
         SetPart("Huapian", Huapian, Vector3.zero, new Vector2(w - 2 * BodaxianWidth, h - 2 * BodaxianWidth), 0, Vector2.one).SetFloat("_Angle", Angle);
     }
 
-    /// <summary>
-    /// One ring: border strips top, right, bottom, left and the four corner tiles; a strip repeats
-    /// once per tile of its texture's aspect at the border width.
-    /// </summary>
+    // One ring: border strips top, right, bottom, left and the four corner tiles;
+    // a strip repeats once per tile of its texture's aspect at the border width.
     protected void SetFrame(int ring, float fw, float fh, Texture2D line, Texture2D corner)
     {
         float b = BodaxianWidth;

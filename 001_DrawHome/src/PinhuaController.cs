@@ -1,9 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-/// <summary>
-/// Holds the inlays placed in the scene. Object names are "<type>*<id>" (ph01, ph02 or a bundle name).
-/// </summary>
+// Holds the inlays placed in the scene. Object names are "<type>*<id>" (ph01, ph02 or a bundle name).
 public class PinhuaController : MonoBehaviour
 {
     public static PinhuaController UserController;

@@ -1,8 +1,6 @@
 using UnityEngine;
 
-/// <summary>
-/// Single-piece inlay; its size is the diameter in metres.
-/// </summary>
+// Single-piece inlay; its size is the diameter in metres.
 public class PinhuaMonomer : MonoBehaviour
 {
     public float Diameter = 1;

@@ -4,9 +4,7 @@ using System;
 using System.IO;
 using System.Collections;
 
-/// <summary>
-/// 产品列表(项为预设"Prefabs/ProductItem"：按钮名为产品ID，子物体Image、Text)
-/// </summary>
+// 产品列表(项为预设"Prefabs/ProductItem"：按钮名为产品ID，子物体Image、Text)
 public class ProductPage : MonoBehaviour
 {
     public delegate void ItemClickEventHandler(Button Btn);
@@ -32,9 +30,7 @@ public class ProductPage : MonoBehaviour
     }
 }
 
-/// <summary>
-/// 选择产品：点击产品依次选入(最多count个)，确定后回调
-/// </summary>
+// 选择产品：点击产品依次选入(最多count个)，确定后回调
 public class ProductViewer : MonoBehaviour
 {
     public static ProductViewer Init;
@@ -78,9 +74,7 @@ public class ProductViewer : MonoBehaviour
     }
 }
 
-/// <summary>
-/// 收藏列表
-/// </summary>
+// 收藏列表
 public class ProductFavorites : MonoBehaviour
 {
     public static ProductFavorites Init;

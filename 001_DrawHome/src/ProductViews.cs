@@ -5,9 +5,7 @@ using System;
 using System.IO;
 using System.Xml;
 
-/// <summary>
-/// 图片列表查看(显示startIndex项)
-/// </summary>
+// 图片列表查看(显示startIndex项)
 public class uguiShowImageList : MonoBehaviour
 {
     public class ImageItem
@@ -41,9 +39,7 @@ public class uguiShowImageList : MonoBehaviour
     }
 }
 
-/// <summary>
-/// 查看单张大图
-/// </summary>
+// 查看单张大图
 public class uguiShowProduct : MonoBehaviour
 {
     public static uguiShowProduct Init;
@@ -64,9 +60,7 @@ public class uguiShowProduct : MonoBehaviour
     }
 }
 
-/// <summary>
-/// 计算器
-/// </summary>
+// 计算器
 public class JSQView : MonoBehaviour
 {
     public static JSQView Init;
@@ -83,9 +77,7 @@ public class JSQView : MonoBehaviour
     }
 }
 
-/// <summary>
-/// 帮助：Panel下与帮助名同名的子物体显示
-/// </summary>
+// 帮助：Panel下与帮助名同名的子物体显示
 public class HelpController : MonoBehaviour
 {
     public static HelpController Init;
@@ -107,9 +99,7 @@ public class HelpController : MonoBehaviour
     }
 }
 
-/// <summary>
-/// 打印列表
-/// </summary>
+// 打印列表
 public class PrintListController : MonoBehaviour
 {
     public static PrintListController Init;
@@ -126,9 +116,7 @@ public class PrintListController : MonoBehaviour
     }
 }
 
-/// <summary>
-/// 发起订单
-/// </summary>
+// 发起订单
 public class ItemOrderController : MonoBehaviour
 {
     public static ItemOrderController Init;
@@ -149,9 +137,7 @@ public class ItemOrderController : MonoBehaviour
     }
 }
 
-/// <summary>
-/// 主菜单
-/// </summary>
+// 主菜单
 public class MenuController : MonoBehaviour
 {
     public static MenuController Init;
@@ -163,9 +149,7 @@ public class MenuController : MonoBehaviour
         Init = this;
     }
 
-    /// <summary>
-    /// 进入铺贴界面(产品为LoadProduct.ProductId)
-    /// </summary>
+    // 进入铺贴界面(产品为LoadProduct.ProductId)
     public void SelectPeiZhuan()
     {
         PeiZhuanToggle.isOn = true;
@@ -173,17 +157,13 @@ public class MenuController : MonoBehaviour
     }
 }
 
-/// <summary>
-/// 免费用户产品编辑：名称、尺寸与相册图片存为"我的产品"(用户产品目录下的ProductData.xml)，再刷新产品目录
-/// </summary>
+// 免费用户产品编辑：名称、尺寸与相册图片存为"我的产品"(用户产品目录下的ProductData.xml)，再刷新产品目录
 public class EditProduct : MonoBehaviour
 {
     public InputField NameField;
     public InputField SizeField;
 
-    /// <summary>
-    /// 没有用户自己添加的产品
-    /// </summary>
+    // 没有用户自己添加的产品
     public static bool IsAllDefault
     {
         get

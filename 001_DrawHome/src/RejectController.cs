@@ -1,9 +1,7 @@
 using UnityEngine;
 
-/// <summary>
-/// Reflection depths and shadow of the open scene (kept on ModeStaticClass): plane scenes use the
-/// RawImages, panorama scenes the reflection/shadow objects.
-/// </summary>
+// Reflection depths and shadow of the open scene (kept on ModeStaticClass):
+// plane scenes use the RawImages, panorama scenes the reflection/shadow objects.
 public class RejectController : MonoBehaviour
 {
     public static RejectController Init;

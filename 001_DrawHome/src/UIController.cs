@@ -3,9 +3,7 @@ using UnityEngine.UI;
 using System;
 using System.Collections.Generic;
 
-/// <summary>
-/// 铺贴界面UI
-/// </summary>
+// 铺贴界面UI
 public class UIController : MonoBehaviour
 {
     public static UIController UIObject;
@@ -34,31 +32,21 @@ public class UIController : MonoBehaviour
         TextureController.UserTexture.IsRotate = isOn;
     }
 
-    /// <summary>
-    /// 关闭组合铺贴
-    /// </summary>
+    // 关闭组合铺贴
     public void Combination_Canel()
     {
         CombinationPanel.SetActive(false);
     }
 }
 
-/// <summary>
-/// 画布缩放：屏幕像素与UI单位的换算(与CanvasScaler的宽高匹配方式相同)
-/// </summary>
+// 画布缩放：屏幕像素与UI单位的换算(与CanvasScaler按高度匹配相同)
 public class UICanvesScaler : MonoBehaviour
 {
-    public Vector2 ReferenceResolution = new Vector2(1024, 768);
-    public float MatchWidthOrHeight = 1;
+    public float ReferenceHeight = 768;
 
     private float Scale
     {
-        get
-        {
-            float w = Mathf.Log(Screen.width / ReferenceResolution.x, 2);
-            float h = Mathf.Log(Screen.height / ReferenceResolution.y, 2);
-            return Mathf.Pow(2, Mathf.Lerp(w, h, MatchWidthOrHeight));
-        }
+        get { return Screen.height / ReferenceHeight; }
     }
 
     public Vector2 GetUIAreaSize()
@@ -72,9 +60,7 @@ public class UICanvesScaler : MonoBehaviour
     }
 }
 
-/// <summary>
-/// 列表项事件：自身按钮点击(OnClick)，子按钮(如Close)点击时传出自身按钮(OnButtonClick)
-/// </summary>
+// 列表项事件：自身按钮点击(OnClick)，子按钮(如Close)点击时传出自身按钮(OnButtonClick)
 public class UIEvent : MonoBehaviour
 {
     public event Action<GameObject> OnClick;
@@ -97,9 +83,7 @@ public class UIEvent : MonoBehaviour
     }
 }
 
-/// <summary>
-/// Toggle值改变事件
-/// </summary>
+// Toggle值改变事件
 public class ToggleValueChange : MonoBehaviour
 {
     public event Action<Toggle> ValueChange;
@@ -111,9 +95,7 @@ public class ToggleValueChange : MonoBehaviour
     }
 }
 
-/// <summary>
-/// 按钮点击事件
-/// </summary>
+// 按钮点击事件
 public class ButtonClick : MonoBehaviour
 {
     public delegate void ButtonClickEventHandler(Button Btn);

@@ -15,9 +15,7 @@ public enum UguiMessageButton
     RightButton,        //取消
 }
 
-/// <summary>
-/// 消息框(预设"UI/UguiMessageBox"：Title、Message、LeftButton、RightButton)
-/// </summary>
+// 消息框(预设"UI/UguiMessageBox"：Title、Message、LeftButton、RightButton)
 public static class UguiMessageBox
 {
     public static GameObject Last;                      //最后显示的消息框
@@ -45,9 +43,7 @@ public static class UguiMessageBox
     }
 }
 
-/// <summary>
-/// 等待框(预设"UI/UguiWaitingBox"：Message)，请求完成后回调，由调用者关闭
-/// </summary>
+// 等待框(预设"UI/UguiWaitingBox"：Message)，请求完成后回调，由调用者关闭
 public class UguiWaitingBox : MonoBehaviour
 {
     public static UguiWaitingBox Last;                  //当前等待框
@@ -84,18 +80,14 @@ public class UguiWaitingBox : MonoBehaviour
     }
 }
 
-/// <summary>
-/// 提示(预设"UI/UguiNoticeBox"：Message)，显示time秒后消失
-/// </summary>
+// 提示(预设"UI/UguiNoticeBox"：Message)，显示time秒后消失
 public static class UguiNoticeBox
 {
-    public static GameObject Last;
-
     public static void Show(string message, float time = 2f)
     {
         Debug.Log("[NoticeBox] " + message);
-        Last = Object.Instantiate(Resources.Load("UI/UguiNoticeBox")) as GameObject;
-        Last.transform.Find("Message").GetComponent<Text>().text = message;
-        Object.Destroy(Last, time);
+        GameObject box = Object.Instantiate(Resources.Load("UI/UguiNoticeBox")) as GameObject;
+        box.transform.Find("Message").GetComponent<Text>().text = message;
+        Object.Destroy(box, time);
     }
 }

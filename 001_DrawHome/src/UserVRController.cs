@@ -1,9 +1,7 @@
 using UnityEngine;
 
-/// <summary>
-/// Panorama viewer of a saved VR render (on prefab "UserVR/Panoramic"): dragging turns the view,
-/// Escape closes it with its skybox and brings the UI back.
-/// </summary>
+// Panorama viewer of a saved VR render (on prefab "UserVR/Panoramic"):
+// dragging turns the view, Escape closes it with its skybox and brings the UI back.
 public class UserVRController : MonoBehaviour
 {
     public GameObject Sky;

@@ -2,9 +2,7 @@ using UnityEngine;
 
 namespace DrawHome
 {
-    /// <summary>
-    /// UI of the DrawHome drawer; hidden around a plan screenshot.
-    /// </summary>
+    // UI of the DrawHome drawer; hidden around a plan screenshot.
     public class UIController : MonoBehaviour
     {
         public static UIController Init;
