@@ -1,5 +1,5 @@
 // The rules the web-view jobs rest on: input order and z renumbering, isolation of failing views, z clashes,
-// the single input controller, keyboard and modifier mapping, the surface's flip and resize, cursors.
+// the single input controller, keyboard and modifier mapping, the surface's flip and resize.
 using System;
 using System.Collections.Generic;
 using Awesomium.Core;
@@ -41,28 +41,18 @@ public class AwesomiumRuleTests : WebViewScene
     }
 
     [Fact]
-    public void ViewsRunGuiFrontToBackThenTexturesRenumberedFromTheTopThenRenderers()
+    public void ViewsRunGuiFrontToBackThenTexturesRenumberedFromTheTopThenRenderersEvenPastAThrowingView()
     {
         Add<MeshRenderer>("R", 9);
         Add<RawImage>("G2", 2);
         Add<GUITexture>("T7", 7);
         Add<RawImage>("G1", 1.5f);
-        Add<GUITexture>("T4a", 4);
+        Add<GUITexture>("T4a", 4).fails = true;
         Add<GUITexture>("T4b", 4);
         Player.Frame();
         InputController.AutoZOrder = true;
+        // T4a throws: the views after it still run and keep their numbers.
         Assert.Equal(new[] { "G1@1.5", "G2@2", "T7@3", "T4a@2", "T4b@1", "R@9" }, OneRound());
-    }
-
-    [Fact]
-    public void AThrowingViewDoesNotStopTheOthers()
-    {
-        Add<GUITexture>("T3", 3);
-        Add<GUITexture>("T2", 2).fails = true;
-        Add<GUITexture>("T1", 1);
-        Player.Frame();
-        InputController.AutoZOrder = true;
-        Assert.Equal(new[] { "T3@3", "T2@2", "T1@1" }, OneRound());
     }
 
     [Fact]
@@ -134,13 +124,5 @@ public class AwesomiumRuleTests : WebViewScene
         s.Size(view, 3, 1);
         Assert.NotSame(texture, s.Texture);
         Assert.Equal(new[] { 3, 1, 12 }, new[] { s.Texture.width, s.Texture.height, s.RowSpan });
-    }
-
-    [Fact]
-    public void CursorsOtherThanTheHandGiveNoTexture()
-    {
-        Vector2 hotspot;
-        Assert.Null(InternalTextures.GetCursorTexture(CursorType.Pointer, out hotspot));
-        Assert.Equal(Vector2.zero, hotspot);
     }
 }

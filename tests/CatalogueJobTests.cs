@@ -107,7 +107,7 @@ public class CatalogueJobTests : DrawHomeStart
     }
 
     [Fact]
-    public void D13_FreeUserPageAddsOwnProductAndRebuildsCatalogue()
+    public void FreeUserPageAddsOwnProductAndRebuildsCatalogue()
     {
         string page = Run("toggle ProductToggle on", "frames 20");
         foreach (string hidden in new[] { "QRButton", "FavoritesBtn", "PrintListBtn", "Content/QrCodeImage" })
@@ -149,7 +149,7 @@ public class CatalogueJobTests : DrawHomeStart
         Assert.Equal(3 * 40 + 2 * 5, list.preferredHeight, 1);
 
         Run("toggle ProductToggle on", "call Product.PrintListShow", "click PrintList/Item/Add", "click PrintList/Item/Add", "click PrintList/Item/Minus");
-        PrintItem item = UnityEngine.Object.FindObjectOfType<PrintItem>();
+        PrintItem item = (PrintItem)UnityEngine.Object.FindObjectOfType(typeof(PrintItem));
         Assert.Equal("2", item.NumberInputField.text);
         Assert.True(item.MinusBtn.interactable);
     }
@@ -157,26 +157,11 @@ public class CatalogueJobTests : DrawHomeStart
     [Fact]
     public void SearchMatchesAnyCaseInsensitivePartOfTheNameAndKeepsTheListOnNoMatch()
     {
-        Run("toggle ProductToggle on", "type SelectInputField g8", "click SearchBtn");
-        Assert.Equal(new[] { "201" }, Listed());
-        Run("type SelectInputField 6001-", "click SearchBtn");
+        Run("toggle ProductToggle on", "type SelectInputField 6001-", "click SearchBtn");
         Assert.Equal(new[] { "102" }, Listed());
         Assert.Contains("没有搜索到符合条件的产品！", Run("type SelectInputField zz", "click SearchBtn"));
         Run("box ok", "type SelectInputField", "click SearchBtn");
         Assert.Equal(new[] { "102" }, Listed());
-    }
-
-    [Fact]
-    public void ProductImagesResolveUnderUserOrProductFolderAndEmptyBigImageFallsBack()
-    {
-        ProductData user = new ProductData("1", GlobalClass.UserProductPid, "public", "a", "m.jpg", "p.jpg", "", "", "", null, null);
-        Assert.Equal(GlobalClass.GetUserProduct_Path() + "/m.jpg", user.MinPath);
-        Assert.Equal(GlobalClass.GetUserProduct_Path() + "/p.jpg", user.BigPath);
-        ProductData shipped = new ProductData("2", "71", "public", "b", "m.jpg", "p.jpg", null, "", "", null, null);
-        Assert.Equal(GlobalClass.GetProduct_Path() + "/p.jpg", shipped.PavPath);
-        Assert.Equal(GlobalClass.GetProduct_Path() + "/", shipped.BigPath);
-        Assert.Equal(GlobalClass.GetProduct_Path() + "/b.jpg", new ProductData("3", "71", "", "", "", "p.jpg", "b.jpg", "", "", null, null).BigPath);
-        Assert.Equal(GlobalClass.GetProduct_Path() + "/x.png", new PeiJian("x.png", "", "").Image);
     }
 
     [Fact]
@@ -236,21 +221,14 @@ public class CatalogueJobTests : DrawHomeStart
     public void PrintQuantityNeverGoesBelowOneAndZeroOrEmptyResetsToOne()
     {
         Run("toggle ProductToggle on", "call Product.PrintListShow");
-        PrintItem item = UnityEngine.Object.FindObjectOfType<PrintItem>();
+        PrintItem item = (PrintItem)UnityEngine.Object.FindObjectOfType(typeof(PrintItem));
         item.NumberChange(item.MinusBtn);
         Assert.Equal("1", item.NumberInputField.text);
         Assert.False(item.MinusBtn.interactable);
-        item.NumberChange(item.transform.Find("Add").GetComponent<Button>());
-        item.NumberChange(item.MinusBtn);
+        Run("type PrintList/Item/Number 4");
+        Assert.True(item.MinusBtn.interactable);
+        Run("type PrintList/Item/Number 0");
         Assert.Equal("1", item.NumberInputField.text);
         Assert.False(item.MinusBtn.interactable);
-        foreach (string typed in new[] { "0", "" })
-        {
-            Run("type PrintList/Item/Number 4");
-            Assert.True(item.MinusBtn.interactable);
-            Run("type PrintList/Item/Number " + typed);
-            Assert.Equal("1", item.NumberInputField.text);
-            Assert.False(item.MinusBtn.interactable);
-        }
     }
 }

@@ -1,4 +1,4 @@
-// The app's start (examples/DrawHome) as the tests drive it: one data folder and server port per test run.
+// The app's start (examples/DrawHome) as the tests drive it: one data folder (removed at exit) and server port per test run.
 using System;
 using System.IO;
 using System.Net;
@@ -18,6 +18,7 @@ public abstract class DrawHomeStart
         Environment.SetEnvironmentVariable("DRAWHOME_PORT", ((IPEndPoint)listener.LocalEndpoint).Port.ToString());
         listener.Stop();
         Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", Data);
+        AppDomain.CurrentDomain.ProcessExit += (s, e) => { if (Directory.Exists(Data)) Directory.Delete(Data, true); };
     }
 
     // The scene entered afresh, as the player does at start; returns what it printed.

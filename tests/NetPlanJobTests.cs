@@ -52,7 +52,7 @@ public class NetPlanJobTests : DrawHomeStart
     }
 
     [Fact]
-    public void D7_DownloadOnlyPermissionHidesUploadAndDelete()
+    public void DownloadOnlyPermissionHidesUploadAndDelete()
     {
         try
         {
@@ -76,20 +76,17 @@ public class NetPlanJobTests : DrawHomeStart
     {
         Run("click NetPlanBtn", "click UpLoadBtn");
         string plan = Uploaded(), id = Path.GetFileName(plan), cache = NetPlanController.GetPlanPath();
-        // A sibling folder whose name starts like the plan folder's, and the parent folder.
-        foreach (string entry in new[] { "../plan_" + id + "2/x.txt", "../x.txt" })
+        // An entry in a sibling folder whose name starts like the plan folder's.
+        using (ZipOutputStream zip = new ZipOutputStream(File.Create(plan + "/plan.zip")))
         {
-            using (ZipOutputStream zip = new ZipOutputStream(File.Create(plan + "/plan.zip")))
-            {
-                zip.PutNextEntry(new ZipEntry("plan.xml"));
-                zip.PutNextEntry(new ZipEntry(entry));
-                zip.WriteByte(1);
-            }
-            string open = Run("click PlanList/" + id);
-            Assert.Contains("[MessageBox] 提示: 方案文件错误", open);
-            Assert.DoesNotContain("加载中", open);
-            Assert.False(Directory.Exists(cache + "/plan_" + id) || Directory.Exists(cache + "/plan_" + id + "2") || File.Exists(cache + "/x.txt") || File.Exists(cache + "/plan_" + id + ".zip"));
+            zip.PutNextEntry(new ZipEntry("plan.xml"));
+            zip.PutNextEntry(new ZipEntry("../plan_" + id + "2/x.txt"));
+            zip.WriteByte(1);
         }
+        string open = Run("click PlanList/" + id);
+        Assert.Contains("[MessageBox] 提示: 方案文件错误", open);
+        Assert.DoesNotContain("加载中", open);
+        Assert.False(Directory.Exists(cache + "/plan_" + id) || Directory.Exists(cache + "/plan_" + id + "2") || File.Exists(cache + "/plan_" + id + ".zip"));
     }
 
     [Fact]

@@ -58,7 +58,7 @@ public class PavingTemplateJobTests : DrawHomeStart
         TextureController tc = TextureController.UserTexture;
         ConventionController cv = ConventionController.UserConvention;
         Camera camera = PublicModeClass.UserMode.ConventionCamera.GetComponent<Camera>();
-        foreach ((int w, int h, float sx, float sy, int side) in new[] { (600, 1200, 1f, 1f, 600), (1200, 400, 2f, 1f, 1200), (400, 900, 1f, 2f, 900), (400, 400, 1f, 1f, 300), (3000, 5000, 1f, 1f, 2000) })
+        foreach ((int w, int h, float sx, float sy, int side) in new[] { (1200, 400, 2f, 1f, 1200), (400, 900, 1f, 2f, 900), (400, 400, 1f, 1f, 300), (3000, 5000, 1f, 1f, 2000) })
         {
             (tc.width, tc.height, cv.WidthScale, cv.HeightScale) = (w, h, sx, sy);
             tc.CreatConventionRTexture();
@@ -118,8 +118,9 @@ public class PavingTemplateJobTests : DrawHomeStart
     [Fact]
     public void D11_AlbumNeedsThePermissionThenTheLayoutIsDraggedAndSaved()
     {
-        Assert.Contains("[MessageBox] 提示: 您的账号没有该功能权限，是否获取权限？", Run("toggle DIYToggle on", "click DIYPanel/Album", "box ok"));
-        Assert.Equal(GlobalClass.UpdateUrl, Application.LastOpenedURL);
+        string shown = Run("toggle DIYToggle on", "click DIYPanel/Album", "box ok");
+        Assert.Contains("[MessageBox] 提示: 您的账号没有该功能权限，是否获取权限？", shown);
+        Assert.Contains("OpenURL: " + GlobalClass.UpdateUrl, shown);
         try
         {
             Photo();

@@ -24,7 +24,7 @@ public class SceneJobTests : DrawHomeStart
         Assert.Contains("VR button shown", Started);
         Assert.Contains("surface Wall1: no texture tiling (1.000, 1.000) grout 1 (6.000, 4.000, 0.000, 0.000)", Started);
         Assert.Null(Mode.GetGameObject("Wall1_z"));
-        Assert.True(Object.FindObjectOfType<PublicModeClass>());
+        Assert.True(Object.FindObjectOfType(typeof(PublicModeClass)));
         Assert.Equal("(0.000, 0.000) (0.000, -32.005)", S(Mode.FocusToPanoramic["Wall1"]) + " " + S(Mode.FocusToPanoramic["Floor"]));
     }
 
@@ -40,7 +40,7 @@ public class SceneJobTests : DrawHomeStart
         Run("toggle Xilie/71 on", "click FG6001", "surface Wall1", "toggle Modes/SuperCreat on", "surface Floor", "toggle Modes/SuperCreat off");
         Assert.Equal("3,1,0,0,2", Mode.HaveZhuanFeng["Wall1"].ToString());
         Assert.Equal(3, Mat("Wall1").GetFloat("_ZFWidth"));
-        AreaEntity centre = Object.FindObjectOfType<AreaCenter>();
+        AreaEntity centre = (AreaCenter)Object.FindObjectOfType(typeof(AreaCenter));
         Assert.Equal("3,1,0,0,2", centre.ZF.ToString());
 
         Assert.Contains("shown PeiZhuan/ZFPanel/Block", Run("slide ZFWidth 5", "toggle Types/1 off"));
@@ -89,7 +89,7 @@ public class SceneJobTests : DrawHomeStart
         Run("toggle Xilie/71 on", "click FG6001", "toggle Modes/5 on");
         string made = Run("surface Wall1");
         foreach (string part in new[] { "R00", "R10", "Center0" }) Assert.Contains("surface Area05*0/" + part + ": no texture", made);
-        Area05 area = Object.FindObjectOfType<Area05>();
+        Area05 area = (Area05)Object.FindObjectOfType(typeof(Area05));
         Assert.Equal("(0.000, 0.000, -1.000)", area.transform.up.ToString("0.000"));
         Assert.True(area.GetComponentInChildren<AreaZJ>() && area.GetComponentInChildren<AreaBDX>());
 
@@ -104,7 +104,7 @@ public class SceneJobTests : DrawHomeStart
     public void AreaBandsFollowWidthHeightAndBandWidthsAndKeepMinSize()
     {
         Run("toggle Modes/1 on", "surface Floor");
-        Area01 area = Object.FindObjectOfType<Area01>();
+        Area01 area = (Area01)Object.FindObjectOfType(typeof(Area01));
         area.Width = 4;
         area.Height = 3;
         AreaRect[] bands = area.GetComponentsInChildren<AreaRect>();
@@ -120,13 +120,13 @@ public class SceneJobTests : DrawHomeStart
     public void AreaRectAndCornerMeshesLieInTheAreaWithUVsInMetres()
     {
         Run("toggle Modes/3 on", "surface Floor", "toggle Modes/5 on", "surface Wall1", "frames 1");
-        Area03 framed = Object.FindObjectOfType<Area03>();
+        Area03 framed = (Area03)Object.FindObjectOfType(typeof(Area03));
         framed.Width = 2;
         Mesh m = framed.GetComponentInChildren<AreaRect>().GetComponent<MeshFilter>().sharedMesh;
         Assert.Equal("(-1.000, 0.000, 0.500) (1.000, 0.000, -0.500) (-0.900, 0.000, 0.400) (0.900, 0.000, -0.400)", string.Join(" ", new[] { 0, 2, 4, 6 }.Select(i => m.vertices[i].ToString("0.000"))));
         for (int i = 0; i < 8; i++) Assert.Equal(S(new Vector2(m.vertices[i].x + 1, m.vertices[i].z + 0.5f)), S(m.uv[i]));
 
-        Area05 area = Object.FindObjectOfType<Area05>();
+        Area05 area = (Area05)Object.FindObjectOfType(typeof(Area05));
         area.Width = 2;
         Mesh c = area.GetComponentInChildren<AreaZJ>().GetComponent<MeshFilter>().sharedMesh;
         for (int k = 0; k < 4; k++)
@@ -169,9 +169,9 @@ public class SceneJobTests : DrawHomeStart
         GameObject inlay = new GameObject("ph01*0") { tag = "pinhua", layer = LayerMask.NameToLayer("Pinhua") };
         inlay.AddComponent<BoxCollider>();
         Run("surface ph01*0");
-        Assert.Equal(90, Mathf.Round(inlay.transform.eulerAngles.y));
+        Assert.Equal(90, System.MathF.Round(inlay.transform.eulerAngles.y));
         Run("surface ph01*0");
-        Assert.Equal(0, Mathf.Round(inlay.transform.eulerAngles.y));
+        Assert.Equal(0, System.MathF.Round(inlay.transform.eulerAngles.y));
     }
 
     [Fact]

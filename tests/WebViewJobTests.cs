@@ -16,25 +16,19 @@ public abstract class WebViewScene : IDisposable
     {
         Player.Quit();
         if (WebCore.IsLive) WebCore.Shutdown();
-        WebCore.AutoUpdatePeriod = 20;
     }
 
-    // A web view shown on a RawImage covering width x height screen pixels from (x, y).
-    protected static T View<T>(string name, string url, int width = 16, int height = 8, float x = 0, float y = 0, float z = 0) where T : WebUIComponent
+    // A web view shown on a RawImage covering width x height screen pixels from (x, 0).
+    protected static WebUIComponent View(string name, string url, int width = 16, int height = 8, float x = 0)
     {
         var g = new GameObject(name);
         g.AddComponent<RawImage>();
-        g.transform.position = new Vector3(x, y, z);
-        var web = g.AddComponent<T>();
+        g.transform.position = new Vector3(x, 0, 0);
+        var web = g.AddComponent<WebUIComponent>();
         web.width = width;
         web.height = height;
         web.source = url;
         return web;
-    }
-
-    protected static WebUIComponent View(string name, string url, int width = 16, int height = 8, float x = 0, float y = 0, float z = 0)
-    {
-        return View<WebUIComponent>(name, url, width, height, x, y, z);
     }
 
     protected static void Loaded(WebUIComponent web)
@@ -49,7 +43,7 @@ public class WebViewJobTests : WebViewScene
     [Fact]
     public void W1_HelperTicksWebCoreEveryPeriodAndQuitShutsItDown()
     {
-        WebCore.AutoUpdatePeriod = 200;
+        Player.DeltaTime = 0.005f;
         var web = View("Page", "http://127.0.0.1/one");
         Player.Frame();
         Assert.NotNull(GameObject.Find(WebCoreHelper.CORE_HELPER));
@@ -59,7 +53,7 @@ public class WebViewJobTests : WebViewScene
         web.WebView.Source = new Uri("http://127.0.0.1/two");
         int frames = 0;
         while (web.Surface.Texture.GetPixels32()[0].Equals(first) && frames < 30) { Player.Frame(); frames++; }
-        Assert.InRange(frames, 5, 7); // the next tick comes 0.2 s (6 frames of 1/30 s) after the last
+        Assert.InRange(frames, 3, 5); // the next tick comes AutoUpdatePeriod (20 ms, 4 frames of 5 ms) after the last
 
         var manual = new GameObject("Manual").AddComponent<WebCoreHelper>();
         Player.Frame();
@@ -83,16 +77,19 @@ public class WebViewJobTests : WebViewScene
         Assert.NotEqual(IntPtr.Zero, surface.Buffer);
         Assert.Equal(255, surface.GetAlphaAtPoint(3, 3));
 
-        string dir = Path.Combine(Path.GetTempPath(), "webview-tests-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        Assert.True(surface.SaveToPNG(Path.Combine(dir, "page.png"), true));
-        var png = new Texture2D(2, 2);
-        png.LoadImage(File.ReadAllBytes(Path.Combine(dir, "page.png")));
-        Assert.Equal(surface.Texture.GetPixels32(), png.GetPixels32());
-        Assert.True(surface.SaveToJPEG(Path.Combine(dir, "page.jpg"), 80));
-        var jpg = new Texture2D(2, 2);
-        Assert.True(jpg.LoadImage(File.ReadAllBytes(Path.Combine(dir, "page.jpg"))) && jpg.width == 16 && jpg.height == 40);
-        Assert.Throws<DirectoryNotFoundException>(() => surface.SaveToPNG(Path.Combine(dir, "missing", "page.png")));
+        string dir = Directory.CreateTempSubdirectory("webview-tests-").FullName;
+        try
+        {
+            Assert.True(surface.SaveToPNG(Path.Combine(dir, "page.png"), true));
+            var png = new Texture2D(2, 2);
+            png.LoadImage(File.ReadAllBytes(Path.Combine(dir, "page.png")));
+            Assert.Equal(surface.Texture.GetPixels32(), png.GetPixels32());
+            Assert.True(surface.SaveToJPEG(Path.Combine(dir, "page.jpg"), 80));
+            var jpg = new Texture2D(2, 2);
+            Assert.True(jpg.LoadImage(File.ReadAllBytes(Path.Combine(dir, "page.jpg"))) && jpg.width == 16 && jpg.height == 40);
+            Assert.Throws<DirectoryNotFoundException>(() => surface.SaveToPNG(Path.Combine(dir, "missing", "page.png")));
+        }
+        finally { Directory.Delete(dir, true); }
 
         var old = surface.Texture;
         web.width = 24;
@@ -108,8 +105,8 @@ public class WebViewJobTests : WebViewScene
         var focus = new List<string>();
         ComponentFocusedEventHandler onFocus = e => focus.Add(e.View.name + (e.Unfocus ? "-" : "+"));
         InputController.Focus += onFocus;
-        var a = View("A", "http://127.0.0.1/a", 16, 40, 0, 0);
-        var b = View("B", "http://127.0.0.1/b", 16, 40, 100, 0);
+        var a = View("A", "http://127.0.0.1/a", 16, 40);
+        var b = View("B", "http://127.0.0.1/b", 16, 40, 100);
         Loaded(a);
         Loaded(b);
         try
@@ -178,6 +175,8 @@ public class WebViewJobTests : WebViewScene
         var hand = InternalTextures.GetCursorTexture(CursorType.Hand, out hotspot);
         Assert.Equal(new Vector2(8, 0), hotspot);
         Assert.Equal(32, hand.width);
+        Assert.Null(InternalTextures.GetCursorTexture(CursorType.Pointer, out hotspot));
+        Assert.Equal(Vector2.zero, hotspot);
         var png = InternalTextures.GetPNG(64, 32);
         Assert.Same(png, InternalTextures.GetPNG(20, 10));
         foreach (var t in new[] { png, InternalTextures.GetJPG(64, 32), InternalTextures.GetError(64, 32) })

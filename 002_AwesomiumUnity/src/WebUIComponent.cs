@@ -17,14 +17,18 @@ namespace Awesomium.Unity
         static WebUIComponent focused;
 
         WebView view;
-        TextureSurface surface;
         bool loaded, mouseInside;
+
+        static WebUIComponent()
+        {
+            InputController.Focus += e => focused = e.Unfocus ? null : e.View;
+        }
 
         public event EventHandler<ShowCreatedWebViewEventArgs> ShowCreatedWebView;
 
         public WebView WebView { get { return view; } }
 
-        public TextureSurface Surface { get { return surface; } }
+        public TextureSurface Surface { get { return (TextureSurface)view.Surface; } }
 
         public bool IsLive { get { return view != null && view.IsLive; } }
 
@@ -63,9 +67,8 @@ namespace Awesomium.Unity
             InputController.StartController();
             Show(InternalTextures.GetPNG(width, height));
 
-            surface = new TextureSurface();
             view = WebCore.CreateWebView(width, height);
-            view.Surface = surface;
+            view.Surface = new TextureSurface();
             view.ShowCreatedWebView += OnShowCreatedWebView;
             view.LoadingFrameComplete += OnLoadingFrameComplete;
             view.LoadingFrameFailed += OnLoadingFrameFailed;
@@ -75,10 +78,10 @@ namespace Awesomium.Unity
 
         protected override void Update()
         {
-            if (!IsLive || (surface.Width == width && surface.Height == height)) return;
+            if (!IsLive || (Surface.Width == width && Surface.Height == height)) return;
 
             view.Resize(width, height);
-            if (loaded) Show(surface.Texture);
+            if (loaded) Show(Surface.Texture);
         }
 
         protected override void OnGUI()
@@ -105,7 +108,7 @@ namespace Awesomium.Unity
         void OnLoadingFrameComplete(object sender, EventArgs e)
         {
             loaded = true;
-            Show(surface.Texture);
+            Show(Surface.Texture);
         }
 
         void OnLoadingFrameFailed(object sender, EventArgs e)
@@ -144,7 +147,6 @@ namespace Awesomium.Unity
             InputController.IsMouseDownHandled = true;
             if (focused == this) return;
             if (focused) InputController.OnFocus(focused, true);
-            focused = this;
             InputController.OnFocus(this);
         }
 

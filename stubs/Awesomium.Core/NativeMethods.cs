@@ -106,18 +106,13 @@ namespace Awesomium.Core
             }
         }
 
-        static bool Save(HandleRef self, string filePath, bool png, bool preserveTransparency, int quality)
+        static unsafe bool Save(HandleRef self, string filePath, bool png, bool preserveTransparency, int quality)
         {
             var b = Get(self);
             var rgba = new byte[b.Width * b.Height * 4];
-            for (int i = 0; i < rgba.Length; i += 4)
-            {
-                int y = i / 4 / b.Width, s = y * b.RowSpan + (i - y * b.Width * 4);
-                rgba[i] = b.Data[s + 2];
-                rgba[i + 1] = b.Data[s + 1];
-                rgba[i + 2] = b.Data[s];
-                rgba[i + 3] = preserveTransparency ? b.Data[s + 3] : (byte)255;
-            }
+            fixed (byte* p = rgba) BitmapSurface_CopyTo(self, new HandleRef(null, (IntPtr)p), b.Width * 4, 4, true, false);
+            if (!preserveTransparency)
+                for (int i = 3; i < rgba.Length; i += 4) rgba[i] = 255;
             try
             {
                 using (var f = File.Create(filePath))

@@ -5,7 +5,7 @@ namespace Awesomium.Core
 {
     public struct AweRect
     {
-        public AweRect(int x, int y, int width, int height) : this()
+        public AweRect(int x, int y, int width, int height)
         {
             X = x;
             Y = y;
@@ -13,10 +13,10 @@ namespace Awesomium.Core
             Height = height;
         }
 
-        public int X { get; set; }
-        public int Y { get; set; }
-        public int Width { get; set; }
-        public int Height { get; set; }
+        public int X { get; }
+        public int Y { get; }
+        public int Width { get; }
+        public int Height { get; }
     }
 
     public enum MouseButton { Left, Right }

@@ -15,7 +15,7 @@ namespace Awesomium.Core
 
         public static bool IsLive { get; private set; }
 
-        public static int AutoUpdatePeriod { get; set; } = 20;
+        public static int AutoUpdatePeriod { get; } = 20;
 
         public static WebView CreateWebView(int width, int height)
         {

@@ -46,7 +46,6 @@ namespace Awesomium.Core
 
         public Uri Source
         {
-            get { return source; }
             set
             {
                 source = value;

@@ -22,7 +22,7 @@ namespace DrawHomeServer
             { "layoutShare", new[] { "scene_id", "username", "content", "address", "size" } },
             { "ordergetcode", new[] { "username", "uuid" } },
             { "Get_Userfavorite", new[] { "username" } },
-            { "imageSearch", new string[0] },
+            { "imageSearch", new[] { "image" } },
         };
 
         HttpListener Listener;
@@ -175,9 +175,9 @@ namespace DrawHomeServer
 
         string ImageSearch(List<(string Name, byte[] Value)> f)
         {
-            float[] sent = f.Where(p => p.Name != "a").Select(p => Signature(p.Value)).FirstOrDefault(s => s != null);
+            float[] sent = Signature(Bytes(f, "image"));
             if (sent == null)
-                return "-1*缺少图片";
+                return "-1*图片格式错误";
             // products/<id>.<ext> or products/<id>/<any image>; an id keeps its best image's score.
             string dir = Path.Combine(Data, "products");
             Dictionary<string, int> scores = new Dictionary<string, int>();
