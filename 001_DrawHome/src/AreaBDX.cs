@@ -1,11 +1,9 @@
 using UnityEngine;
 
-/// <summary>
-/// Border strips (bodaxian) of width Width along the four sides of Size, between the corner squares
-/// of an AreaZJ; u runs along each strip, v across it, both in metres.
-/// </summary>
+//四条宽 Width 的波打线沿 Size 四边，位于 AreaZJ 的转角之间；u 沿线长，v 沿线宽(米)
 public class AreaBDX : AreaEntity
 {
+    private int[] m_triangles = { 0, 1, 2, 2, 3, 0, 4, 5, 6, 6, 7, 4, 8, 9, 10, 10, 11, 8, 12, 13, 14, 14, 15, 12 };
     private float _width = 0.2f;
     private Vector2 _size = Vector2.one;
 
@@ -55,7 +53,6 @@ public class AreaBDX : AreaEntity
             new Vector3(-x, 0, -z + w), new Vector3(-x, 0, z - w), new Vector3(-x + w, 0, z - w), new Vector3(-x + w, 0, -z + w)
         };
         Vector2[] _uvs = new Vector2[16];
-        int[] m_triangles = new int[24];
         for (int i = 0; i < 4; i++)
         {
             float l = (i % 2 == 0 ? Size.x : Size.y) - 2 * w;
@@ -63,17 +60,9 @@ public class AreaBDX : AreaEntity
             _uvs[i * 4 + 1] = new Vector2(l, w);
             _uvs[i * 4 + 2] = new Vector2(l, 0);
             _uvs[i * 4 + 3] = new Vector2(0, 0);
-            int[] quad = { 0, 1, 2, 2, 3, 0 };
-            for (int j = 0; j < 6; j++) m_triangles[i * 6 + j] = i * 4 + quad[j];
         }
-        Mesh _mesh = new Mesh();
-        _mesh.vertices = m_vertices;
-        _mesh.uv = _uvs;
-        _mesh.triangles = m_triangles;
-        _mesh.RecalculateNormals();
-        GetComponent<MeshFilter>().mesh = _mesh;
-        GetComponent<MeshCollider>().sharedMesh = _mesh;
-        GetComponent<MeshRenderer>().material.SetVector("_ZhuanFeng", new Vector4(DefaultTextureScale.x * ZFScale.x, DefaultTextureScale.y * ZFScale.y, Size.x, Size.y));
+        SetMesh(m_vertices, _uvs, m_triangles);
+        SetZhuanFengVector(DefaultTextureScale, Size);
     }
 
     //波打线不开砖缝
@@ -82,6 +71,6 @@ public class AreaBDX : AreaEntity
         DefaultTextureScale = new Vector2(1000 / scale.x, 1000 / scale.y);
         ZFScale = zfScale;
         GetComponent<MeshRenderer>().material.SetFloat("_OpenZF", 0);
-        GetComponent<MeshRenderer>().material.SetVector("_ZhuanFeng", new Vector4(DefaultTextureScale.x * ZFScale.x, DefaultTextureScale.y * ZFScale.y, Size.x, Size.y));
+        SetZhuanFengVector(DefaultTextureScale, Size);
     }
 }

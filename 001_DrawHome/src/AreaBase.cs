@@ -3,10 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Xml;
 
-/// <summary>
-/// Root of a paving area, on an object named "AreaNN*layer". Width and Height are metres; each
-/// change is kept at least MinSize and rebuilds the parts.
-/// </summary>
+//区域根物体 "AreaNN*层号"；Width、Height 为米，不小于 MinSize，每次改变重建各部件
 public abstract class AreaBase : MonoBehaviour
 {
     //层号，子物体名称为 "R0"+Layer 等

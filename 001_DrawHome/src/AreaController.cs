@@ -2,9 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
 
-/// <summary>
-/// Creates paving areas on clicked walls and floors and keeps the live ones.
-/// </summary>
+//在点击的墙面/地面上创建区域，保存现有区域
 public class AreaController : MonoBehaviour
 {
     public static AreaController Init;

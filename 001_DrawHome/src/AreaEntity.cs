@@ -1,9 +1,6 @@
 using UnityEngine;
 
-/// <summary>
-/// One part of a paving area (band, corners, border strip or centre); meshes lie in the local XZ
-/// plane with UVs in metres.
-/// </summary>
+//区域的一个部件(边带、转角、波打线或中心)，网格在本地XZ平面，UV以米为单位
 [RequireComponent(typeof(MeshFilter), typeof(MeshRenderer), typeof(MeshCollider))]
 public abstract class AreaEntity : MonoBehaviour
 {
@@ -25,6 +22,23 @@ public abstract class AreaEntity : MonoBehaviour
     public void ResetColor()
     {
         GetComponent<MeshRenderer>().material.color = DefaultColor;
+    }
+
+    protected void SetMesh(Vector3[] vertices, Vector2[] uvs, int[] triangles)
+    {
+        Mesh _mesh = new Mesh();
+        _mesh.vertices = vertices;
+        _mesh.uv = uvs;
+        _mesh.triangles = triangles;
+        _mesh.RecalculateNormals();
+        GetComponent<MeshFilter>().mesh = _mesh;
+        GetComponent<MeshCollider>().sharedMesh = _mesh;
+    }
+
+    //砖缝向量：每米砖数*砖缝缩放，部件尺寸
+    protected void SetZhuanFengVector(Vector2 scale, Vector2 size)
+    {
+        GetComponent<MeshRenderer>().material.SetVector("_ZhuanFeng", new Vector4(scale.x * ZFScale.x, scale.y * ZFScale.y, size.x, size.y));
     }
 
     public abstract void SetMainTextureScale(Vector2 scale, float OpenZF, Vector2 zfScale);

@@ -1,13 +1,9 @@
 using System.Xml;
 
-/// <summary>
-/// 场景数据（Resources/SceneData.xml）
-/// </summary>
+//场景数据（Resources/SceneData.xml）
 public static class DataHelper
 {
-    /// <summary>
-    /// 返回 [风格, 空间类型]，未知场景为空字符串
-    /// </summary>
+    //返回 [风格, 空间类型]，未知场景为空字符串
     public static string[] GetSceneStyleAndType(string sceneNumber)
     {
         foreach (XmlNode node in GlobalClass.LoadData("SceneData.xml").SelectNodes("note/scene"))

@@ -8,10 +8,7 @@ using System.Globalization;
 using System.Xml;
 using System.Security.Cryptography;
 
-/// <summary>
-/// 全局设置、路径与数据
-/// Settings come from environment variables; the defaults point at this machine.
-/// </summary>
+//全局设置、路径与数据；设置取自环境变量，默认为本机
 public static class GlobalClass
 {
     public static string NetworkUrl = "http://127.0.0.1:" + Setting("DRAWHOME_PORT", "5080");   //网站地址
@@ -113,9 +110,7 @@ public static class GlobalClass
         return sb.ToString();
     }
 
-    /// <summary>
-    /// 转义本地路径（保留 / 分隔符），用于 "file://" + 路径
-    /// </summary>
+    //转义本地路径（保留 / 分隔符），用于 "file://" + 路径
     public static string EscapeURL(string path)
     {
         string[] parts = path.Split('/');
@@ -159,16 +154,11 @@ public static class GlobalClass
     }
 
     #region 字符串转换（读取 ToString("0.000") 的结果）
+    //"(1.000, 2.000)" 或 "RGBA(1.000, 0.000, 0.000, 1.000)"，数字为不变区域格式
     static float[] ParseValues(string text)
     {
-        // "(1.000, 2.000)" or "RGBA(1.000, 0.000, 0.000, 1.000)"; Unity writes the numbers in the invariant culture.
         string[] parts = text.Substring(text.IndexOf('(') + 1).TrimEnd(')').Split(", ");
-        float[] values = new float[4];
-        for (int i = 0; i < parts.Length && i < 4; i++)
-        {
-            values[i] = float.Parse(parts[i], CultureInfo.InvariantCulture);
-        }
-        return values;
+        return Array.ConvertAll(parts, part => float.Parse(part, CultureInfo.InvariantCulture));
     }
 
     public static Vector2 StringToVector2(string text)
@@ -205,9 +195,7 @@ public static class GlobalClass
         return doc;
     }
 
-    /// <summary>
-    /// 读取产品菜单与产品：随程序发布的 ProductData.xml，再加上用户产品目录下同格式的 ProductData.xml
-    /// </summary>
+    //读取产品菜单与产品：随程序发布的 ProductData.xml，再加上用户产品目录下同格式的 ProductData.xml
     public static void SetProductMenuAndContent()
     {
         Products = new Dictionary<string, ProductData>();

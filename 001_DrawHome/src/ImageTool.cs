@@ -1,11 +1,7 @@
 using UnityEngine;
 using System.IO;
 
-/// <summary>
-/// 图片工具
-/// The flags follow Unity's texture options: mipmap = build a mipmap chain, nonReadable = drop the CPU copy
-/// once uploaded (LoadImage/Apply), keepRatio = fit inside the given size keeping the aspect ratio.
-/// </summary>
+//图片工具；mipmap、nonReadable 同 Unity 的 Apply/LoadImage 参数
 public static class ImageTool
 {
     static Texture2D Copy(Texture2D texture, int width, int height, bool mipmap, bool nonReadable)
@@ -55,33 +51,25 @@ public static class ImageTool
         return result;
     }
 
-    /// <summary>
-    /// 生成带 Mipmap 的贴图副本
-    /// </summary>
+    //生成带 Mipmap 的贴图副本
     public static Texture2D ApplyTextureOfMips(this Texture2D texture)
     {
         return Copy(texture, texture.width, texture.height, true, false);
     }
 
-    /// <summary>
-    /// 生成可读取的贴图副本（用于编码保存）
-    /// </summary>
+    //生成可读取的贴图副本（用于编码保存）
     public static Texture2D ApplyTextureByTexture(this Texture2D texture)
     {
         return Copy(texture, texture.width, texture.height, false, false);
     }
 
-    /// <summary>
-    /// 缩放贴图到指定大小
-    /// </summary>
+    //缩放贴图到指定大小
     public static Texture2D ZoomTextureByTexture(Texture2D texture, int width, int height, bool mipmap, bool nonReadable)
     {
         return Copy(texture, width, height, mipmap, nonReadable);
     }
 
-    /// <summary>
-    /// 腰线贴图：缩放到2的幂大小，带 Mipmap，沿长度方向重复
-    /// </summary>
+    //腰线贴图：缩放到2的幂大小，带 Mipmap，重复
     public static Texture2D ZoomPinHuaTexture(Texture2D texture)
     {
         Texture2D result = Copy(texture, PowerOfTwo(texture.width), PowerOfTwo(texture.height), true, false);
@@ -102,9 +90,7 @@ public static class ImageTool
         return Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
     }
 
-    /// <summary>
-    /// 把贴图缩放到 maxWidth x maxHeight 之内并生成 Sprite
-    /// </summary>
+    //把贴图缩放到 maxWidth x maxHeight 之内(keepRatio 保持宽高比)并生成 Sprite
     public static Sprite LoadSpritSelfZoomByPath(Texture2D texture, int maxWidth, int maxHeight, bool keepRatio, bool mipmap, bool nonReadable)
     {
         int width = maxWidth;

@@ -3,10 +3,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
 
-/// <summary>
-/// Product list of the paving screen: a catalogue series, the saved custom combinations (ZDYHP) or
-/// the saved corner/border pairs (ZJBDX); a click selects the item's texture for paving.
-/// </summary>
+//铺贴界面的产品列表：产品系列、保存的组合(ZDYHP)或转角波打线(ZJBDX)；点击选择贴图去铺贴
 public class LoadProduct : MonoBehaviour
 {
     public static LoadProduct LoadProductObject;

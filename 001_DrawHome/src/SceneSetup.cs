@@ -22,10 +22,7 @@ public class CameraOrbit : MonoBehaviour
     public CameraRotationType RotationType;
 }
 
-/// <summary>
-/// VR view of an inside panorama: hides the UI and splits the main camera into side-by-side left
-/// and right eye cameras; the back key (Escape) leaves it.
-/// </summary>
+//全景VR：隐藏UI，主相机分为左右眼两个相机，返回键(Escape)退出
 public class VRShowController : MonoBehaviour
 {
     public GameObject MainCamera;
@@ -76,10 +73,7 @@ public static class FocusPosition
     }
 }
 
-/// <summary>
-/// On the "PublicMode" prefab: the cameras that render paving templates, combinations, corners and
-/// border lines into their target textures; loaded models are parented to them.
-/// </summary>
+//PublicMode 预制体：渲染铺贴模板、组合、转角、波打线的相机，加载的模型放在其下
 public class PublicModeClass : MonoBehaviour
 {
     public static PublicModeClass UserMode;

@@ -1,9 +1,7 @@
 using UnityEngine;
 using Microsoft.Data.Sqlite;
 
-/// <summary>
-/// 当前登录用户与本地方案记录
-/// </summary>
+//当前登录用户与本地方案记录
 public static class UserDataHelper
 {
     public static string User_Name;         //用户名
@@ -18,9 +16,7 @@ public static class UserDataHelper
         SignIn();
     }
 
-    /// <summary>
-    /// Sign-in stand-in (the app has no sign-in): signs in the user named by the settings, online, as a free user.
-    /// </summary>
+    //登录的替身(程序没有登录)：设置中的用户，在线登录，免费用户
     static void SignIn()
     {
         User_Name = GlobalClass.Setting("DRAWHOME_USER", "designer");
@@ -31,9 +27,7 @@ public static class UserDataHelper
         Permissions = "0000000";
     }
 
-    /// <summary>
-    /// 保存本地方案记录（SQLite：persistentDataPath/UserData.db）
-    /// </summary>
+    //保存本地方案记录（SQLite：persistentDataPath/UserData.db）
     public static void InsertPlan(string planName, string sceneName, string time)
     {
         using (SqliteConnection connection = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = Application.persistentDataPath + "/UserData.db" }.ToString()))

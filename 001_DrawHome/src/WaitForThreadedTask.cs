@@ -2,9 +2,7 @@ using UnityEngine;
 using System;
 using System.Threading;
 
-/// <summary>
-/// 在线程中执行任务，协程等待任务结束
-/// </summary>
+//在线程中执行任务，协程等待任务结束
 public class WaitForThreadedTask : CustomYieldInstruction
 {
     private volatile bool isRunning = true;
