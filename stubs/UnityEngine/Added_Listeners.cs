@@ -59,15 +59,14 @@ namespace UnityEngine
         {
             var df = comp.GetType().GetField(s.ev);
             var ev = s.ev.Split('.').Aggregate((object)comp, (o, n) => o is IList li ? li[int.Parse(n)] : o.GetType().GetProperty(n)?.GetValue(o) ?? o.GetType().GetField(n)?.GetValue(o));
-            var t = Find(s.type);
+            var t = s.type == "GameObject" ? typeof(GameObject) : View.FindType(s.type);
             var m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public).Where(x => x.Name == s.method).OrderByDescending(x => x.GetParameters().Length).First(x => x.GetParameters().Length <= 1);
             var pt = m.GetParameters().FirstOrDefault()?.ParameterType;
-            GameObject At(string p) => p == "." ? root : root.transform.Find(p)?.gameObject;
             Action<object> call = v =>
             {
-                Object target = s.target == null ? Object.FindObjectOfType(t) : t == typeof(GameObject) ? At(s.target) : At(s.target)?.GetComponent(t);
+                Object target = s.target == null ? Object.FindObjectOfType(t) : (Object)View.Ref(root, s.target, t);
                 if (!target) return;
-                object a = pt == null ? null : s.arg == null ? v : s.arg.StartsWith("ref:") ? Ref(At(s.arg.Substring(4)), pt) : View.Parse(s.arg, pt);
+                object a = pt == null ? null : s.arg == null ? v : s.arg.StartsWith("ref:") ? View.Ref(root, s.arg.Substring(4), pt) : View.Parse(s.arg, pt);
                 try { m.Invoke(target, pt == null ? null : new[] { a }); }
                 catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
             };
@@ -87,10 +86,5 @@ namespace UnityEngine
 
         static UnityAction<T> Act<T>(Action<object> call) => v => call(v);
         static Action<T> Fn<T>(Action<object> call) => v => call(v);
-
-        static object Ref(GameObject g, Type t) => g == null ? null : t == typeof(GameObject) ? g : (object)g.GetComponent(t);
-
-        static Type Find(string name) => name == "GameObject" ? typeof(GameObject)
-            : AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(name)).FirstOrDefault(x => x != null) ?? throw new TypeLoadException("Listener type not found: " + name);
     }
 }

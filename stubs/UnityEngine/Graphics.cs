@@ -10,8 +10,8 @@ namespace UnityEngine
 {
     public enum FilterMode { Point, Bilinear, Trilinear }
     public enum TextureWrapMode { Repeat, Clamp }
-    public enum TextureFormat { Alpha8 = 1, ARGB4444, RGB24, RGBA32, ARGB32 }
-    public enum RenderTextureFormat { ARGB32 = 0, Default = 7 }
+    public enum TextureFormat { RGB24 = 3, RGBA32, ARGB32 }
+    public enum RenderTextureFormat { ARGB32 }
 
     public partial class Shader : Object
     {
@@ -27,37 +27,27 @@ namespace UnityEngine
     public partial class Material : Object
     {
         Dictionary<string, object> props = new Dictionary<string, object>();
-        Dictionary<string, Vector4> st = new Dictionary<string, Vector4>();
         [NonSerialized] internal Renderer owner;
         public Shader shader { get; set; }
+        public Texture mainTexture { get; set; }
+        public Vector2 mainTextureScale { get; set; } = Vector2.one;
+        public Vector2 mainTextureOffset { get; set; }
 
         public Material(Shader shader) { this.shader = shader; props["_Color"] = Color.white; }
         public Material(Material source)
         {
             shader = source.shader; name = source.name; hideFlags = source.hideFlags;
+            mainTexture = source.mainTexture; mainTextureScale = source.mainTextureScale; mainTextureOffset = source.mainTextureOffset;
             props = new Dictionary<string, object>(source.props);
-            st = new Dictionary<string, Vector4>(source.st);
         }
-        internal override Object CloneObject() => new Material(this);
 
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
-        public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
-        public Vector2 mainTextureScale { get => GetTextureScale("_MainTex"); set => SetTextureScale("_MainTex", value); }
-        public Vector2 mainTextureOffset { get => GetTextureOffset("_MainTex"); set => SetTextureOffset("_MainTex", value); }
-        public bool HasProperty(string name) => props.ContainsKey(name) || st.ContainsKey(name);
         public float GetFloat(string name) => props.TryGetValue(name, out var v) && v is float f ? f : 0;
         public void SetFloat(string name, float value) => props[name] = value;
         public Color GetColor(string name) => props.TryGetValue(name, out var v) ? v is Color c ? c : v is Vector4 w ? w : default : default;
         public void SetColor(string name, Color value) => props[name] = value;
         public Vector4 GetVector(string name) => props.TryGetValue(name, out var v) ? v is Vector4 w ? w : v is Color c ? c : default : default;
         public void SetVector(string name, Vector4 value) => props[name] = value;
-        public Texture GetTexture(string name) => props.TryGetValue(name, out var v) ? v as Texture : null;
-        public void SetTexture(string name, Texture value) => props[name] = value;
-        Vector4 ST(string name) => st.TryGetValue(name, out var v) ? v : new Vector4(1, 1, 0, 0);
-        public Vector2 GetTextureScale(string name) => ST(name);
-        public Vector2 GetTextureOffset(string name) { var v = ST(name); return new Vector2(v.z, v.w); }
-        public void SetTextureScale(string name, Vector2 value) { var v = ST(name); st[name] = new Vector4(value.x, value.y, v.z, v.w); }
-        public void SetTextureOffset(string name, Vector2 value) { var v = ST(name); st[name] = new Vector4(v.x, v.y, value.x, value.y); }
     }
 
     public partial class Mesh : Object
@@ -70,8 +60,7 @@ namespace UnityEngine
         public Vector3[] vertices { get => (Vector3[])v.Clone(); set { v = (Vector3[])value.Clone(); RecalculateBounds(); } }
         public int[] triangles { get => (int[])tris.Clone(); set => tris = (int[])value.Clone(); }
         public Vector2[] uv { get => (Vector2[])uvs.Clone(); set => uvs = (Vector2[])value.Clone(); }
-        public Vector3[] normals { get => (Vector3[])norms.Clone(); set => norms = (Vector3[])value.Clone(); }
-        public int vertexCount => v.Length;
+        public Vector3[] normals => (Vector3[])norms.Clone();
         public void Clear() { v = new Vector3[0]; tris = new int[0]; uvs = new Vector2[0]; norms = new Vector3[0]; bounds = default; }
         public void RecalculateNormals()
         {
@@ -109,7 +98,6 @@ namespace UnityEngine
     public partial class Renderer : Component
     {
         Material[] mats = new Material[0];
-        public bool enabled { get; set; } = true;
         public Material sharedMaterial
         {
             get => mats.Length > 0 ? mats[0] : null;
@@ -124,11 +112,7 @@ namespace UnityEngine
             return m;
         }
         public Material material { get => mats.Length > 0 ? Own(0) : null; set => sharedMaterial = value; }
-        public Material[] materials
-        {
-            get { for (int i = 0; i < mats.Length; i++) Own(i); return (Material[])mats.Clone(); }
-            set => sharedMaterials = value;
-        }
+        public Material[] materials { get { for (int i = 0; i < mats.Length; i++) Own(i); return (Material[])mats.Clone(); } }
         public Bounds bounds => GetComponent<MeshFilter>()?.sharedMesh?.World(transform) ?? new Bounds(transform.position, Vector3.zero);
     }
 
@@ -136,7 +120,6 @@ namespace UnityEngine
 
     public partial class Collider : Component
     {
-        public bool enabled { get; set; } = true;
         internal virtual Mesh Shape => GetComponent<MeshFilter>()?.sharedMesh;
         public Bounds bounds => Shape?.World(transform) ?? new Bounds(transform.position, Vector3.zero);
     }
@@ -149,16 +132,16 @@ namespace UnityEngine
 
     public partial class BoxCollider : Collider
     {
-        public Vector3 center { get; set; }
         public Vector3 size { get; set; } = Vector3.one;
-        internal override Mesh Shape => new Mesh { bounds = new Bounds(center, size) };
+        internal override Mesh Shape => new Mesh { bounds = new Bounds(Vector3.zero, size) };
     }
 
     public partial class Camera : Behaviour
     {
         public float fieldOfView { get; set; } = 60;
-        public Color backgroundColor { get; set; } = new Color(0.19215687f, 0.3019608f, 0.4745098f, 0);
+        public Color backgroundColor { get; } = new Color(0.19215687f, 0.3019608f, 0.4745098f, 0);
         public RenderTexture targetTexture { get; set; }
+        public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
         public static Camera main => Player.objects.Where(g => g.tag == "MainCamera" && g.activeInHierarchy).Select(g => g.GetComponent<Camera>()).FirstOrDefault(c => c && c.enabled);
         public int pixelWidth => targetTexture ? targetTexture.width : Screen.width;
         public int pixelHeight => targetTexture ? targetTexture.height : Screen.height;
@@ -169,13 +152,17 @@ namespace UnityEngine
             return new Vector3((2 * p.x / pixelWidth - 1) * th * asp, (2 * p.y / pixelHeight - 1) * th, 1);
         }
         public Ray ScreenPointToRay(Vector3 position) => new Ray(transform.position, transform.rotation * Dir(position));
-        public Vector3 ScreenToWorldPoint(Vector3 position) => transform.position + transform.rotation * (Dir(position) * position.z);
         public Vector3 WorldToScreenPoint(Vector3 position)
         {
             var l = Quaternion.Inverse(transform.rotation) * (position - transform.position);
             float th = Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad), asp = (float)pixelWidth / pixelHeight;
             return new Vector3((l.x / (l.z * th * asp) + 1) * 0.5f * pixelWidth, (l.y / (l.z * th) + 1) * 0.5f * pixelHeight, l.z);
         }
+    }
+
+    public partial class GUITexture : Behaviour
+    {
+        public Texture texture { get; set; }
     }
 
     public partial class Canvas : Behaviour
@@ -185,7 +172,7 @@ namespace UnityEngine
 
     public static partial class RenderSettings
     {
-        public static Material skybox { get; set; }
+        public static Material skybox { get; private set; }
         static RenderSettings() => Init();
         internal static void Init() => skybox = new Material(Shader.Find("Skybox/Procedural")) { name = "Default-Skybox" };
     }
@@ -198,8 +185,6 @@ namespace UnityEngine
         public int bottom { get; set; }
         public RectOffset() { }
         public RectOffset(int left, int right, int top, int bottom) { this.left = left; this.right = right; this.top = top; this.bottom = bottom; }
-        public int horizontal => left + right;
-        public int vertical => top + bottom;
     }
 
     public partial class Texture : Object
@@ -211,21 +196,14 @@ namespace UnityEngine
         public TextureWrapMode wrapMode { get; set; }
         public int anisoLevel { get; set; } = 1;
         public float mipMapBias { get; set; }
-        public uint updateCount { get; internal set; }
     }
 
     public partial class RenderTexture : Texture
     {
         internal Color32[] px;
-        public int depth { get; set; }
-        public RenderTextureFormat format { get; set; }
         public static RenderTexture active { get; set; }
-        public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default) { }
-        public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
-        {
-            w = width; h = height; this.depth = depth; this.format = format;
-            px = new Color32[w * h];
-        }
+        public RenderTexture(int width, int height, int depth) { w = width; h = height; px = new Color32[w * h]; }
+        public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth) { }
     }
 
     // Pixels are Color32, bottom row first (Unity order).
@@ -239,16 +217,13 @@ namespace UnityEngine
             w = width; h = height; format = textureFormat;
             px = new Color32[w * h];
         }
-        internal override Object CloneObject() { var t = (Texture2D)MemberwiseClone(); t.px = (Color32[])px.Clone(); return t; }
 
         public Color32[] GetPixels32() => (Color32[])px.Clone();
         public void SetPixels32(Color32[] colors) => Array.Copy(colors, px, px.Length);
         public Color[] GetPixels() => Array.ConvertAll(px, c => (Color)c);
         public void SetPixels(Color[] colors) { for (int i = 0; i < px.Length; i++) px[i] = colors[i]; }
-        int Wrap(int v, int n) => wrapMode == TextureWrapMode.Repeat ? ((v % n) + n) % n : Mathf.Clamp(v, 0, n - 1);
-        public Color GetPixel(int x, int y) => px[Wrap(y, h) * w + Wrap(x, w)];
-        public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < w && y < h) px[y * w + x] = color; }
-        public void Apply(bool updateMipmaps = true, bool makeNoLongerReadable = false) => updateCount++;
+        // No GPU copy to update: the pixels are read where they are stored.
+        public void Apply(bool updateMipmaps = true, bool makeNoLongerReadable = false) { }
         public bool Resize(int width, int height)
         {
             w = width; h = height;
@@ -317,9 +292,6 @@ namespace UnityEngine
     public partial class Sprite : Object
     {
         public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) =>
-            new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height) };
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture };
     }
 }

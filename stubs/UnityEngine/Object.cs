@@ -9,7 +9,7 @@ using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
-    [Flags] public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2 }
+    [Flags] public enum HideFlags { HideInHierarchy = 1, HideInInspector = 2 }
     [AttributeUsage(AttributeTargets.Field)] public partial class HeaderAttribute : Attribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
     [AttributeUsage(AttributeTargets.Field)] public partial class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Class)] public partial class ExecuteInEditMode : Attribute { }
@@ -18,8 +18,7 @@ namespace UnityEngine
     {
         public Type m_Type0, m_Type1, m_Type2;
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) : this(requiredComponent) { m_Type1 = requiredComponent2; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) : this(requiredComponent, requiredComponent2) { m_Type2 = requiredComponent3; }
+        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) : this(requiredComponent) { m_Type1 = requiredComponent2; m_Type2 = requiredComponent3; }
     }
 
     public partial class Object
@@ -39,15 +38,8 @@ namespace UnityEngine
         public override bool Equals(object o) => ReferenceEquals(this, o);
         public override int GetHashCode() => RuntimeHelpers.GetHashCode(this);
         public override string ToString() => name + " (" + GetType().FullName + ")";
-        internal virtual Object CloneObject() => (Object)MemberwiseClone();
 
-        public static Object Instantiate(Object original) => Cloner.Clone(original, null, false, null);
-        public static Object Instantiate(Object original, Transform parent) => Cloner.Clone(original, parent, false, null);
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) => Cloner.Clone(original, parent, instantiateInWorldSpace, null);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Cloner.Clone(original, null, true, (position, rotation));
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => Cloner.Clone(original, parent, true, (position, rotation));
-        public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null, false, null);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, false, null);
+        public static Object Instantiate(Object original) => Cloner.Clone(original);
 
         public static void Destroy(Object obj) => Destroy(obj, 0);
         public static void Destroy(Object obj, float t) { if (obj) Player.doomed.Add((obj, Time.time + t)); }
@@ -59,8 +51,6 @@ namespace UnityEngine
         }
         static IEnumerable<Object> Live() => Player.objects.Where(g => g.activeInHierarchy).SelectMany(g => g.comps.Cast<Object>().Prepend(g));
         public static Object FindObjectOfType(Type type) => Live().FirstOrDefault(type.IsInstanceOfType);
-        public static Object[] FindObjectsOfType(Type type) => Live().Where(type.IsInstanceOfType).ToArray();
-        public static T FindObjectOfType<T>() where T : Object => Live().OfType<T>().FirstOrDefault();
         public static T[] FindObjectsOfType<T>() where T : Object => Live().OfType<T>().ToArray();
     }
 
@@ -69,14 +59,10 @@ namespace UnityEngine
         internal GameObject m_go;
         public GameObject gameObject => m_go;
         public Transform transform => m_go.transform;
-        public string tag { get => m_go.tag; set => m_go.tag = value; }
-        public bool CompareTag(string tag) => m_go.tag == tag;
+        public string tag => m_go.tag;
         public T GetComponent<T>() => m_go.GetComponent<T>();
-        public Component GetComponent(Type type) => m_go.GetComponent(type);
-        public T[] GetComponents<T>() => m_go.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => m_go.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => m_go.GetComponentsInChildren<T>(includeInactive);
-        public T GetComponentInParent<T>() => m_go.GetComponentInParent<T>();
     }
 
     public partial class Behaviour : Component
@@ -100,7 +86,6 @@ namespace UnityEngine
         public string tag { get; set; } = "Untagged";
 
         internal GameObject(string name, bool bare) { this.name = name; }
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name)
         {
             this.name = name;
@@ -109,11 +94,9 @@ namespace UnityEngine
             template = View.loading;
             if (!template) Player.Register(this);
         }
-        public GameObject(string name, params Type[] components) : this(name) { foreach (var t in components) AddComponent(t); }
 
         public GameObject gameObject => this;
         public Transform transform => m_t;
-        public Scene scene => new Scene { d = m_t.root.gameObject.sceneData };
         public bool activeSelf => m_active;
         public bool activeInHierarchy => m_active && !template && !destroyed && (m_t.m_parent == null || m_t.m_parent.m_go.activeInHierarchy);
         public void SetActive(bool value)
@@ -123,7 +106,6 @@ namespace UnityEngine
             m_active = value;
             Player.ActiveChanged(this, was);
         }
-        public bool CompareTag(string tag) => this.tag == tag;
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
         public Component AddComponent(Type type)
@@ -131,7 +113,6 @@ namespace UnityEngine
             if (typeof(Transform).IsAssignableFrom(type))
             {
                 if (type.IsInstanceOfType(m_t)) return m_t;
-                if (type != typeof(RectTransform)) return null;
                 var r = new RectTransform { m_go = this };
                 r.Take(m_t);
                 comps[comps.IndexOf(m_t)] = r;
@@ -183,9 +164,6 @@ namespace UnityEngine
             }
             return null;
         }
-        public static GameObject FindWithTag(string tag) => Player.objects.FirstOrDefault(g => g.activeInHierarchy && g.tag == tag);
-        public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
-        public static GameObject[] FindGameObjectsWithTag(string tag) => Player.objects.Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
     }
 
     // Instantiate: fresh instances of every component, Unity-serialized fields copied, references into the copied hierarchy remapped.
@@ -193,17 +171,10 @@ namespace UnityEngine
     {
         static readonly MethodInfo memberwise = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
 
-        public static Object Clone(Object o, Transform parent, bool worldSpace, (Vector3 p, Quaternion r)? pose)
+        public static Object Clone(Object o)
         {
             if (!o) throw new ArgumentException("The Object you want to instantiate is null.");
-            var src = o as GameObject ?? (o as Component)?.gameObject;
-            if (src == null)
-            {
-                var c = o.CloneObject();
-                c.destroyed = false;
-                c.name = o.name + "(Clone)";
-                return c;
-            }
+            var src = o as GameObject ?? ((Component)o).gameObject;
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
             Build(src, map);
             foreach (var kv in map.ToList())
@@ -214,9 +185,7 @@ namespace UnityEngine
             var rt = root.m_t;
             rt.m_parent = null;
             foreach (var g in map.Values.OfType<GameObject>()) Player.Register(g);
-            if (src.m_t.m_parent != null && parent == null && pose == null) { rt.position = src.m_t.position; rt.rotation = src.m_t.rotation; }
-            if (parent != null) rt.SetParent(parent, worldSpace);
-            if (pose is var (p, r)) { rt.position = p; rt.rotation = r; }
+            if (src.m_t.m_parent != null) { rt.position = src.m_t.position; rt.rotation = src.m_t.rotation; }
             Player.Live(root);
             return (Object)map[o];
         }
@@ -263,8 +232,6 @@ namespace UnityEngine
         {
             if (v == null || v is string) return v;
             if (v is Object o) return map.TryGetValue(o, out var m) ? m : o;
-            if (v is Delegate d)
-                return Delegate.Combine(d.GetInvocationList().Select(x => x.Target != null && map.TryGetValue(x.Target, out var nt) ? Delegate.CreateDelegate(x.GetType(), nt, x.Method) : x).ToArray());
             var t = v.GetType();
             if (t.IsPrimitive || t.IsEnum) return v;
             if (v is Array a)

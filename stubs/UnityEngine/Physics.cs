@@ -12,7 +12,6 @@ namespace UnityEngine
         public Transform transform { get; internal set; }
         public Vector3 point { get; internal set; }
         public Vector3 normal { get; internal set; }
-        public float distance { get; internal set; }
         public Vector2 textureCoord { get; internal set; }
     }
 
@@ -38,7 +37,7 @@ namespace UnityEngine
             {
                 if (!g.activeInHierarchy || (1 << g.layer & layerMask) == 0) continue;
                 foreach (var c in g.comps)
-                    if (c is Collider col && col.enabled && col.bounds is var b && b.Hit(ray, out float d, out int ax) && d <= maxDistance)
+                    if (c is Collider col && col.bounds is var b && b.Hit(ray, out float d, out int ax) && d <= maxDistance)
                     {
                         maxDistance = d;
                         hitInfo = Make(col, g.transform, ray, d, ax, b);
@@ -56,19 +55,14 @@ namespace UnityEngine
             var s = b.size;
             int flat = s.x <= s.y && s.x <= s.z ? 0 : s.y <= s.z ? 1 : 2, u = flat == 0 ? 1 : 0, v = flat == 2 ? 1 : 2;
             float U(int i) => s[i] > 0 ? (p[i] - b.min[i]) / s[i] : 0;
-            return new RaycastHit { collider = col, transform = t, point = p, normal = n, distance = d, textureCoord = new Vector2(U(u), U(v)) };
+            return new RaycastHit { collider = col, transform = t, point = p, normal = n, textureCoord = new Vector2(U(u), U(v)) };
         }
     }
 
     public partial struct LayerMask
     {
         static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI", null, null, "House", "Pinhua", "ZhuanFeng" };
-        public int value { get; set; }
-        public static implicit operator int(LayerMask m) => m.value;
-        public static implicit operator LayerMask(int v) => new LayerMask { value = v };
         public static int NameToLayer(string layerName) => Array.IndexOf(names, layerName);
-        public static string LayerToName(int layer) => layer >= 0 && layer < names.Length ? names[layer] ?? "" : "";
-        public static int GetMask(params string[] layerNames) => layerNames.Select(NameToLayer).Where(l => l >= 0).Aggregate(0, (m, l) => m | 1 << l);
     }
 
     public partial class Collision { }
@@ -88,7 +82,6 @@ namespace UnityEngine.SceneManagement
     public partial struct Scene
     {
         internal SceneData d;
-        public string name => d?.name;
         public bool isLoaded => d != null && d.loaded;
         public bool IsValid() => d != null && d.loaded;
         public GameObject[] GetRootGameObjects() { var s = d; return Player.objects.Where(g => g.m_t.m_parent == null && g.sceneData == s).ToArray(); }

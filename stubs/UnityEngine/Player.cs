@@ -1,10 +1,12 @@
-// Stand-in for the Unity player loop (host API for starts and tests) plus Time, Input, Screen, Application, Debug, Event.
+// Stand-in for the Unity player loop (host API for starts and tests) plus Time, Input, Cursor, Screen, Application, SystemInfo, Debug, Event.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Security.Cryptography;
+using System.Text;
 using System.Threading;
 using UnityEngine.SceneManagement;
 
@@ -14,10 +16,12 @@ namespace UnityEngine
     {
         public static float DeltaTime = 1f / 30;
         public static Vector3 MousePosition;
-        public static string InputString;
         public static GameObject PointerOver;
-        public static bool IsQuitting { get; private set; }
+        public static Texture2D CursorTexture { get; internal set; }
+        public static Vector2 CursorHotspot { get; internal set; }
         public static event Action<string, string> LogMessage;
+        // The app still waits on a web request or a yield instruction.
+        public static bool Busy => WWW.pending > 0 || routines.Any(c => !c.done && c.wait is CustomYieldInstruction u && u.keepWaiting);
 
         internal sealed class Invocation { public MonoBehaviour mb; public string name; public float at, rate; public int frame; public bool done; }
         internal static readonly List<GameObject> objects = new List<GameObject>();
@@ -32,8 +36,6 @@ namespace UnityEngine
 
         public static void SetMouseButton(int button, bool down) => Input.mouse[button] = down;
         public static void SetKey(KeyCode key, bool down) { if (down) Input.keys.Add(key); else Input.keys.Remove(key); }
-        public static void Axis(string name, float value) => Input.axes[name] = value;
-        public static void SendEvent(Event e) => events.Enqueue(e);
         public static void SendKey(KeyCode key, char character = '\0', bool shift = false, bool control = false, bool alt = false)
         {
             events.Enqueue(new Event { type = EventType.KeyDown, keyCode = key, character = character, shift = shift, control = control, alt = alt });
@@ -51,7 +53,6 @@ namespace UnityEngine
             Time.frameCount++;
             Time.deltaTime = DeltaTime;
             Time.time += DeltaTime;
-            Time.realtimeSinceStartup += DeltaTime;
             Input.NextFrame();
             foreach (var b in behaviours.ToArray()) if (Runs(b) && !b.started) { b.started = true; Send(b, "Start"); }
             foreach (var b in behaviours.ToArray()) if (Runs(b) && b.started) Send(b, "Update");
@@ -77,7 +78,6 @@ namespace UnityEngine
             RunRoutines(true);
             foreach (var d in doomed.ToArray()) if (Time.time >= d.at) { doomed.Remove(d); DestroyNow(d.o); }
             behaviours.RemoveAll(b => b.destroyed);
-            Input.inputString = "";
         }
         public static void Frames(int n) { for (int i = 0; i < n; i++) Frame(); }
         public static bool RunUntil(Func<bool> cond, int maxFrames)
@@ -93,20 +93,18 @@ namespace UnityEngine
         public static void Quit()
         {
             foreach (var b in behaviours.ToArray()) if (b.live && b && b.gameObject.activeInHierarchy) Send(b, "OnApplicationQuit");
-            IsQuitting = true;
         }
         public static void Reset()
         {
             foreach (var g in objects.ToArray()) if (g.m_t.m_parent == null) DestroyNow(g);
             objects.Clear(); behaviours.Clear(); routines.Clear(); invokes.Clear(); doomed.Clear(); events.Clear();
-            Time.time = Time.deltaTime = Time.realtimeSinceStartup = 0; Time.frameCount = 0; DeltaTime = 1f / 30;
+            Time.time = Time.deltaTime = 0; Time.frameCount = 0; DeltaTime = 1f / 30;
             Input.Clear();
-            MousePosition = Vector3.zero; InputString = null; PointerOver = null; IsQuitting = false; Event.current = null;
+            MousePosition = Vector3.zero; PointerOver = null; Event.current = null;
             SceneManager.Init();
             RenderTexture.active = null;
             RenderSettings.Init();
             Resources.cache.Clear();
-            Application.LastOpenedURL = null;
         }
 
         internal static void Write(string level, object message)
@@ -132,7 +130,7 @@ namespace UnityEngine
         static void Send(MonoBehaviour b, string name)
         {
             var m = Method(b.GetType(), name);
-            if (m != null && Call(b, m) is IEnumerator e) StartRoutine(b, e, null);
+            if (m != null && Call(b, m) is IEnumerator e) StartRoutine(b, e);
         }
         static bool Runs(MonoBehaviour b) => b.live && !b.destroyed && b.onEnabled;
 
@@ -218,14 +216,14 @@ namespace UnityEngine
             c.destroyed = true;
         }
 
-        internal static Coroutine StartRoutine(MonoBehaviour mb, IEnumerator it, string name)
+        internal static Coroutine StartRoutine(MonoBehaviour mb, IEnumerator it)
         {
             if (!mb.gameObject.activeInHierarchy)
             {
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + mb.name + "' is inactive!");
                 return null;
             }
-            var c = new Coroutine { it = it, owner = mb, name = name };
+            var c = new Coroutine { it = it, owner = mb };
             routines.Add(c);
             Step(c);
             return c;
@@ -240,7 +238,7 @@ namespace UnityEngine
             if (c.done) return;
             object y = c.it.Current;
             c.frame = Time.frameCount;
-            if (y is IEnumerator e2 && !(y is CustomYieldInstruction)) y = StartRoutine(c.owner, e2, null);
+            if (y is IEnumerator e2) y = StartRoutine(c.owner, e2);
             if (y is WaitForSeconds w) c.at = Time.time + w.seconds;
             if (y is WaitForEndOfFrame) c.endFrame = inEnd ? Time.frameCount + 1 : Time.frameCount;
             c.wait = y;
@@ -254,7 +252,6 @@ namespace UnityEngine
                 case WaitForSeconds _: return Time.time >= c.at;
                 case Coroutine k: return k.done;
                 case CustomYieldInstruction u: return !u.keepWaiting;
-                case AsyncOperation a: return a.isDone;
                 default: return true;
             }
         }
@@ -267,46 +264,46 @@ namespace UnityEngine
         }
     }
 
-    public partial class UnityException : Exception { public UnityException(string message) : base(message) { } }
 
     public static partial class Time
     {
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; }
-        public static float realtimeSinceStartup { get; internal set; }
         public static int frameCount { get; internal set; }
     }
 
     public static partial class Input
     {
         internal static bool[] mouse = new bool[3], prevMouse = new bool[3], downMouse = new bool[3], upMouse = new bool[3];
-        internal static HashSet<KeyCode> keys = new HashSet<KeyCode>(), prevKeys = new HashSet<KeyCode>(), downKeys = new HashSet<KeyCode>(), upKeys = new HashSet<KeyCode>();
-        internal static Dictionary<string, float> axes = new Dictionary<string, float>();
+        internal static HashSet<KeyCode> keys = new HashSet<KeyCode>(), prevKeys = new HashSet<KeyCode>(), downKeys = new HashSet<KeyCode>();
         public static Vector3 mousePosition => Player.MousePosition;
-        public static string inputString { get; internal set; } = "";
         public static bool GetMouseButton(int button) => mouse[button];
         public static bool GetMouseButtonDown(int button) => downMouse[button];
         public static bool GetMouseButtonUp(int button) => upMouse[button];
-        public static bool GetKey(KeyCode key) => keys.Contains(key);
         public static bool GetKeyDown(KeyCode key) => downKeys.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => upKeys.Contains(key);
-        public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out var v) ? v : 0;
 
         internal static void NextFrame()
         {
             for (int i = 0; i < 3; i++) { downMouse[i] = mouse[i] && !prevMouse[i]; upMouse[i] = !mouse[i] && prevMouse[i]; prevMouse[i] = mouse[i]; }
             downKeys = new HashSet<KeyCode>(keys.Except(prevKeys));
-            upKeys = new HashSet<KeyCode>(prevKeys.Except(keys));
             prevKeys = new HashSet<KeyCode>(keys);
-            inputString = Player.InputString ?? "";
-            Player.InputString = null;
         }
         internal static void Clear()
         {
             foreach (var a in new[] { mouse, prevMouse, downMouse, upMouse }) Array.Clear(a);
-            foreach (var s in new[] { keys, prevKeys, downKeys, upKeys }) s.Clear();
-            axes.Clear();
-            inputString = "";
+            foreach (var s in new[] { keys, prevKeys, downKeys }) s.Clear();
+        }
+    }
+
+    public enum CursorMode { Auto }
+
+    public static class Cursor
+    {
+        // A null texture brings back the system cursor.
+        public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode)
+        {
+            Player.CursorTexture = texture;
+            Player.CursorHotspot = hotspot;
         }
     }
 
@@ -330,24 +327,27 @@ namespace UnityEngine
             }
         }
         public static bool isEditor => false;
-        public static string LastOpenedURL { get; internal set; }
-        public static void OpenURL(string url) { LastOpenedURL = url; Debug.Log("OpenURL: " + url); }
-        public static void Quit() => Player.Quit();
+        public static void OpenURL(string url) => Debug.Log("OpenURL: " + url);
+    }
+
+    public static partial class SystemInfo
+    {
+        // A hex hash stable for this machine.
+        public static string deviceUniqueIdentifier => Convert.ToHexString(SHA1.HashData(Encoding.UTF8.GetBytes(Environment.MachineName))).ToLowerInvariant();
     }
 
     public static partial class Debug
     {
         public static void Log(object message) => Player.Write("Log", message);
-        public static void LogWarning(object message) => Player.Write("Warning", message);
         public static void LogError(object message) => Player.Write("Error", message);
         public static void LogException(Exception exception) => Player.Write("Exception", exception);
     }
 
-    public enum EventType { MouseDown, MouseUp, MouseMove, MouseDrag, KeyDown, KeyUp, ScrollWheel, Repaint, Layout }
+    public enum EventType { KeyDown = 4, KeyUp }
 
     public partial class Event
     {
-        public static Event current { get; set; }
+        public static Event current { get; internal set; }
         public EventType type { get; set; }
         public KeyCode keyCode { get; set; }
         public char character { get; set; }
@@ -358,7 +358,7 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Tab = 9, Clear = 12, Return = 13, Pause = 19, Escape = 27, Space = 32,
+        Backspace = 8, Tab = 9, Clear = 12, Return = 13, Pause = 19, Escape = 27, Space = 32,
         Exclaim, DoubleQuote, Hash, Dollar, Ampersand = 38, Quote, LeftParen, RightParen, Asterisk, Plus, Comma, Minus, Period, Slash,
         Alpha0, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9, Colon, Semicolon, Less, Equals, Greater, Question, At,
         LeftBracket = 91, Backslash, RightBracket, Caret, Underscore, BackQuote,

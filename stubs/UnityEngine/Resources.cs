@@ -3,15 +3,15 @@
 // root = env UNITY_RESOURCES, else <AppContext.BaseDirectory>/Resources. A view file:
 //   <GameObject name="X" layer="5|House" tag="Untagged" active="true">
 //     <Component type="Full.Type.Name">                       (plain name for global types; Transform/RectTransform edit the object's own)
-//       <Field name="fieldOrProperty" value="text"/>          (string, numbers, bool, enum, Vector2/3/4 "x,y[,z[,w]]", Color "r,g,b[,a]", Rect "x,y,w,h", Quaternion as euler "x,y,z"; arrays/List<> "a;b;c")
-//       <Field name="someRef" ref="Child/Path"/>              (GameObject/Transform/Component at that path below the root, "." = root; lists "A;B")
+//       <Field name="fieldOrProperty" value="text"/>          (string, numbers, bool, enum, Vector2/3 "x,y[,z]", Color "r,g,b[,a]"; arrays/List<> "a;b;c")
+//       <Field name="someRef" ref="Child/Path"/>              (GameObject/Transform/Component at that path below the root, "." = root)
 //       <Field name="tex" texture="file.png"/>                (Texture2D or Sprite from a file beside the view file)
-//       <Material shader="Standard" texture="file.png" color="1,1,1,1" name="m" _OpenZF="1" _ZhuanFeng="0,0,0,0"/>  (Renderer: one per slot)
+//       <Material shader="Standard" texture="file.png"/>     (Renderer: one per slot)
 //       <Mesh vertices="x,y,z;..." triangles="0,1,2,..." uv="u,v;..."/>                    (MeshFilter / MeshCollider)
 //     </Component>
 //     <GameObject name="Child">...</GameObject>
 //   </GameObject>
-// An asset bundle file: <AssetBundle><GameObject name="cg01">...</GameObject><Texture name="t1" file="t1.png"/><Material name="m" .../></AssetBundle>.
+// An asset bundle file: <AssetBundle><GameObject name="cg01">...</GameObject><Texture name="t1" file="t1.png"/></AssetBundle>.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -43,7 +43,7 @@ namespace UnityEngine
             }
             return cache[key] = o != null && systemTypeInstance.IsInstanceOfType(o) ? o : null;
         }
-        public static AsyncOperation UnloadUnusedAssets() { GC.Collect(); return new AsyncOperation { isDone = true }; }
+        public static AsyncOperation UnloadUnusedAssets() { GC.Collect(); return new AsyncOperation(); }
     }
 
     public partial class AssetBundle : Object
@@ -66,7 +66,6 @@ namespace UnityEngine
             {
                 case "GameObject": o = View.Load(e, dir); break;
                 case "Texture": o = View.Tex(Path.Combine(dir, (string)e.Attribute("file")), name); break;
-                case "Material": o = View.Mat(e, dir); break;
             }
             return assets[name] = o;
         }
@@ -117,7 +116,6 @@ namespace UnityEngine
                     mesh.vertices = (Vector3[])Parse((string)me.Attribute("vertices") ?? "", typeof(Vector3[]));
                     mesh.triangles = (int[])Parse((string)me.Attribute("triangles") ?? "", typeof(int[]));
                     mesh.uv = (Vector2[])Parse((string)me.Attribute("uv") ?? "", typeof(Vector2[]));
-                    mesh.RecalculateNormals();
                     if (comp is MeshFilter mf) mf.sharedMesh = mesh; else if (comp is MeshCollider mc) mc.sharedMesh = mesh;
                 }
             }
@@ -125,7 +123,7 @@ namespace UnityEngine
             return g;
         }
 
-        static Type FindType(string name)
+        internal static Type FindType(string name)
         {
             if (types.TryGetValue(name, out var t)) return t;
             for (int pass = 0; pass < 2 && t == null; pass++)
@@ -154,10 +152,10 @@ namespace UnityEngine
                 var tex = Tex(Path.Combine(dir, file), Path.GetFileNameWithoutExtension(file));
                 set(ft == typeof(Sprite) ? Sprite(tex) : tex);
             }
-            else if ((string)f.Attribute("ref") is string r) late.Add(root => set(Elem(ft) is Type et ? Many(ft, et, r.Split(';').Select(x => Ref(root, x, et))) : Ref(root, r, ft)));
+            else if ((string)f.Attribute("ref") is string r) late.Add(root => set(Ref(root, r, ft)));
         }
 
-        static object Ref(GameObject root, string path, Type t)
+        internal static object Ref(GameObject root, string path, Type t)
         {
             var tr = path == "." ? root.transform : root.transform.Find(path);
             if (tr == null) return null;
@@ -184,10 +182,7 @@ namespace UnityEngine
             float A(int i, float d = 0) => i < a.Length ? a[i] : d;
             if (t == typeof(Vector2)) return new Vector2(A(0), A(1));
             if (t == typeof(Vector3)) return new Vector3(A(0), A(1), A(2));
-            if (t == typeof(Vector4)) return new Vector4(A(0), A(1), A(2), A(3));
             if (t == typeof(Color)) return new Color(A(0), A(1), A(2), A(3, 1));
-            if (t == typeof(Rect)) return new Rect(A(0), A(1), A(2), A(3));
-            if (t == typeof(Quaternion)) return Quaternion.Euler(A(0), A(1), A(2));
             return Convert.ChangeType(s, t, Inv);
         }
 
@@ -199,14 +194,10 @@ namespace UnityEngine
         }
         internal static Sprite Sprite(Texture2D t) => UnityEngine.Sprite.Create(t, new Rect(0, 0, t.width, t.height), new Vector2(0.5f, 0.5f));
 
-        internal static Material Mat(XElement m, string dir)
+        static Material Mat(XElement m, string dir)
         {
-            var mat = new Material(Shader.Find((string)m.Attribute("shader") ?? "Standard")) { name = (string)m.Attribute("name") ?? "" };
+            var mat = new Material(Shader.Find((string)m.Attribute("shader")));
             if ((string)m.Attribute("texture") is string tx) mat.mainTexture = Tex(Path.Combine(dir, tx), Path.GetFileNameWithoutExtension(tx));
-            if ((string)m.Attribute("color") is string c) mat.color = (Color)Parse(c, typeof(Color));
-            foreach (var a in m.Attributes().Where(a => a.Name.LocalName.StartsWith("_")))
-                if (a.Value.Contains(',')) mat.SetVector(a.Name.LocalName, (Vector4)Parse(a.Value, typeof(Vector4)));
-                else mat.SetFloat(a.Name.LocalName, float.Parse(a.Value, Inv));
             return mat;
         }
     }

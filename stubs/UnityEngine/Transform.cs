@@ -22,7 +22,6 @@ namespace UnityEngine
         public Vector3 localPosition { get => lp; set => lp = value; }
         public Quaternion localRotation { get => lr; set => lr = value; }
         public Vector3 localScale { get => ls; set => ls = value; }
-        public Vector3 localEulerAngles { get => lr.eulerAngles; set => lr = Quaternion.Euler(value); }
         public Vector3 position
         {
             get => m_parent == null ? lp : m_parent.TransformPoint(lp);
@@ -33,11 +32,9 @@ namespace UnityEngine
             get => m_parent == null ? lr : m_parent.rotation * lr;
             set => lr = m_parent == null ? value : Quaternion.Inverse(m_parent.rotation) * value;
         }
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
+        public Vector3 eulerAngles => rotation.eulerAngles;
         public Vector3 lossyScale => m_parent == null ? ls : Vector3.Scale(m_parent.lossyScale, ls);
-        public Vector3 forward => rotation * Vector3.forward;
         public Vector3 up => rotation * Vector3.up;
-        public Vector3 right => rotation * Vector3.right;
 
         public Vector3 TransformPoint(Vector3 p)
         {
@@ -50,10 +47,10 @@ namespace UnityEngine
             return new Vector3(l.x / ls.x, l.y / ls.y, l.z / ls.z);
         }
 
-        public Transform parent { get => m_parent; set => SetParent(value); }
+        public Transform parent => m_parent;
         public Transform root { get { var t = this; while (t.m_parent != null) t = t.m_parent; return t; } }
         public int childCount => m_children.Count;
-        public Transform GetChild(int index) => index >= 0 && index < m_children.Count ? m_children[index] : throw new UnityException("Transform child out of bounds");
+        public Transform GetChild(int index) => m_children[index];
         public IEnumerator GetEnumerator() => m_children.ToArray().GetEnumerator();
 
         public void SetParent(Transform p) => SetParent(p, true);
@@ -86,65 +83,17 @@ namespace UnityEngine
             return t;
         }
         public Transform FindChild(string n) => Find(n);
-        public int GetSiblingIndex() => m_parent == null ? 0 : m_parent.m_children.IndexOf(this);
-        public void SetSiblingIndex(int index)
-        {
-            if (m_parent == null) return;
-            var l = m_parent.m_children;
-            l.Remove(this);
-            l.Insert(Mathf.Clamp(index, 0, l.Count), this);
-        }
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
     }
 
+    // Anchors and pivot stay at the centre (nothing sets them): the rect is centred on the pivot, anchoredPosition is localPosition.
     public partial class RectTransform : Transform
     {
-        public Vector2 anchorMin { get; set; } = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
-        public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
         public Vector2 sizeDelta { get; set; } = new Vector2(100, 100);
-
-        // Reference point of the anchors inside the parent rect; anchoredPosition is the pivot's offset from it.
-        Vector2 Anchor()
-        {
-            if (!(m_parent is RectTransform p)) return Vector2.zero;
-            var r = p.rect;
-            return new Vector2(r.x + r.width * Mathf.Lerp(anchorMin.x, anchorMax.x, pivot.x), r.y + r.height * Mathf.Lerp(anchorMin.y, anchorMax.y, pivot.y));
-        }
         public Vector2 anchoredPosition
         {
-            get => (Vector2)localPosition - Anchor();
-            set { var a = Anchor(); localPosition = new Vector3(value.x + a.x, value.y + a.y, localPosition.z); }
+            get => localPosition;
+            set => localPosition = new Vector3(value.x, value.y, localPosition.z);
         }
-        public Rect rect
-        {
-            get
-            {
-                var ps = m_parent is RectTransform p ? p.rect.size : Vector2.zero;
-                var s = Vector2.Scale(ps, anchorMax - anchorMin) + sizeDelta;
-                return new Rect(-pivot.x * s.x, -pivot.y * s.y, s.x, s.y);
-            }
-        }
-        public Vector2 offsetMin
-        {
-            get => anchoredPosition - Vector2.Scale(sizeDelta, pivot);
-            set
-            {
-                var o = value - offsetMin;
-                sizeDelta -= o;
-                anchoredPosition += Vector2.Scale(o, Vector2.one - pivot);
-            }
-        }
-        public Vector2 offsetMax
-        {
-            get => anchoredPosition + Vector2.Scale(sizeDelta, Vector2.one - pivot);
-            set
-            {
-                var o = value - offsetMax;
-                sizeDelta += o;
-                anchoredPosition += Vector2.Scale(o, pivot);
-            }
-        }
+        public Rect rect => new Rect(-sizeDelta.x / 2, -sizeDelta.y / 2, sizeDelta.x, sizeDelta.y);
     }
 }

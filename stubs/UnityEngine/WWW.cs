@@ -55,7 +55,6 @@ namespace UnityEngine
         }
 
         public string url { get; }
-        public bool isDone => done;
         public override bool keepWaiting => !done;
         public string error => done ? err : null;
         public byte[] bytes => done ? data : new byte[0];

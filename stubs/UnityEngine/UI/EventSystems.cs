@@ -1,5 +1,7 @@
-// Stand-in for Unity's UnityEngine.EventSystems (UIBehaviour, event system, event data, handler interfaces).
+// Stand-in for Unity's UnityEngine.EventSystems (UIBehaviour, event system, event data, handler interfaces, EventTrigger).
+using System;
 using System.Collections.Generic;
+using UnityEngine.Events;
 using UnityEngine.UI;
 
 namespace UnityEngine.EventSystems
@@ -11,7 +13,7 @@ namespace UnityEngine.EventSystems
 
     public partial class EventSystem : UIBehaviour
     {
-        public static EventSystem current { get; set; }
+        public static EventSystem current { get; private set; }
 
         protected void OnEnable() { current = this; }
 
@@ -65,5 +67,29 @@ namespace UnityEngine.EventSystems
 
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
+    }
+
+    public enum EventTriggerType { Drag, BeginDrag, EndDrag }
+
+    public partial class EventTrigger : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
+    {
+        [Serializable] public partial class TriggerEvent : UnityEvent<BaseEventData> { }
+        [Serializable] public partial class Entry
+        {
+            public EventTriggerType eventID = EventTriggerType.Drag;
+            public TriggerEvent callback = new TriggerEvent();
+        }
+
+        public List<Entry> triggers = new List<Entry>();
+
+        void Execute(EventTriggerType id, BaseEventData eventData)
+        {
+            foreach (Entry e in triggers)
+                if (e.eventID == id) e.callback.Invoke(eventData);
+        }
+
+        public void OnBeginDrag(PointerEventData eventData) { Execute(EventTriggerType.BeginDrag, eventData); }
+        public void OnDrag(PointerEventData eventData) { Execute(EventTriggerType.Drag, eventData); }
+        public void OnEndDrag(PointerEventData eventData) { Execute(EventTriggerType.EndDrag, eventData); }
     }
 }

@@ -12,15 +12,12 @@ namespace UnityEngine.Events
         private readonly List<Delegate> m_Calls = new List<Delegate>();
 
         protected void AddCall(Delegate call) { m_Calls.Add(call); }
-        protected void RemoveCall(Delegate call) { m_Calls.RemoveAll(c => c.Equals(call)); }
         protected Delegate[] PrepareInvoke() { return m_Calls.ToArray(); }
-        public void RemoveAllListeners() { m_Calls.Clear(); }
     }
 
     public partial class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) { AddCall(call); }
-        public void RemoveListener(UnityAction call) { RemoveCall(call); }
         public void Invoke()
         {
             foreach (UnityAction call in PrepareInvoke()) call();
@@ -30,7 +27,6 @@ namespace UnityEngine.Events
     public partial class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) { AddCall(call); }
-        public void RemoveListener(UnityAction<T0> call) { RemoveCall(call); }
         public void Invoke(T0 arg0)
         {
             foreach (UnityAction<T0> call in PrepareInvoke()) call(arg0);

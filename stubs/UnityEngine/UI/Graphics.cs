@@ -1,30 +1,23 @@
-// Stand-in for Unity's UGUI graphics (Graphic, MaskableGraphic, Text, Image, RawImage).
+// Stand-in for Unity's UGUI graphics (Graphic, Text, Image, RawImage).
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
+    [RequireComponent(typeof(RectTransform))]
     public abstract partial class Graphic : UIBehaviour
     {
         private static Material s_DefaultUI;
-        private Material m_Material;
-
-        public static Material defaultGraphicMaterial
-        {
-            get { return s_DefaultUI ?? (s_DefaultUI = new Material(Shader.Find("UI/Default"))); }
-        }
 
         public Color color { get; set; } = Color.white;
 
-        public virtual Material material
+        // No graphic is given its own material, so all share Unity's default UI material.
+        public Material material
         {
-            get { return m_Material != null ? m_Material : defaultGraphicMaterial; }
-            set { m_Material = value; }
+            get { return s_DefaultUI ?? (s_DefaultUI = new Material(Shader.Find("UI/Default"))); }
         }
     }
 
-    public abstract partial class MaskableGraphic : Graphic { }
-
-    public partial class Text : MaskableGraphic
+    public partial class Text : Graphic
     {
         private string m_Text = string.Empty;
 
@@ -35,12 +28,12 @@ namespace UnityEngine.UI
         }
     }
 
-    public partial class Image : MaskableGraphic
+    public partial class Image : Graphic
     {
         public Sprite sprite { get; set; }
     }
 
-    public partial class RawImage : MaskableGraphic
+    public partial class RawImage : Graphic
     {
         public Texture texture { get; set; }
         public Rect uvRect { get; set; } = new Rect(0f, 0f, 1f, 1f);

@@ -9,8 +9,6 @@ namespace UnityEngine.UI
     public partial class Selectable : UIBehaviour
     {
         public bool interactable { get; set; } = true;
-
-        public virtual bool IsInteractable() { return interactable; }
     }
 
     public partial class Button : Selectable, IPointerClickHandler
@@ -19,11 +17,11 @@ namespace UnityEngine.UI
 
         // Listeners added at run time are not copied by Instantiate.
         [field: NonSerialized]
-        public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+        public ButtonClickedEvent onClick { get; } = new ButtonClickedEvent();
 
         public virtual void OnPointerClick(PointerEventData eventData)
         {
-            if (!IsActive() || !IsInteractable())
+            if (!IsActive() || !interactable)
                 return;
             onClick.Invoke();
         }
@@ -37,7 +35,7 @@ namespace UnityEngine.UI
         private ToggleGroup m_Group;
 
         [field: NonSerialized]
-        public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
+        public ToggleEvent onValueChanged { get; } = new ToggleEvent();
 
         public ToggleGroup group
         {
@@ -87,7 +85,7 @@ namespace UnityEngine.UI
 
         public virtual void OnPointerClick(PointerEventData eventData)
         {
-            if (!IsActive() || !IsInteractable())
+            if (!IsActive() || !interactable)
                 return;
             isOn = !isOn;
         }
@@ -131,7 +129,7 @@ namespace UnityEngine.UI
         private float m_Value;
 
         [field: NonSerialized]
-        public SliderEvent onValueChanged { get; set; } = new SliderEvent();
+        public SliderEvent onValueChanged { get; } = new SliderEvent();
 
         public float minValue { get { return m_MinValue; } set { m_MinValue = value; Set(m_Value); } }
         public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; Set(m_Value); } }
@@ -157,28 +155,19 @@ namespace UnityEngine.UI
 
     public partial class InputField : Selectable
     {
-        public partial class OnChangeEvent : UnityEvent<string> { }
         public partial class SubmitEvent : UnityEvent<string> { }
 
         private string m_Text = string.Empty;
 
         [field: NonSerialized]
-        public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
-        [field: NonSerialized]
-        public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
+        public SubmitEvent onEndEdit { get; } = new SubmitEvent();
         public bool readOnly { get; set; }
 
-        // Setting the text raises onValueChanged only; onEndEdit belongs to the end of typing.
+        // onEndEdit belongs to the end of typing, not to setting the text.
         public string text
         {
             get { return m_Text; }
-            set
-            {
-                if (m_Text == value)
-                    return;
-                m_Text = value ?? string.Empty;
-                onValueChanged.Invoke(m_Text);
-            }
+            set { m_Text = value ?? string.Empty; }
         }
     }
 }
