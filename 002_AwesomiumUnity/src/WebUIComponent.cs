@@ -3,8 +3,6 @@ using Awesomium.Core;
 using UnityEngine;
 using UnityEngine.UI;
 
-[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Tests")]
-
 namespace Awesomium.Unity
 {
     // Shows a web view on this object's RawImage (IsGUI), GUITexture (IsGUITexture) or renderer material (IsRenderer).
