@@ -1,3 +1,4 @@
+// Stand-ins for the devices and services behind the app (folder and album pickers, speech, social share, printer); the image search posts to the server.
 using UnityEngine;
 using UnityEngine.UI;
 using System;

@@ -6,7 +6,9 @@ namespace UnityEngine
 {
     static class Fmt
     {
-        public static string J(string f, params float[] v) => string.Join(", ", Array.ConvertAll(v, a => a.ToString(f, CultureInfo.InvariantCulture)));
+        public static string J(string f, params float[] v) => string.Join(", ", Array.ConvertAll(v, a => Z(a.ToString(f, CultureInfo.InvariantCulture))));
+        // Unity's Mono prints a value that rounds to zero without a minus sign.
+        static string Z(string s) => s.StartsWith('-') && s.IndexOfAny("123456789".ToCharArray()) < 0 ? s.Substring(1) : s;
     }
 
     public partial struct Vector2
