@@ -11,7 +11,7 @@ using System.Security.Cryptography;
 //全局设置、路径与数据；设置取自环境变量，默认为本机
 public static class GlobalClass
 {
-    public static string NetworkUrl = "http://127.0.0.1:" + Setting("DRAWHOME_PORT", "5080");   //网站地址
+    public static string NetworkUrl = Setting("DRAWHOME_URL", "http://127.0.0.1:" + Setting("DRAWHOME_PORT", "5080"));   //网站地址
     public static string NetworkApi = NetworkUrl + "/api";                                       //接口地址
     public static string UpdateUrl = NetworkUrl + "/front/?a=update";                            //获取权限页面
 
