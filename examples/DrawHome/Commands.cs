@@ -131,7 +131,7 @@ namespace DrawHomePlayer
         static void Settle()
         {
             int quiet = 0;
-            Player.RunUntil(() => (Player.Busy ? quiet = 0 : ++quiet) > 15, 3000);
+            Player.RunUntil(() => (Player.Busy ? quiet = 0 : ++quiet) > 30, 3000);
         }
 
         static string Changes()
