@@ -62,7 +62,8 @@ public class CatalogueJobTests : DrawHomeStart
         Env("DRAWHOME_PHOTO", GlobalClass.GetProduct_Path() + "/PG8001.png");
         try
         {
-            Run("call UserDataHelper.Role 1", "toggle ProductToggle on", "click ProductPanel/List/101");
+            UserDataHelper.Role = "1";
+            Run("toggle ProductToggle on", "click ProductPanel/List/101");
             Assert.Contains("二维码保存成功", Run("click SaveQR"));
             Assert.True(File.Exists(folder + "/FG6001.jpg"));
             Assert.Contains("[Share] " + GlobalClass.NetworkUrl + "/front/?a=product&id=101", Run("call Product.ShareProduct"));
@@ -77,8 +78,10 @@ public class CatalogueJobTests : DrawHomeStart
             Assert.Equal("FG6001", Product.Init.SelectInputField.text);
             Assert.Equal(new[] { "101", "102" }, Listed());
 
-            Assert.Contains("当前是离线登录状态", Run("call UserDataHelper.Loginway 0", "click FavoritesBtn"));
-            string favourites = Run("box ok", "call UserDataHelper.Loginway 1", "click FavoritesBtn");
+            UserDataHelper.Loginway = "0";
+            Assert.Contains("当前是离线登录状态", Run("click FavoritesBtn"));
+            UserDataHelper.Loginway = "1";
+            string favourites = Run("box ok", "click FavoritesBtn");
             Assert.Contains("Views/Favorites/List/201/Text: PG8001", favourites);
             Assert.DoesNotContain("Favorites/List/101", favourites);
 

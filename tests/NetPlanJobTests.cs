@@ -56,7 +56,7 @@ public class NetPlanJobTests : DrawHomeStart
     {
         try
         {
-            Run("call UserDataHelper.Permissions 0000001");
+            UserDataHelper.Permissions = "0000001";
             Commands.Start();
             string ui = Run("click NetPlanBtn", "ui");
             Assert.Contains("Button NetPlanUI/Close", ui);

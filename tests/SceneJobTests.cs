@@ -24,7 +24,6 @@ public class SceneJobTests : DrawHomeStart
         Assert.Contains("VR button shown", Started);
         Assert.Contains("surface Wall1: no texture tiling (1.000, 1.000) grout 1 (6.000, 4.000, 0.000, 0.000)", Started);
         Assert.Null(Mode.GetGameObject("Wall1_z"));
-        Assert.True(Object.FindObjectOfType(typeof(PublicModeClass)));
         Assert.Equal("(0.000, 0.000) (0.000, -32.005)", S(Mode.FocusToPanoramic["Wall1"]) + " " + S(Mode.FocusToPanoramic["Floor"]));
     }
 

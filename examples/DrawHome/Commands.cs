@@ -111,18 +111,13 @@ namespace DrawHomePlayer
             Player.Frame();
         }
 
-        // call Type.Method args (or Type.field value): for a job that has no UI path.
+        // call Type.Method args: for a job that has no UI path.
         static void Call(string[] a)
         {
             string[] tm = a[0].Split('.');
             Type t = typeof(GlobalClass).Assembly.GetType(tm[0]);
             object Arg(Type pt, string s) => pt.IsEnum ? Enum.Parse(pt, s) : Convert.ChangeType(s, pt, CultureInfo.InvariantCulture);
-            if (t.GetField(tm[1]) is FieldInfo f)
-            {
-                f.SetValue(f.IsStatic ? null : UnityEngine.Object.FindObjectOfType(t), Arg(f.FieldType, a[1]));
-                return;
-            }
-            MethodInfo m = t.GetMethods().First(x => x.Name == tm[1] && x.GetParameters().Length == a.Length - 1);
+            MethodInfo m = t.GetMethods().FirstOrDefault(x => x.Name == tm[1] && x.GetParameters().Length == a.Length - 1) ?? throw new ArgumentException("no method " + a[0]);
             object result = m.Invoke(m.IsStatic ? null : UnityEngine.Object.FindObjectOfType(t), m.GetParameters().Select((p, i) => Arg(p.ParameterType, a[i + 1])).ToArray());
             if (result != null) output.AppendLine("= " + result);
         }

@@ -10,6 +10,9 @@ namespace DrawHomePlayer
         {
             TextWriter stdout = Console.Out;
             Console.SetOut(TextWriter.Null);
+            PlanController.LoadPlanName = GlobalClass.Setting("DRAWHOME_PLAN", "");
+            PlanController.IsLoadPlan = PlanController.LoadPlanName != "";
+            PlanController.LoadNetPlanPath = GlobalClass.Setting("DRAWHOME_NET_PLAN", "");
             stdout.Write(Commands.Start());
             TextReader input = args.Length > 0 ? new StreamReader(args[0]) : Console.In;
             for (string line; (line = input.ReadLine()) != null;)
