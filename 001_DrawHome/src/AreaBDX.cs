@@ -1,6 +1,8 @@
 using UnityEngine;
 
-//四条宽 Width 的波打线沿 Size 四边，位于 AreaZJ 的转角之间；u 沿线长，v 沿线宽(米)
+/// <summary>
+/// 四条宽 Width 的波打线沿 Size 四边，位于 AreaZJ 的转角之间；u 沿线长，v 沿线宽(米)
+/// </summary>
 public class AreaBDX : AreaEntity
 {
     private int[] m_triangles = { 0, 1, 2, 2, 3, 0, 4, 5, 6, 6, 7, 4, 8, 9, 10, 10, 11, 8, 12, 13, 14, 14, 15, 12 };
@@ -65,7 +67,9 @@ public class AreaBDX : AreaEntity
         SetZhuanFengVector(DefaultTextureScale, Size);
     }
 
-    //波打线不开砖缝
+    /// <summary>
+    /// 波打线不开砖缝
+    /// </summary>
     public override void SetMainTextureScale(Vector2 scale, float OpenZF, Vector2 zfScale)
     {
         DefaultTextureScale = new Vector2(1000 / scale.x, 1000 / scale.y);

@@ -3,12 +3,18 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Xml;
 
-//区域根物体 "AreaNN*层号"；Width、Height 为米，不小于 MinSize，每次改变重建各部件
+/// <summary>
+/// 区域根物体 "AreaNN*层号"；Width、Height 为米，不小于 MinSize，每次改变重建各部件
+/// </summary>
 public abstract class AreaBase : MonoBehaviour
 {
-    //层号，子物体名称为 "R0"+Layer 等
+    /// <summary>
+    /// 层号，子物体名称为 "R0"+Layer 等
+    /// </summary>
     public int Layer;
-    //每层的高度差，叠放的区域不会重叠
+    /// <summary>
+    /// 每层的高度差，叠放的区域不会重叠
+    /// </summary>
     public float LayerValue = 0.001f;
     public Vector2 MinSize;
     public List<string> ModeNames = new List<string>();
@@ -43,7 +49,9 @@ public abstract class AreaBase : MonoBehaviour
         get { return height; }
     }
 
-    //层号取自物体名称 "AreaNN*层号"，方案还原时子物体名称与保存的一致
+    /// <summary>
+    /// 层号取自物体名称 "AreaNN*层号"，方案还原时子物体名称与保存的一致
+    /// </summary>
     protected void Awake()
     {
         Layer = int.Parse(name.Split('*')[1]);

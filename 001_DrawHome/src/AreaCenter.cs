@@ -1,6 +1,8 @@
 using UnityEngine;
 
-//区域中间大小为 Size 的填充矩形；Single 时一块砖铺满整个中心
+/// <summary>
+/// 区域中间大小为 Size 的填充矩形；Single 时一块砖铺满整个中心
+/// </summary>
 public class AreaCenter : AreaEntity
 {
     public bool Single;

@@ -2,12 +2,16 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
 
-//在点击的墙面/地面上创建区域，保存现有区域
+/// <summary>
+/// 在点击的墙面/地面上创建区域，保存现有区域
+/// </summary>
 public class AreaController : MonoBehaviour
 {
     public static AreaController Init;
     public List<AreaBase> Areas = new List<AreaBase>();
-    //单墙模式创建的区域类型 1-5 (Area01..Area05)
+    /// <summary>
+    /// 单墙模式创建的区域类型 1-5 (Area01..Area05)
+    /// </summary>
     public int AreaType = 1;
 
     void Awake()
@@ -25,20 +29,26 @@ public class AreaController : MonoBehaviour
         return Creat(hit, 4);
     }
 
-    //区域模式开关(Toggle名称为区域类型)，关闭回到正常铺贴
+    /// <summary>
+    /// 区域模式开关(Toggle名称为区域类型)，关闭回到正常铺贴
+    /// </summary>
     public void Creat_ValueChange(Toggle Tog)
     {
         if (Tog.isOn) AreaType = int.Parse(Tog.name);
         TextureController.UserTexture.PM = Tog.isOn ? ProductModel.Creat : ProductModel.None;
     }
 
-    //整块区域模式开关
+    /// <summary>
+    /// 整块区域模式开关
+    /// </summary>
     public void SuperCreat_ValueChange(bool isOn)
     {
         TextureController.UserTexture.PM = isOn ? ProductModel.SuperCreat : ProductModel.None;
     }
 
-    //在点击的位置创建区域，区域平面朝向墙面/地面的法线，墙上的区域高度方向朝上
+    /// <summary>
+    /// 在点击的位置创建区域，区域平面朝向墙面/地面的法线，墙上的区域高度方向朝上
+    /// </summary>
     GameObject Creat(RaycastHit hit, int type)
     {
         int layer = 0;
@@ -62,7 +72,9 @@ public class AreaController : MonoBehaviour
         return Area;
     }
 
-    //删除所有区域以及它们的铺贴属性
+    /// <summary>
+    /// 删除所有区域以及它们的铺贴属性
+    /// </summary>
     public void Clear()
     {
         for (int i = 0; i < Areas.Count; i++)

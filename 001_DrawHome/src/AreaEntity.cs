@@ -1,16 +1,22 @@
 using UnityEngine;
 
-//区域的一个部件(边带、转角、波打线或中心)，网格在本地XZ平面，UV以米为单位
+/// <summary>
+/// 区域的一个部件(边带、转角、波打线或中心)，网格在本地XZ平面，UV以米为单位
+/// </summary>
 [RequireComponent(typeof(MeshFilter), typeof(MeshRenderer), typeof(MeshCollider))]
 public abstract class AreaEntity : MonoBehaviour
 {
     public Color DefaultColor = Color.white;
-    //每米重复次数 = 1000/砖尺寸(mm)
+    /// <summary>
+    /// 每米重复次数 = 1000/砖尺寸(mm)
+    /// </summary>
     public Vector2 DefaultTextureScale = Vector2.one;
     public ZhuanFeng ZF;
     public Vector2 ZFScale = Vector2.one;
 
-    //区域部件一创建就有自己的材质并可被点击，Start 之前设置尺寸或贴图也有效
+    /// <summary>
+    /// 区域部件一创建就有自己的材质并可被点击，Start 之前设置尺寸或贴图也有效
+    /// </summary>
     protected void Awake()
     {
         GetComponent<MeshRenderer>().material = new Material(Shader.Find("MyShader/AreaZhuan"));
@@ -18,7 +24,9 @@ public abstract class AreaEntity : MonoBehaviour
         this.gameObject.tag = "area";
     }
 
-    //拖拽高亮后恢复颜色
+    /// <summary>
+    /// 拖拽高亮后恢复颜色
+    /// </summary>
     public void ResetColor()
     {
         GetComponent<MeshRenderer>().material.color = DefaultColor;
@@ -35,7 +43,9 @@ public abstract class AreaEntity : MonoBehaviour
         GetComponent<MeshCollider>().sharedMesh = _mesh;
     }
 
-    //砖缝向量：每米砖数*砖缝缩放，部件尺寸
+    /// <summary>
+    /// 砖缝向量：每米砖数*砖缝缩放，部件尺寸
+    /// </summary>
     protected void SetZhuanFengVector(Vector2 scale, Vector2 size)
     {
         GetComponent<MeshRenderer>().material.SetVector("_ZhuanFeng", new Vector4(scale.x * ZFScale.x, scale.y * ZFScale.y, size.x, size.y));

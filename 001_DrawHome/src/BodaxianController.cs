@@ -1,7 +1,9 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-// Border lines (objects tagged "bodaxian") that carry a product texture.
+/// <summary>
+/// Border lines (objects tagged "bodaxian") that carry a product texture.
+/// </summary>
 public class BodaxianController : MonoBehaviour
 {
     public static BodaxianController Init;
@@ -13,7 +15,9 @@ public class BodaxianController : MonoBehaviour
             Init = this;
         }
     }
-    // 给波导线换贴图，已记录的波导线只更新贴图
+    /// <summary>
+    /// 给波导线换贴图，已记录的波导线只更新贴图
+    /// </summary>
     public void ChangeTexture(GameObject target, Texture2D texture)
     {
         if (texture == null)

@@ -1,7 +1,9 @@
 using UnityEngine;
 using System.Xml;
 
-// One textured border line: the object name and its texture, whose name carries the product.
+/// <summary>
+/// One textured border line: the object name and its texture, whose name carries the product.
+/// </summary>
 public class BodaxianData
 {
     public string Name;
@@ -25,7 +27,9 @@ public class BodaxianData
         return new BodaxianData(name, texture);
     }
 
-    // The texture repeats along the line once per texture width in millimetres (length in metres is the object's x scale).
+    /// <summary>
+    /// The texture repeats along the line once per texture width in millimetres (length in metres is the object's x scale).
+    /// </summary>
     public static void SetLineTexture(GameObject line, Texture2D texture)
     {
         Material material = line.GetComponent<MeshRenderer>().material;

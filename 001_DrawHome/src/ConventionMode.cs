@@ -1,6 +1,8 @@
 using UnityEngine;
 
-// 常规铺贴模版(资源包cg02...)：子物体"ZhuanFeng"是转缝底板，其余MeshRenderer是砖
+/// <summary>
+/// 常规铺贴模版(资源包cg02...)：子物体"ZhuanFeng"是转缝底板，其余MeshRenderer是砖
+/// </summary>
 public class ConventionMode : MonoBehaviour
 {
     public float WidthScale = 1;                        //模版宽(砖数)
@@ -24,7 +26,9 @@ public class ConventionMode : MonoBehaviour
     }
 }
 
-// 异型铺贴
+/// <summary>
+/// 异型铺贴
+/// </summary>
 public class IrregularController : MonoBehaviour
 {
     public static IrregularController UserIrregular;
@@ -46,7 +50,9 @@ public enum CombinationType
     zjbdx,              //转角波导线
 }
 
-// 组合铺贴模型(资源包)：渲染尺寸(像素)
+/// <summary>
+/// 组合铺贴模型(资源包)：渲染尺寸(像素)
+/// </summary>
 public class CombinationMode : MonoBehaviour
 {
     public int Width;

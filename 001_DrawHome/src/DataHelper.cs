@@ -1,9 +1,13 @@
 using System.Xml;
 
-//场景数据（Resources/SceneData.xml）
+/// <summary>
+/// 场景数据（Resources/SceneData.xml）
+/// </summary>
 public static class DataHelper
 {
-    //返回 [风格, 空间类型]，未知场景为空字符串
+    /// <summary>
+    /// 返回 [风格, 空间类型]，未知场景为空字符串
+    /// </summary>
     public static string[] GetSceneStyleAndType(string sceneNumber)
     {
         foreach (XmlNode node in GlobalClass.LoadData("SceneData.xml").SelectNodes("note/scene"))

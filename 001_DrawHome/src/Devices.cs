@@ -4,8 +4,10 @@ using UnityEngine.UI;
 using System;
 using System.IO;
 
-// Stand-in for the OS folder picker and photo album: the folder is DRAWHOME_FOLDER (set but empty = cancelled;
-// unset = <persistentDataPath>/Pictures), the photo is the image file named by DRAWHOME_PHOTO (none = failure).
+/// <summary>
+/// Stand-in for the OS folder picker and photo album: the folder is DRAWHOME_FOLDER (set but empty = cancelled;
+/// unset = <persistentDataPath>/Pictures), the photo is the image file named by DRAWHOME_PHOTO (none = failure).
+/// </summary>
 public static class ImageViewer
 {
     public static string GetBrowseFolderName()
@@ -25,7 +27,9 @@ public static class ImageViewer
     }
 }
 
-// Stand-in for the microphone and speech service: the recognised text is DRAWHOME_ASR_TEXT.
+/// <summary>
+/// Stand-in for the microphone and speech service: the recognised text is DRAWHOME_ASR_TEXT.
+/// </summary>
 public static class ASRController
 {
     public static void Show(InputField target)
@@ -35,7 +39,9 @@ public static class ASRController
     }
 }
 
-// Stand-in for the social share service: the share goes to the log.
+/// <summary>
+/// Stand-in for the social share service: the share goes to the log.
+/// </summary>
 public static class ShareController
 {
     public static void CreatShare(string url, string imagePath)
@@ -44,8 +50,10 @@ public static class ShareController
     }
 }
 
-// Stand-in for the printer: the page (QR code of the link, titled "<brand>--<product> <size>") is written as
-// "<product>.jpg" into DRAWHOME_PRINTER (unset = <persistentDataPath>/Print).
+/// <summary>
+/// Stand-in for the printer: the page (QR code of the link, titled "<brand>--<product> <size>") is written as
+/// "<product>.jpg" into DRAWHOME_PRINTER (unset = <persistentDataPath>/Print).
+/// </summary>
 public static class PrintProductController
 {
     public static void Show(string url, string productName, string brandName, string size, object extra)
@@ -60,7 +68,9 @@ public static class PrintProductController
     }
 }
 
-// 图片检索：相册图片上传服务器(a=imageSearch)，回调"1*id-分数$id-分数..."或"-1*信息"
+/// <summary>
+/// 图片检索：相册图片上传服务器(a=imageSearch)，回调"1*id-分数$id-分数..."或"-1*信息"
+/// </summary>
 public static class ImageSearchController
 {
     public static void Show(Action<string> onResult)

@@ -1,6 +1,8 @@
 using UnityEngine;
 
-// Floating window over the scene; hidden when a saved VR panorama opens.
+/// <summary>
+/// Floating window over the scene; hidden when a saved VR panorama opens.
+/// </summary>
 public class FloatingController : MonoBehaviour
 {
     public static FloatingController Init;

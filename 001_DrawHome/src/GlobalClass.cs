@@ -8,7 +8,9 @@ using System.Globalization;
 using System.Xml;
 using System.Security.Cryptography;
 
-//全局设置、路径与数据；设置取自环境变量，默认为本机
+/// <summary>
+/// 全局设置、路径与数据；设置取自环境变量，默认为本机
+/// </summary>
 public static class GlobalClass
 {
     public static string NetworkUrl = Setting("DRAWHOME_URL", "http://127.0.0.1:" + Setting("DRAWHOME_PORT", "5080"));   //网站地址
@@ -103,14 +105,16 @@ public static class GlobalClass
     public static string MD5Encrypt(string text)
     {
         StringBuilder sb = new StringBuilder();
-        foreach (byte b in MD5.HashData(Encoding.UTF8.GetBytes(text)))
+        foreach (byte b in MD5.Create().ComputeHash(Encoding.UTF8.GetBytes(text)))
         {
             sb.Append(b.ToString("x2"));
         }
         return sb.ToString();
     }
 
-    //转义本地路径（保留 / 分隔符），用于 "file://" + 路径
+    /// <summary>
+    /// 转义本地路径（保留 / 分隔符），用于 "file://" + 路径
+    /// </summary>
     public static string EscapeURL(string path)
     {
         string[] parts = path.Split('/');
@@ -128,7 +132,7 @@ public static class GlobalClass
         {
             foreach (string pair in url.Substring(start + 1).Split('&'))
             {
-                string[] kv = pair.Split('=', 2);
+                string[] kv = pair.Split(new char[] { '=' }, 2);
                 if (kv.Length == 2 && kv[0] == name)
                 {
                     return Uri.UnescapeDataString(kv[1]);
@@ -154,10 +158,12 @@ public static class GlobalClass
     }
 
     #region 字符串转换（读取 ToString("0.000") 的结果）
-    //"(1.000, 2.000)" 或 "RGBA(1.000, 0.000, 0.000, 1.000)"，数字为不变区域格式
+    /// <summary>
+    /// "(1.000, 2.000)" 或 "RGBA(1.000, 0.000, 0.000, 1.000)"，数字为不变区域格式
+    /// </summary>
     static float[] ParseValues(string text)
     {
-        string[] parts = text.Substring(text.IndexOf('(') + 1).TrimEnd(')').Split(", ");
+        string[] parts = text.Substring(text.IndexOf('(') + 1).TrimEnd(')').Split(new char[] { ',' });
         return Array.ConvertAll(parts, part => float.Parse(part, CultureInfo.InvariantCulture));
     }
 
@@ -195,7 +201,9 @@ public static class GlobalClass
         return doc;
     }
 
-    //读取产品菜单与产品：随程序发布的 ProductData.xml，再加上用户产品目录下同格式的 ProductData.xml
+    /// <summary>
+    /// 读取产品菜单与产品：随程序发布的 ProductData.xml，再加上用户产品目录下同格式的 ProductData.xml
+    /// </summary>
     public static void SetProductMenuAndContent()
     {
         Products = new Dictionary<string, ProductData>();

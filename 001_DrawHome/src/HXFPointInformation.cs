@@ -1,4 +1,6 @@
-// A point of a layout share, sent as "Text*Position".
+/// <summary>
+/// A point of a layout share, sent as "Text*Position".
+/// </summary>
 [System.Serializable]
 public class HXFPointInformation
 {

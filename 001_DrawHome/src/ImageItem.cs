@@ -3,7 +3,9 @@ using UnityEngine.UI;
 using System.Collections;
 using System.IO;
 
-// Thumbnail of a net plan item: shown from the user's cache folder, or downloaded and cached.
+/// <summary>
+/// Thumbnail of a net plan item: shown from the user's cache folder, or downloaded and cached.
+/// </summary>
 public class ImageItem : MonoBehaviour
 {
     public string ImagePath;

@@ -1,7 +1,9 @@
 using UnityEngine;
 using System.IO;
 
-//图片工具；mipmap、nonReadable 同 Unity 的 Apply/LoadImage 参数
+/// <summary>
+/// 图片工具；mipmap、nonReadable 同 Unity 的 Apply/LoadImage 参数
+/// </summary>
 public static class ImageTool
 {
     static Texture2D Copy(Texture2D texture, int width, int height, bool mipmap, bool nonReadable)
@@ -14,7 +16,9 @@ public static class ImageTool
         return result;
     }
 
-    // Bilinear resampling of bottom-up rows.
+    /// <summary>
+    /// Bilinear resampling of bottom-up rows.
+    /// </summary>
     static Color[] Resample(Color[] src, int sw, int sh, int dw, int dh)
     {
         Color[] dst = new Color[dw * dh];
@@ -51,25 +55,33 @@ public static class ImageTool
         return result;
     }
 
-    //生成带 Mipmap 的贴图副本
+    /// <summary>
+    /// 生成带 Mipmap 的贴图副本
+    /// </summary>
     public static Texture2D ApplyTextureOfMips(this Texture2D texture)
     {
         return Copy(texture, texture.width, texture.height, true, false);
     }
 
-    //生成可读取的贴图副本（用于编码保存）
+    /// <summary>
+    /// 生成可读取的贴图副本（用于编码保存）
+    /// </summary>
     public static Texture2D ApplyTextureByTexture(this Texture2D texture)
     {
         return Copy(texture, texture.width, texture.height, false, false);
     }
 
-    //缩放贴图到指定大小
+    /// <summary>
+    /// 缩放贴图到指定大小
+    /// </summary>
     public static Texture2D ZoomTextureByTexture(Texture2D texture, int width, int height, bool mipmap, bool nonReadable)
     {
         return Copy(texture, width, height, mipmap, nonReadable);
     }
 
-    //腰线贴图：缩放到2的幂大小，带 Mipmap，重复
+    /// <summary>
+    /// 腰线贴图：缩放到2的幂大小，带 Mipmap，重复
+    /// </summary>
     public static Texture2D ZoomPinHuaTexture(Texture2D texture)
     {
         Texture2D result = Copy(texture, PowerOfTwo(texture.width), PowerOfTwo(texture.height), true, false);
@@ -90,7 +102,9 @@ public static class ImageTool
         return Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
     }
 
-    //把贴图缩放到 maxWidth x maxHeight 之内(keepRatio 保持宽高比)并生成 Sprite
+    /// <summary>
+    /// 把贴图缩放到 maxWidth x maxHeight 之内(keepRatio 保持宽高比)并生成 Sprite
+    /// </summary>
     public static Sprite LoadSpritSelfZoomByPath(Texture2D texture, int maxWidth, int maxHeight, bool keepRatio, bool mipmap, bool nonReadable)
     {
         int width = maxWidth;

@@ -3,7 +3,9 @@ using UnityEngine.UI;
 using System;
 using System.Collections.Generic;
 
-// 菜单树节点(GlobalClass.ProductMenuNodes的元素)
+/// <summary>
+/// 菜单树节点(GlobalClass.ProductMenuNodes的元素)
+/// </summary>
 public class TreeNode
 {
     public string Id;
@@ -18,7 +20,9 @@ public class TreeNode
     }
 }
 
-// 菜单树中的一项(加在"Prefabs/TreeViewItem"实例上)
+/// <summary>
+/// 菜单树中的一项(加在"Prefabs/TreeViewItem"实例上)
+/// </summary>
 public class TreeViewItem : MonoBehaviour
 {
     public TreeNode Data;
@@ -27,7 +31,9 @@ public class TreeViewItem : MonoBehaviour
     public List<TreeViewItem> Children = new List<TreeViewItem>();
 }
 
-// 产品系列菜单树
+/// <summary>
+/// 产品系列菜单树
+/// </summary>
 public class MyTreeView : MonoBehaviour
 {
     public RectTransform Content;                       //菜单列表

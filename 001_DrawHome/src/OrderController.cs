@@ -1,7 +1,9 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-// Order panel for a saved plan (customers): the order code from "ordergetcode", the plan and its screenshot.
+/// <summary>
+/// Order panel for a saved plan (customers): the order code from "ordergetcode", the plan and its screenshot.
+/// </summary>
 public class OrderController : MonoBehaviour
 {
     public static OrderController Init;

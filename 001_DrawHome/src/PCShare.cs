@@ -1,7 +1,9 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-// Shows a share link on the PC: the link text and its QR code for a phone to scan.
+/// <summary>
+/// Shows a share link on the PC: the link text and its QR code for a phone to scan.
+/// </summary>
 public class PCShare : MonoBehaviour
 {
     public static PCShare Init;

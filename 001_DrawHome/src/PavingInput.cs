@@ -3,7 +3,9 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
-//AR铺贴面板，打开时场景点击无效
+/// <summary>
+/// AR铺贴面板，打开时场景点击无效
+/// </summary>
 public class ARPavingController : MonoBehaviour
 {
     public static ARPavingController Init;
@@ -20,7 +22,9 @@ public class ARPavingController : MonoBehaviour
     }
 }
 
-//画波浪线工具，存在时场景点击无效
+/// <summary>
+/// 画波浪线工具，存在时场景点击无效
+/// </summary>
 public class DrawWaveLineController : MonoBehaviour
 {
     public static DrawWaveLineController Init;
@@ -36,7 +40,9 @@ public class DrawWaveLineController : MonoBehaviour
     }
 }
 
-//鼠标是否在UI上
+/// <summary>
+/// 鼠标是否在UI上
+/// </summary>
 public class IPointerOverUI : MonoBehaviour
 {
     public static IPointerOverUI Instance;
@@ -56,7 +62,9 @@ public class IPointerOverUI : MonoBehaviour
     }
 }
 
-//移动贴图时显示移动光标(Resources "Cursor/Move")，松开鼠标后恢复
+/// <summary>
+/// 移动贴图时显示移动光标(Resources "Cursor/Move")，松开鼠标后恢复
+/// </summary>
 public class MouseMoveClass : MonoBehaviour
 {
     public static void Initialize()
@@ -75,7 +83,9 @@ public class MouseMoveClass : MonoBehaviour
     }
 }
 
-//产品列表项拖到场景中铺贴：开始拖动时选中该产品，松开时铺到鼠标下的模型
+/// <summary>
+/// 产品列表项拖到场景中铺贴：开始拖动时选中该产品，松开时铺到鼠标下的模型
+/// </summary>
 public class ProductDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
 {
     public static bool IsDrag;

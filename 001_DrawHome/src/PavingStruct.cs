@@ -1,6 +1,8 @@
 using UnityEngine;
 
-//铺贴方式：常规、异形
+/// <summary>
+/// 铺贴方式：常规、异形
+/// </summary>
 public enum PavingMethod
 {
     Conventional,
@@ -8,7 +10,9 @@ public enum PavingMethod
     Convention = Conventional
 }
 
-//None 正常铺贴，Creat 单墙创建区域，SuperCreat 创建区域并铺贴
+/// <summary>
+/// None 正常铺贴，Creat 单墙创建区域，SuperCreat 创建区域并铺贴
+/// </summary>
 public enum ProductModel
 {
     None,
@@ -16,7 +20,9 @@ public enum ProductModel
     SuperCreat
 }
 
-//材质上的砖缝参数
+/// <summary>
+/// 材质上的砖缝参数
+/// </summary>
 public struct TempZF
 {
     public float OpenZF;
@@ -28,7 +34,9 @@ public struct TempZF
     public Vector4 ZhuanFeng;
 }
 
-//撤销/还原用的铺贴记录
+/// <summary>
+/// 撤销/还原用的铺贴记录
+/// </summary>
 public struct PavingStruct
 {
     public string ModeName;

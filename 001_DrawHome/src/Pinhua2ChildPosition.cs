@@ -1,6 +1,8 @@
 using UnityEngine;
 
-// ph02 inlay: like ph01 with a second border line (Bodaxian2) inside the first.
+/// <summary>
+/// ph02 inlay: like ph01 with a second border line (Bodaxian2) inside the first.
+/// </summary>
 public class Pinhua2ChildPosition : PinhuaChildPosition
 {
     public Texture2D Bodaxian2;

@@ -1,7 +1,9 @@
 using UnityEngine;
 
-// ph01 inlay: a flower piece framed by one border line with a corner tile in each corner.
-// w, h and BodaxianWidth are metres; Angle is the flower piece's _Angle.
+/// <summary>
+/// ph01 inlay: a flower piece framed by one border line with a corner tile in each corner.
+/// w, h and BodaxianWidth are metres; Angle is the flower piece's _Angle.
+/// </summary>
 public class PinhuaChildPosition : MonoBehaviour
 {
     public Texture2D Zhuanjiao;
@@ -11,7 +13,9 @@ public class PinhuaChildPosition : MonoBehaviour
     public float h = 1;
     public float Angle = 0;
     public float BodaxianWidth = 0.1f;
-    //大砖切割：整块切出，部件之间没有砖缝
+    /// <summary>
+    /// 大砖切割：整块切出，部件之间没有砖缝
+    /// </summary>
     public bool IsDaZhuanCut = false;
     public ZhuanFeng ZF;
     static Mesh Quad;
@@ -22,8 +26,10 @@ public class PinhuaChildPosition : MonoBehaviour
         SetPart("Huapian", Huapian, Vector3.zero, new Vector2(w - 2 * BodaxianWidth, h - 2 * BodaxianWidth), 0, Vector2.one).SetFloat("_Angle", Angle);
     }
 
-    // One ring: border strips top, right, bottom, left and the four corner tiles;
-    // a strip repeats once per tile of its texture's aspect at the border width.
+    /// <summary>
+    /// One ring: border strips top, right, bottom, left and the four corner tiles;
+    /// a strip repeats once per tile of its texture's aspect at the border width.
+    /// </summary>
     protected void SetFrame(int ring, float fw, float fh, Texture2D line, Texture2D corner)
     {
         float b = BodaxianWidth;

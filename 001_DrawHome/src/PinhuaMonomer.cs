@@ -1,6 +1,8 @@
 using UnityEngine;
 
-// Single-piece inlay; its size is the diameter in metres.
+/// <summary>
+/// Single-piece inlay; its size is the diameter in metres.
+/// </summary>
 public class PinhuaMonomer : MonoBehaviour
 {
     public float Diameter = 1;

@@ -1,7 +1,9 @@
 using UnityEngine;
 
-// Reflection depths and shadow of the open scene (kept on ModeStaticClass):
-// plane scenes use the RawImages, panorama scenes the reflection/shadow objects.
+/// <summary>
+/// Reflection depths and shadow of the open scene (kept on ModeStaticClass):
+/// plane scenes use the RawImages, panorama scenes the reflection/shadow objects.
+/// </summary>
 public class RejectController : MonoBehaviour
 {
     public static RejectController Init;

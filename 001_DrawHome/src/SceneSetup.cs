@@ -2,7 +2,9 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 
-//需要替换Shader的模型(MeshRenderer 或 RawImage)
+/// <summary>
+/// 需要替换Shader的模型(MeshRenderer 或 RawImage)
+/// </summary>
 [Serializable]
 public class ModeShaders
 {
@@ -10,7 +12,9 @@ public class ModeShaders
     public string ShaderName;
 }
 
-//Outside 平面场景围绕模型旋转，Inside 全景场景在内部旋转
+/// <summary>
+/// Outside 平面场景围绕模型旋转，Inside 全景场景在内部旋转
+/// </summary>
 public enum CameraRotationType
 {
     Outside,
@@ -22,12 +26,16 @@ public class CameraOrbit : MonoBehaviour
     public CameraRotationType RotationType;
 }
 
-//全景VR：隐藏UI，主相机分为左右眼两个相机，返回键(Escape)退出
+/// <summary>
+/// 全景VR：隐藏UI，主相机分为左右眼两个相机，返回键(Escape)退出
+/// </summary>
 public class VRShowController : MonoBehaviour
 {
     public GameObject MainCamera;
     public GameObject UI;
-    //两眼间距的一半(米)
+    /// <summary>
+    /// 两眼间距的一半(米)
+    /// </summary>
     public float EyeOffset = 0.032f;
     GameObject[] Eyes;
 
@@ -63,7 +71,9 @@ public class VRShowController : MonoBehaviour
 
 public static class FocusPosition
 {
-    //从相机位置看焦点的全景坐标：x 水平角(0-360，0为世界+Z，顺时针)，y 垂直角(-90到90，向上为正)
+    /// <summary>
+    /// 从相机位置看焦点的全景坐标：x 水平角(0-360，0为世界+Z，顺时针)，y 垂直角(-90到90，向上为正)
+    /// </summary>
     public static Vector2 PositionToPanoramic(Vector3 worldPosition, GameObject cameraObject)
     {
         Vector3 dir = worldPosition - cameraObject.transform.position;
@@ -73,7 +83,9 @@ public static class FocusPosition
     }
 }
 
-//PublicMode 预制体：渲染铺贴模板、组合、转角、波打线的相机，加载的模型放在其下
+/// <summary>
+/// PublicMode 预制体：渲染铺贴模板、组合、转角、波打线的相机，加载的模型放在其下
+/// </summary>
 public class PublicModeClass : MonoBehaviour
 {
     public static PublicModeClass UserMode;

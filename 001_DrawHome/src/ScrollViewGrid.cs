@@ -1,8 +1,10 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-// Lays the items of the scroll view's content out column by column, Rows items per column,
-// and sizes the content to them (horizontal scrolling).
+/// <summary>
+/// Lays the items of the scroll view's content out column by column, Rows items per column,
+/// and sizes the content to them (horizontal scrolling).
+/// </summary>
 public class ScrollViewGrid : MonoBehaviour
 {
     public Vector2 CellSize = new Vector2(240, 200);

@@ -3,7 +3,9 @@ using UnityEngine.UI;
 using System;
 using System.Collections.Generic;
 
-// 铺贴界面UI
+/// <summary>
+/// 铺贴界面UI
+/// </summary>
 public class UIController : MonoBehaviour
 {
     public static UIController UIObject;
@@ -21,7 +23,9 @@ public class UIController : MonoBehaviour
         UIObject = this;
     }
 
-    //移动、旋转贴图开关
+    /// <summary>
+    /// 移动、旋转贴图开关
+    /// </summary>
     public void Move_ValueChange(bool isOn)
     {
         TextureController.UserTexture.IsMove = isOn;
@@ -32,14 +36,18 @@ public class UIController : MonoBehaviour
         TextureController.UserTexture.IsRotate = isOn;
     }
 
-    // 关闭组合铺贴
+    /// <summary>
+    /// 关闭组合铺贴
+    /// </summary>
     public void Combination_Canel()
     {
         CombinationPanel.SetActive(false);
     }
 }
 
-// 画布缩放：屏幕像素与UI单位的换算(与CanvasScaler按高度匹配相同)
+/// <summary>
+/// 画布缩放：屏幕像素与UI单位的换算(与CanvasScaler按高度匹配相同)
+/// </summary>
 public class UICanvesScaler : MonoBehaviour
 {
     public float ReferenceHeight = 768;
@@ -60,7 +68,9 @@ public class UICanvesScaler : MonoBehaviour
     }
 }
 
-// 列表项事件：自身按钮点击(OnClick)，子按钮(如Close)点击时传出自身按钮(OnButtonClick)
+/// <summary>
+/// 列表项事件：自身按钮点击(OnClick)，子按钮(如Close)点击时传出自身按钮(OnButtonClick)
+/// </summary>
 public class UIEvent : MonoBehaviour
 {
     public event Action<GameObject> OnClick;
@@ -83,7 +93,9 @@ public class UIEvent : MonoBehaviour
     }
 }
 
-// Toggle值改变事件
+/// <summary>
+/// Toggle值改变事件
+/// </summary>
 public class ToggleValueChange : MonoBehaviour
 {
     public event Action<Toggle> ValueChange;
@@ -95,7 +107,9 @@ public class ToggleValueChange : MonoBehaviour
     }
 }
 
-// 按钮点击事件
+/// <summary>
+/// 按钮点击事件
+/// </summary>
 public class ButtonClick : MonoBehaviour
 {
     public delegate void ButtonClickEventHandler(Button Btn);

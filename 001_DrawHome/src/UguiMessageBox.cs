@@ -15,7 +15,9 @@ public enum UguiMessageButton
     RightButton,        //取消
 }
 
-// 消息框(预设"UI/UguiMessageBox"：Title、Message、LeftButton、RightButton)
+/// <summary>
+/// 消息框(预设"UI/UguiMessageBox"：Title、Message、LeftButton、RightButton)
+/// </summary>
 public static class UguiMessageBox
 {
     public static GameObject Last;                      //最后显示的消息框
@@ -43,7 +45,9 @@ public static class UguiMessageBox
     }
 }
 
-// 等待框(预设"UI/UguiWaitingBox"：Message)，请求完成后回调，由调用者关闭
+/// <summary>
+/// 等待框(预设"UI/UguiWaitingBox"：Message)，请求完成后回调，由调用者关闭
+/// </summary>
 public class UguiWaitingBox : MonoBehaviour
 {
     public static UguiWaitingBox Last;                  //当前等待框
@@ -80,7 +84,9 @@ public class UguiWaitingBox : MonoBehaviour
     }
 }
 
-// 提示(预设"UI/UguiNoticeBox"：Message)，显示time秒后消失
+/// <summary>
+/// 提示(预设"UI/UguiNoticeBox"：Message)，显示time秒后消失
+/// </summary>
 public static class UguiNoticeBox
 {
     public static void Show(string message, float time = 2f)

@@ -1,7 +1,9 @@
 using UnityEngine;
 using Microsoft.Data.Sqlite;
 
-//当前登录用户与本地方案记录
+/// <summary>
+/// 当前登录用户与本地方案记录
+/// </summary>
 public static class UserDataHelper
 {
     public static string User_Name;         //用户名
@@ -16,7 +18,9 @@ public static class UserDataHelper
         SignIn();
     }
 
-    //登录的替身(程序没有登录)：设置中的用户，在线登录，免费用户
+    /// <summary>
+    /// 登录的替身(程序没有登录)：设置中的用户，在线登录，免费用户
+    /// </summary>
     static void SignIn()
     {
         User_Name = GlobalClass.Setting("DRAWHOME_USER", "designer");
@@ -27,7 +31,9 @@ public static class UserDataHelper
         Permissions = "0000000";
     }
 
-    //保存本地方案记录（SQLite：persistentDataPath/UserData.db）
+    /// <summary>
+    /// 保存本地方案记录（SQLite：persistentDataPath/UserData.db）
+    /// </summary>
     public static void InsertPlan(string planName, string sceneName, string time)
     {
         using (SqliteConnection connection = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = Application.persistentDataPath + "/UserData.db" }.ToString()))

@@ -1,7 +1,9 @@
 using UnityEngine;
 
-// Panorama viewer of a saved VR render (on prefab "UserVR/Panoramic"):
-// dragging turns the view, Escape closes it with its skybox and brings the UI back.
+/// <summary>
+/// Panorama viewer of a saved VR render (on prefab "UserVR/Panoramic"):
+/// dragging turns the view, Escape closes it with its skybox and brings the UI back.
+/// </summary>
 public class UserVRController : MonoBehaviour
 {
     public GameObject Sky;

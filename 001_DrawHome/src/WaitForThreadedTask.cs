@@ -2,7 +2,9 @@ using UnityEngine;
 using System;
 using System.Threading;
 
-//在线程中执行任务，协程等待任务结束
+/// <summary>
+/// 在线程中执行任务，协程等待任务结束
+/// </summary>
 public class WaitForThreadedTask : CustomYieldInstruction
 {
     private volatile bool isRunning = true;

@@ -2,7 +2,9 @@ using UnityEngine;
 
 namespace DrawHome
 {
-    //户型绘制器；存在时地面由绘制器生成
+    /// <summary>
+    /// 户型绘制器；存在时地面由绘制器生成
+    /// </summary>
     public class DrawController : MonoBehaviour
     {
         public static DrawController Init;

@@ -2,7 +2,9 @@ using UnityEngine;
 
 namespace DrawHome
 {
-    // UI of the DrawHome drawer; hidden around a plan screenshot.
+    /// <summary>
+    /// UI of the DrawHome drawer; hidden around a plan screenshot.
+    /// </summary>
     public class UIController : MonoBehaviour
     {
         public static UIController Init;
