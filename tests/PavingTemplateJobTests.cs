@@ -77,15 +77,16 @@ public class PavingTemplateJobTests : DrawHomeStart
     [Fact]
     public void D10_CombinationSlotsTakeProductsAndSaveThePieceImages()
     {
-        string single = Run("toggle Xilie/71 on", "click FG6001", "click CombinationBtn", "click Huapian/hp01", "toggle ButtonList/1 on", "click Huapian/Change",
-            "type SizeAndType/Width/WidthInputField 400", "type SizeAndType/Height/HeightInputField 300", "click Huapian/Save");
+        string single = Run("toggle Xilie/71 on", "click FG6001", "click CombinationBtn", "click Huapian/hp01", "click Zjbdx/zjbdx01", "click Huapian/hp01", "toggle ButtonList/1 on",
+            "click Huapian/Change", "type SizeAndType/Width/WidthInputField 400", "type SizeAndType/Height/HeightInputField 300", "click Huapian/Save", "surface Wall1");
         Assert.Contains("text PeiZhuan/CombinationPanel/ButtonList/1/Number: 2", single);
         Assert.DoesNotContain("ButtonList/2/", single);
         Assert.Contains("file ZDYHP/hp01@tile1$101@public.jpg", single);
         Texture2D piece = Image(GlobalClass.GetZDYHP_Path() + "/hp01@tile1$101@public.jpg");
         Assert.Equal((400, 300), (piece.width, piece.height));
+        Assert.Contains("surface Wall1: 组合铺贴@hp01@tile1$101@public tiling", single);
 
-        string corner = Run("click CombinationBtn", "click Zjbdx/zjbdx01", "click Zjbdx/Select", "click Viewer/List/102", "click Viewer/List/201", "click Viewer/Ok", "click Zjbdx/Save");
+        string corner = Run("click CombinationBtn", "click Zjbdx/zjbdx01", "click Huapian/hp01", "click Zjbdx/zjbdx01", "click Zjbdx/Select", "click Viewer/List/102", "click Viewer/List/201", "click Viewer/Ok", "click Zjbdx/Save");
         Assert.Contains("file ZJBDX/zj01@102$201.jpg", corner);
         Texture2D border = Image(GlobalClass.GetZJBDX_Path() + "/bdx01@102$201.jpg");
         Assert.Equal((800, 200), (border.width, border.height));

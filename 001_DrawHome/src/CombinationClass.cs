@@ -545,8 +545,8 @@ public class CombinationClass : MonoBehaviour {
         ClearList(ButtonList);
         ComBinationObject.gameObject.SetActive(false);
         ZjBaxPanelObject.gameObject.SetActive(false);
-        // Resetting the name lets the same template be loaded again after a clear.
-        ModeName = string.Empty;
+        // Every kind shares the preview cameras and the list, so each forgets its name and can load again.
+        foreach (CombinationClass kind in FindObjectsOfType<CombinationClass>()) kind.ModeName = string.Empty;
 
         // Each preview camera holds at most the one loaded model as its first child, so removing
         // child 0 clears it.
