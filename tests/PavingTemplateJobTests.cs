@@ -131,8 +131,17 @@ public class PavingTemplateJobTests : DrawHomeStart
             Texture2D result = Image(Data + "/" + file);
             Assert.Equal((6, 3), (result.width, result.height));
             Assert.Equal(0, AlignmentController.Init.Area.childCount);
+
+            string id = Path.GetFileNameWithoutExtension(file);
+            Assert.Contains("ProductPanel/List/" + id + "/Text: " + id, Run("toggle ProductToggle on", "click Tree/Content/99"));
+            Assert.Contains("surface Wall1: 常规铺贴@cg01@" + id + " tiling (166.667, 333.333)", Run("click ProductPanel/List/" + id, "click ToPaving", "surface Wall1"));
         }
-        finally { SignOut(); }
+        finally
+        {
+            SignOut();
+            File.Delete(GlobalClass.GetUserProduct_Path() + "/ProductData.xml");
+            GlobalClass.SetProductMenuAndContent();
+        }
     }
 
     [Fact]

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System;
-using System.IO;
 
 // DIY界面
 public class DIYProcess : MonoBehaviour
@@ -20,10 +19,11 @@ public class DIYProcess : MonoBehaviour
         DIYProcessToggle.onValueChanged.AddListener((bool isOn) => DIYPanel.SetActive(isOn));
     }
 
-    // 保存为用户产品图片
+    // 保存为用户产品(以图片名为编号和名称，尺寸取图片大小)，刷新产品目录
     public void UpLoadImage(Texture2D texture)
     {
-        File.WriteAllBytes(GlobalClass.GetUserProduct_Path() + "/" + texture.name + ".jpg", texture.EncodeToJPG(100));
+        EditProduct.SaveUserProduct(texture.name, texture.name, texture.width + "x" + texture.height, texture);
+        GlobalClass.SetProductMenuAndContent();
         UguiNoticeBox.Show("保存成功");
     }
 }

@@ -193,23 +193,30 @@ public class EditProduct : MonoBehaviour
                 UguiMessageBox.Show("提示", "操作失败");
                 return;
             }
-            string id = "U" + DateTime.Now.Ticks;
-            File.WriteAllBytes(GlobalClass.GetUserProduct_Path() + "/" + id + ".jpg", texture.EncodeToJPG(100));
-            string path = GlobalClass.GetUserProduct_Path() + "/ProductData.xml";
-            XmlDocument doc = new XmlDocument();
-            doc.XmlResolver = null;
-            doc.LoadXml(File.Exists(path) ? File.ReadAllText(path) : "<note/>");
-            XmlElement product = doc.CreateElement("product");
-            product.SetAttribute("id", id);
-            product.SetAttribute("parentid", GlobalClass.UserProductPid);
-            product.SetAttribute("type", "public");
-            product.SetAttribute("name", NameField.text);
-            product.SetAttribute("min", id + ".jpg");
-            product.SetAttribute("pav", id + ".jpg");
-            product.SetAttribute("size", SizeField.text);
-            doc.DocumentElement.AppendChild(product);
-            doc.Save(path);
+            SaveUserProduct("U" + DateTime.Now.Ticks, NameField.text, SizeField.text, texture);
             Product.Init.UpdateData();
         }, gameObject);
+    }
+
+    /// <summary>
+    /// 存为用户产品：图片(min与pav)写入用户产品目录并记入其ProductData.xml
+    /// </summary>
+    public static void SaveUserProduct(string id, string name, string size, Texture2D texture)
+    {
+        File.WriteAllBytes(GlobalClass.GetUserProduct_Path() + "/" + id + ".jpg", texture.EncodeToJPG(100));
+        string path = GlobalClass.GetUserProduct_Path() + "/ProductData.xml";
+        XmlDocument doc = new XmlDocument();
+        doc.XmlResolver = null;
+        doc.LoadXml(File.Exists(path) ? File.ReadAllText(path) : "<note/>");
+        XmlElement product = doc.CreateElement("product");
+        product.SetAttribute("id", id);
+        product.SetAttribute("parentid", GlobalClass.UserProductPid);
+        product.SetAttribute("type", "public");
+        product.SetAttribute("name", name);
+        product.SetAttribute("min", id + ".jpg");
+        product.SetAttribute("pav", id + ".jpg");
+        product.SetAttribute("size", size);
+        doc.DocumentElement.AppendChild(product);
+        doc.Save(path);
     }
 }
