@@ -106,21 +106,33 @@ public class WebViewJobTests : WebViewScene
         ComponentFocusedEventHandler onFocus = e => focus.Add(e.View.name + (e.Unfocus ? "-" : "+"));
         InputController.Focus += onFocus;
         var a = View("A", "http://127.0.0.1/a", 16, 40);
-        var b = View("B", "http://127.0.0.1/b", 16, 40, 100);
+        var b = View("B", "http://127.0.0.1/b", 16, 40, 8);
+        b.transform.position = new Vector3(8, 0, 1); // behind A's right half
         Loaded(a);
         Loaded(b);
         try
         {
-            Player.MousePosition = new Vector3(5, 5, 0);
+            Player.MousePosition = new Vector3(20, 5, 0);
+            Player.Frames(2);
+            Player.MousePosition = new Vector3(12, 5, 0);
             Player.Frames(2);
             Assert.Equal(new Vector2(8, 0), Player.CursorHotspot);
             Assert.Equal(32, Player.CursorTexture.width);
 
             Player.SetMouseButton(0, true);
-            Player.Frames(2);
+            Player.Frame();
+            Assert.Equal((12, 35), a.WebView.Held[MouseButton.Left]);
+            Assert.Empty(b.WebView.Held);
             Player.SetMouseButton(0, false);
             Player.Frame();
-            Player.MousePosition = new Vector3(105, 5, 0);
+            Player.SetMouseButton(1, true);
+            Player.Frame();
+            Assert.Equal(new[] { MouseButton.Right }, a.WebView.Held.Keys);
+            Player.SetMouseButton(1, false);
+            Player.Frame();
+            Assert.Empty(a.WebView.Held);
+
+            Player.MousePosition = new Vector3(20, 5, 0);
             Player.SetMouseButton(0, true);
             Player.Frames(2);
             Assert.Equal(new[] { "A+", "A-", "B+" }, focus);
@@ -132,8 +144,8 @@ public class WebViewJobTests : WebViewScene
             Assert.NotEqual(row8, b.Surface.Texture.GetPixels32()[(40 - 1 - 8) * 16]);
             Assert.Equal(aRow8, a.Surface.Texture.GetPixels32()[(40 - 1 - 8) * 16]);
 
-            Player.MousePosition = new Vector3(500, 500, 0);
-            Player.Frames(2);
+            b.enabled = false;
+            Player.Frame();
             Assert.Null(Player.CursorTexture);
         }
         finally { InputController.Focus -= onFocus; }

@@ -10,16 +10,16 @@ namespace Awesomium.Unity {
     public static class Utilities {
         /// <summary>
         /// The left button wins when both buttons are held, and the middle button is never checked.
-        /// Nothing pressed also returns Left, so the result alone cannot tell "no button" from a
+        /// Nothing pressed or released also returns Left, so the result alone cannot tell "no button" from a
         /// left click.
         /// </summary>
         [MethodImpl (MethodImplOptions.NoInlining)]
         public static MouseButton GetMouseButton ()
         {
             MouseButton result;
-            if (Input.GetMouseButton (0)) {
+            if (Input.GetMouseButton (0) || Input.GetMouseButtonUp (0)) {
                 result = MouseButton.Left;
-            } else if (Input.GetMouseButton (1)) {
+            } else if (Input.GetMouseButton (1) || Input.GetMouseButtonUp (1)) {
                 result = MouseButton.Right;
             } else {
                 result = MouseButton.Left;

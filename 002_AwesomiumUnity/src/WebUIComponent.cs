@@ -12,7 +12,7 @@ namespace Awesomium.Unity
         public int height = 512;
         public string source = "about:blank";
 
-        static WebUIComponent focused;
+        static WebUIComponent focused, mouseHolder;
 
         WebView view;
         bool loaded, mouseInside;
@@ -56,6 +56,7 @@ namespace Awesomium.Unity
         protected override void OnDisable()
         {
             InputController.MouseOver -= UpdateInput;
+            LetMouseGo();
         }
 
         protected override void Start()
@@ -123,6 +124,7 @@ namespace Awesomium.Unity
 
         void OnCursorChanged(object sender, CursorChangedEventArgs e)
         {
+            if (mouseHolder != this) return;
             Vector2 hotspot;
             Cursor.SetCursor(InternalTextures.GetCursorTexture(e.CursorType, out hotspot), hotspot, CursorMode.Auto);
         }
@@ -133,19 +135,33 @@ namespace Awesomium.Unity
             Vector2 point;
             if (InputController.IsMouseOverHandled || !IsMouseOver(out point))
             {
-                if (mouseInside) view.InjectMouseMove(-1, -1);
-                mouseInside = false;
+                LetMouseGo();
                 return;
             }
             InputController.IsMouseOverHandled = true;
             mouseInside = true;
+            mouseHolder = this;
             view.InjectMouseMove((int)point.x, (int)point.y);
 
+            if (!InputController.IsMouseUpHandled && (Input.GetMouseButtonUp(0) || Input.GetMouseButtonUp(1)))
+            {
+                InputController.IsMouseUpHandled = true;
+                view.InjectMouseUp(Utilities.GetMouseButton());
+            }
             if (InputController.IsMouseDownHandled || !(Input.GetMouseButtonDown(0) || Input.GetMouseButtonDown(1))) return;
             InputController.IsMouseDownHandled = true;
+            view.InjectMouseDown(Utilities.GetMouseButton());
             if (focused == this) return;
             if (focused) InputController.OnFocus(focused, true);
             InputController.OnFocus(this);
+        }
+
+        // Tells the page the mouse left it; the cursor it answers with still shows if this view held the mouse.
+        void LetMouseGo()
+        {
+            if (mouseInside) view.InjectMouseMove(-1, -1);
+            mouseInside = false;
+            if (mouseHolder == this) mouseHolder = null;
         }
 
         // Screen views cover width x height pixels from their position; a renderer view is hit by a ray

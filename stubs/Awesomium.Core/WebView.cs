@@ -1,5 +1,6 @@
 // Stand-in for the web engine's WebView: a plain renderer that paints a banded page whose colour comes from the URL.
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 
@@ -13,11 +14,15 @@ namespace Awesomium.Core
     {
         const int Band = 16, Line = 40;
         int width, height, scrollY;
+        (int X, int Y) mouse = (-1, -1);
         Surface surface;
         Uri source;
         bool load, paint;
         byte[] colour;
         CursorType cursor = CursorType.Pointer;
+
+        // The buttons held on the page and the point where each went down.
+        public readonly Dictionary<MouseButton, (int X, int Y)> Held = new Dictionary<MouseButton, (int X, int Y)>();
 
         public event EventHandler LoadingFrameComplete;
         public event EventHandler LoadingFrameFailed;
@@ -73,10 +78,21 @@ namespace Awesomium.Core
         // The whole page is one link: the cursor is a hand over it and a pointer elsewhere.
         public void InjectMouseMove(int x, int y)
         {
+            mouse = (x, y);
             var c = x >= 0 && y >= 0 && x < width && y < height ? CursorType.Hand : CursorType.Pointer;
             if (c == cursor) return;
             cursor = c;
             if (CursorChanged != null) CursorChanged(this, new CursorChangedEventArgs(c));
+        }
+
+        public void InjectMouseDown(MouseButton button)
+        {
+            Held[button] = mouse;
+        }
+
+        public void InjectMouseUp(MouseButton button)
+        {
+            Held.Remove(button);
         }
 
         // Arrow and page keys scroll the page.
