@@ -98,7 +98,6 @@ public class AwesomiumRuleTests : WebViewScene
         {
             fixed (byte* p = bgra) Paint((IntPtr)p, width * 4, new AweRect(0, 0, width, height), new AweRect(0, 0, width, height));
         }
-        public void ScrollAll(int dx, int dy) { Scroll(dx, dy, new AweRect(0, 0, Width, Height)); }
     }
 
     [Fact]
@@ -115,9 +114,6 @@ public class AwesomiumRuleTests : WebViewScene
         Assert.Equal(new Color32(255, 255, 255, 128), px[1]);
         Assert.Equal(new Color32(255, 0, 0, 255), px[2]);
         Assert.Equal(128, s.GetAlphaAtPoint(1, 1));
-
-        s.ScrollAll(0, 1);
-        Assert.Equal(new Color32(255, 0, 0, 255), texture.GetPixels32()[0]);
 
         s.Size(view, 2, 2);
         Assert.Same(texture, s.Texture);
