@@ -5,7 +5,9 @@ using UnityEngine.UI;
 
 namespace Awesomium.Unity
 {
-    // Shows a web view on this object's RawImage (IsGUI), GUITexture (IsGUITexture) or renderer material (IsRenderer).
+    /// <summary>
+    /// Shows a web view on this object's RawImage (IsGUI), GUITexture (IsGUITexture) or renderer material (IsRenderer).
+    /// </summary>
     public class WebUIComponent : MonoInternal.Component
     {
         public int width = 512;
@@ -129,7 +131,9 @@ namespace Awesomium.Unity
             Cursor.SetCursor(InternalTextures.GetCursorTexture(e.CursorType, out hotspot), hotspot, CursorMode.Auto);
         }
 
-        // Called by the InputController once a frame; the first view under the mouse takes it.
+        /// <summary>
+        /// Called by the InputController once a frame; the first view under the mouse takes it.
+        /// </summary>
         void UpdateInput(object sender, EventArgs e)
         {
             Vector2 point;
@@ -156,7 +160,9 @@ namespace Awesomium.Unity
             InputController.OnFocus(this);
         }
 
-        // Tells the page the mouse left it; the cursor it answers with still shows if this view held the mouse.
+        /// <summary>
+        /// Tells the page the mouse left it; the cursor it answers with still shows if this view held the mouse.
+        /// </summary>
         void LetMouseGo()
         {
             if (mouseInside) view.InjectMouseMove(-1, -1);
@@ -164,8 +170,10 @@ namespace Awesomium.Unity
             if (mouseHolder == this) mouseHolder = null;
         }
 
-        // Screen views cover width x height pixels from their position; a renderer view is hit by a ray
-        // from the main camera. The point is in page pixels, top row first.
+        /// <summary>
+        /// Screen views cover width x height pixels from their position; a renderer view is hit by a ray
+        /// from the main camera. The point is in page pixels, top row first.
+        /// </summary>
         bool IsMouseOver(out Vector2 point)
         {
             Vector3 mouse = Input.mousePosition;
