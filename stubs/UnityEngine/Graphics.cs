@@ -55,23 +55,12 @@ namespace UnityEngine
         Vector3[] v = new Vector3[0];
         int[] tris = new int[0];
         Vector2[] uvs = new Vector2[0];
-        Vector3[] norms = new Vector3[0];
         public Bounds bounds { get; set; }
         public Vector3[] vertices { get => (Vector3[])v.Clone(); set { v = (Vector3[])value.Clone(); RecalculateBounds(); } }
         public int[] triangles { get => (int[])tris.Clone(); set => tris = (int[])value.Clone(); }
         public Vector2[] uv { get => (Vector2[])uvs.Clone(); set => uvs = (Vector2[])value.Clone(); }
-        public Vector3[] normals => (Vector3[])norms.Clone();
-        public void Clear() { v = new Vector3[0]; tris = new int[0]; uvs = new Vector2[0]; norms = new Vector3[0]; bounds = default; }
-        public void RecalculateNormals()
-        {
-            var n = new Vector3[v.Length];
-            for (int i = 0; i + 2 < tris.Length; i += 3)
-            {
-                var f = Vector3.Cross(v[tris[i + 1]] - v[tris[i]], v[tris[i + 2]] - v[tris[i]]);
-                n[tris[i]] += f; n[tris[i + 1]] += f; n[tris[i + 2]] += f;
-            }
-            norms = n.Select(x => x.normalized).ToArray();
-        }
+        public void Clear() { v = new Vector3[0]; tris = new int[0]; uvs = new Vector2[0]; bounds = default; }
+        public void RecalculateNormals() { }
         public void RecalculateBounds()
         {
             if (v.Length == 0) { bounds = default; return; }
