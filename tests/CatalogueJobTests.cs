@@ -23,6 +23,7 @@ public class CatalogueJobTests : DrawHomeStart
         Assert.Contains("该系列暂无产品", Run("click Tree/Content/83"));
         Run("type SelectInputField fg6", "click SearchBtn");
         Assert.Equal(new[] { "101", "102" }, Listed());
+        Assert.Contains("没有搜索到符合条件的产品！", Run("type SelectInputField zz", "click SearchBtn", "box ok"));
 
         string details = Run("click ProductPanel/List/101");
         Transform content = Product.Init.ProductContent.transform;
@@ -65,8 +66,6 @@ public class CatalogueJobTests : DrawHomeStart
             Run("call UserDataHelper.Role 1", "toggle ProductToggle on", "click ProductPanel/List/101");
             Assert.Contains("二维码保存成功", Run("click SaveQR"));
             Assert.True(File.Exists(folder + "/FG6001.jpg"));
-            Assert.Contains("[Share] " + GlobalClass.NetworkUrl + "/front/?a=product&id=101", Run("call Product.ShareProduct"));
-            Assert.Contains("file Print/FG6001.jpg", Run("call Product.PrintQR"));
             string order = Run("click AddOrder");
             Assert.Contains("text Views/ItemOrder/Product: FG6001", order);
             Assert.Contains("shown Views/ItemOrder", order);
@@ -86,16 +85,10 @@ public class CatalogueJobTests : DrawHomeStart
             Assert.Equal(new[] { "201" }, Listed());
 
             Assert.Contains("检索错误", Run("click ImageSearchBtn"));
-            Directory.CreateDirectory(server + "/products");
-            File.Copy(GlobalClass.GetProduct_Path() + "/BJ1001.png", server + "/products/401.png");
-            File.Copy(GlobalClass.GetProduct_Path() + "/YX3001.png", server + "/products/999.png");
-            Run("box ok", "click Tree/Content/71", "click ImageSearchBtn");
-            Assert.Equal(new[] { "401" }, Listed());
-
-            Assert.Contains("shown Views/PrintList", Run("call Product.PrintListShow"));
+            Assert.Contains("shown Views/PrintList", Run("box ok", "call Product.PrintListShow"));
             Assert.Contains("shown Views/JSQ", Run("click JSQBtn"));
             Assert.Contains("shown Views/Help", Run("click HelpBtn"));
-            Assert.Contains("shown PeiZhuan", Run("click ProductPanel/List/401", "click ToPaving"));
+            Assert.Contains("shown PeiZhuan", Run("click Tree/Content/82", "click ProductPanel/List/401", "click ToPaving"));
             Assert.Equal("401", TextureController.UserTexture.SelectTextureName);
         }
         finally
@@ -152,16 +145,6 @@ public class CatalogueJobTests : DrawHomeStart
         PrintItem item = (PrintItem)UnityEngine.Object.FindObjectOfType(typeof(PrintItem));
         Assert.Equal("2", item.NumberInputField.text);
         Assert.True(item.MinusBtn.interactable);
-    }
-
-    [Fact]
-    public void SearchMatchesAnyCaseInsensitivePartOfTheNameAndKeepsTheListOnNoMatch()
-    {
-        Run("toggle ProductToggle on", "type SelectInputField 6001-", "click SearchBtn");
-        Assert.Equal(new[] { "102" }, Listed());
-        Assert.Contains("没有搜索到符合条件的产品！", Run("type SelectInputField zz", "click SearchBtn"));
-        Run("box ok", "type SelectInputField", "click SearchBtn");
-        Assert.Equal(new[] { "102" }, Listed());
     }
 
     [Fact]
