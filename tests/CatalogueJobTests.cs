@@ -64,11 +64,15 @@ public class CatalogueJobTests : DrawHomeStart
         try
         {
             Run("call UserDataHelper.Role 1", "toggle ProductToggle on", "click ProductPanel/List/101");
-            Assert.Contains("二维码保存成功", Run("click SaveQR"));
+            // With no camera frame the scan polls until its view is closed; it then ends, so the QR image saved next is not read.
+            Assert.Contains("hidden Views/QR", Run("click QRButton", "click QR/Close"));
+            Assert.Contains("二维码保存成功", Run("click SaveQR", "frames 30"));
             Assert.True(File.Exists(folder + "/FG6001.jpg"));
+            Assert.Equal("", Product.Init.SelectInputField.text);
             string order = Run("click AddOrder");
             Assert.Contains("text Views/ItemOrder/Product: FG6001", order);
             Assert.Contains("shown Views/ItemOrder", order);
+            Assert.Contains("hidden Views/ItemOrder", Run("click ItemOrder/Close"));
             Run("click Content/Back");
 
             // The saved QR image, shown to the camera, searches by that product's name.
@@ -85,9 +89,11 @@ public class CatalogueJobTests : DrawHomeStart
             Assert.Equal(new[] { "201" }, Listed());
 
             Assert.Contains("检索错误", Run("click ImageSearchBtn"));
-            Assert.Contains("shown Views/PrintList", Run("box ok", "call Product.PrintListShow"));
-            Assert.Contains("shown Views/JSQ", Run("click JSQBtn"));
-            Assert.Contains("shown Views/Help", Run("click HelpBtn"));
+            Assert.Contains("hidden Views/PrintList", Run("box ok", "call Product.PrintListShow", "click PrintList/Close"));
+            Assert.Contains("hidden Views/JSQ", Run("click JSQBtn", "click JSQ/Close"));
+            Run("click HelpBtn");
+            Assert.NotNull(GameObject.Find("Help/ProductHelp").GetComponent<Image>().sprite);
+            Assert.Contains("hidden Views/Help", Run("click ProductHelp/Close"));
             Assert.Contains("shown PeiZhuan", Run("click Tree/Content/82", "click ProductPanel/List/401", "click ToPaving"));
             Assert.Equal("401", TextureController.UserTexture.SelectTextureName);
         }
@@ -152,10 +158,18 @@ public class CatalogueJobTests : DrawHomeStart
     {
         Run("toggle ProductToggle on", "click ProductPanel/List/101");
         Assert.True(GameObject.Find("Content/Image/Images") != null);
-        Assert.Contains("shown Views/ImageList", Run("click Content/Image"));
+        Assert.Contains("ImageList/Caption: 产品编号：FG6001", Run("click Content/Image"));
+        Image shown = GameObject.Find("ImageList/Image").GetComponent<Image>();
+        bool Shows(string file) => shown.sprite.texture.GetPixels32().SequenceEqual(ImageTool.LoadTexture2DByPath(GlobalClass.GetProduct_Path() + "/" + file, false).GetPixels32());
+        Assert.True(Shows("FG6001.png"));
+        Run("click ImageList/Next");
+        Assert.True(Shows("FG6001_2.png"));
+        Run("click ImageList/Previous");
+        Assert.True(Shows("FG6001.png"));
+        Assert.Contains("hidden Views/ImageList", Run("click ImageList/Close"));
         string single = Run("click Content/Back", "click Tree/Content/72", "click ProductPanel/List/201");
         Assert.Contains("hidden Catalogue/Content/Image/Images", single);
-        Assert.Contains("shown Views/ShowProduct", Run("click Content/Image"));
+        Assert.Contains("hidden Views/ShowProduct", Run("click Content/Image", "click ShowProduct/Close"));
     }
 
     [Fact]

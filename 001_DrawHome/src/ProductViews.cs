@@ -5,7 +5,7 @@ using System;
 using System.IO;
 using System.Xml;
 
-// 图片列表查看(显示startIndex项)
+// 图片列表查看(从startIndex项开始，上一张/下一张翻看)
 public class uguiShowImageList : MonoBehaviour
 {
     public class ImageItem
@@ -24,6 +24,8 @@ public class uguiShowImageList : MonoBehaviour
     public GameObject Panel;
     public Image ShowImage;
     public Text Caption;
+    private ArrayList Items;
+    private int Index;
 
     void Awake()
     {
@@ -32,10 +34,21 @@ public class uguiShowImageList : MonoBehaviour
 
     public static void Show(ArrayList items, int startIndex)
     {
-        ImageItem item = (ImageItem)items[startIndex];
-        Init.ShowImage.sprite = ImageTool.LoadSpritByPath(item.ImagePath, true);
-        Init.Caption.text = item.Caption;
+        Init.Items = items;
+        Init.Index = startIndex;
+        Init.Turn(0);
         Init.Panel.SetActive(true);
+    }
+
+    /// <summary>
+    /// 翻看：step为1显示下一张，-1显示上一张(首尾相接)
+    /// </summary>
+    public void Turn(int step)
+    {
+        Index = (Index + step + Items.Count) % Items.Count;
+        ImageItem item = (ImageItem)Items[Index];
+        ShowImage.sprite = ImageTool.LoadSpritByPath(item.ImagePath, true);
+        Caption.text = item.Caption;
     }
 }
 
