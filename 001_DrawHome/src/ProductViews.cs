@@ -73,11 +73,16 @@ public class uguiShowProduct : MonoBehaviour
     }
 }
 
-// 计算器
+// 计算器：铺贴的长、宽(米)与瓷砖的长、宽(毫米)得出所需瓷砖数
 public class JSQView : MonoBehaviour
 {
     public static JSQView Init;
     public GameObject Panel;
+    public InputField LengthField;                      //长(米)
+    public InputField WidthField;                       //宽(米)
+    public InputField TileLengthField;                  //瓷砖长(毫米)
+    public InputField TileWidthField;                   //瓷砖宽(毫米)
+    public Text ResultText;                             //所需瓷砖数
 
     void Awake()
     {
@@ -87,6 +92,22 @@ public class JSQView : MonoBehaviour
     public static void Show()
     {
         Init.Panel.SetActive(true);
+    }
+
+    /// <summary>
+    /// 计算：每边整块瓷砖(向上取整)，长边块数×宽边块数
+    /// </summary>
+    public void Calculate_Click()
+    {
+        decimal length, width, tileLength, tileWidth;
+        ResultText.text = string.Empty;
+        if (!decimal.TryParse(LengthField.text, out length) || !decimal.TryParse(WidthField.text, out width)
+            || !decimal.TryParse(TileLengthField.text, out tileLength) || !decimal.TryParse(TileWidthField.text, out tileWidth))
+        {
+            UguiMessageBox.Show("提示", "请输入正确的数字");
+            return;
+        }
+        ResultText.text = (Math.Ceiling(length * 1000 / tileLength) * Math.Ceiling(width * 1000 / tileWidth)).ToString();
     }
 }
 
