@@ -84,6 +84,10 @@ public class CatalogueJobTests : DrawHomeStart
             string favourites = Run("box ok", "call UserDataHelper.Loginway 1", "click FavoritesBtn");
             Assert.Contains("Views/Favorites/List/201/Text: PG8001", favourites);
             Assert.DoesNotContain("Favorites/List/101", favourites);
+            string favourite = Run("click Favorites/List/201");
+            Assert.Contains("ProducnName: PG8001", favourite);
+            Assert.Contains("ProductSize: 800x800", favourite);
+            Assert.Contains("hidden Views/Favorites", Run("click Content/Back", "click FavoritesBtn", "click Favorites/Close"));
 
             Run("click ASRBtn", "click SearchBtn");
             Assert.Equal(new[] { "201" }, Listed());

@@ -152,7 +152,7 @@ public class Product : MonoBehaviour{
     /// <summary>
     /// 点击某个产品
     /// </summary>
-    private void Product_Click(Button Btn){
+    public void Product_Click(Button Btn){
         ProductPanelObjcet.gameObject.SetActive(false);
         ProductContent.SetActive(true);
         StartCoroutine(CreatProductContent(Btn.name));

@@ -86,6 +86,18 @@ public class ProductFavorites : MonoBehaviour
         Init = this;
     }
 
+    void Start()
+    {
+        Page.Item_Click += Item_Click;
+    }
+
+    // 点击收藏的产品：关闭收藏列表，显示该产品的详细内容
+    private void Item_Click(Button Btn)
+    {
+        Panel.SetActive(false);
+        Product.Init.Product_Click(Btn);
+    }
+
     public static void Show(ArrayList favorites)
     {
         ArrayList products = new ArrayList();
