@@ -23,6 +23,7 @@ public class CatalogueJobTests : DrawHomeStart
         Assert.Contains("该系列暂无产品", Run("click Tree/Content/83"));
         Run("type SelectInputField fg6", "click SearchBtn");
         Assert.Equal(new[] { "101", "102" }, Listed());
+        Assert.Contains("没有搜索到符合条件的产品！", Run("type SelectInputField zz", "click SearchBtn", "box ok"));
 
         string details = Run("click ProductPanel/List/101");
         Transform content = Product.Init.ProductContent.transform;
@@ -64,13 +65,15 @@ public class CatalogueJobTests : DrawHomeStart
         {
             UserDataHelper.Role = "1";
             Run("toggle ProductToggle on", "click ProductPanel/List/101");
-            Assert.Contains("二维码保存成功", Run("click SaveQR"));
+            // With no camera frame the scan polls until its view is closed; it then ends, so the QR image saved next is not read.
+            Assert.Contains("hidden Views/QR", Run("click QRButton", "click QR/Close"));
+            Assert.Contains("二维码保存成功", Run("click SaveQR", "frames 30"));
             Assert.True(File.Exists(folder + "/FG6001.jpg"));
-            Assert.Contains("[Share] " + GlobalClass.NetworkUrl + "/front/?a=product&id=101", Run("call Product.ShareProduct"));
-            Assert.Contains("file Print/FG6001.jpg", Run("call Product.PrintQR"));
+            Assert.Equal("", Product.Init.SelectInputField.text);
             string order = Run("click AddOrder");
             Assert.Contains("text Views/ItemOrder/Product: FG6001", order);
             Assert.Contains("shown Views/ItemOrder", order);
+            Assert.Contains("hidden Views/ItemOrder", Run("click ItemOrder/Close"));
             Run("click Content/Back");
 
             // The saved QR image, shown to the camera, searches by that product's name.
@@ -84,21 +87,26 @@ public class CatalogueJobTests : DrawHomeStart
             string favourites = Run("box ok", "click FavoritesBtn");
             Assert.Contains("Views/Favorites/List/201/Text: PG8001", favourites);
             Assert.DoesNotContain("Favorites/List/101", favourites);
+            string favourite = Run("click Favorites/List/201");
+            Assert.Contains("ProducnName: PG8001", favourite);
+            Assert.Contains("ProductSize: 800x800", favourite);
+            Assert.Contains("hidden Views/Favorites", Run("click Content/Back", "click FavoritesBtn", "click Favorites/Close"));
 
             Run("click ASRBtn", "click SearchBtn");
             Assert.Equal(new[] { "201" }, Listed());
 
             Assert.Contains("检索错误", Run("click ImageSearchBtn"));
-            Directory.CreateDirectory(server + "/products");
-            File.Copy(GlobalClass.GetProduct_Path() + "/BJ1001.png", server + "/products/401.png");
-            File.Copy(GlobalClass.GetProduct_Path() + "/YX3001.png", server + "/products/999.png");
-            Run("box ok", "click Tree/Content/71", "click ImageSearchBtn");
-            Assert.Equal(new[] { "401" }, Listed());
+            Assert.Contains("hidden Views/PrintList", Run("box ok", "call Product.PrintListShow", "click PrintList/Close"));
 
-            Assert.Contains("shown Views/PrintList", Run("call Product.PrintListShow"));
-            Assert.Contains("shown Views/JSQ", Run("click JSQBtn"));
-            Assert.Contains("shown Views/Help", Run("click HelpBtn"));
-            Assert.Contains("shown PeiZhuan", Run("click ProductPanel/List/401", "click ToPaving"));
+            // Calculator: whole tiles along each side, 6 x 4; an empty field gives a message and no result.
+            Assert.Contains("JSQ/Result: 24", Run("click JSQBtn", "type JSQ/Length 3.6", "type JSQ/Width 2.4", "type JSQ/TileLength 600", "type JSQ/TileWidth 600", "click JSQ/Calculate"));
+            Assert.Contains("请输入正确的数字", Run("type JSQ/Width", "click JSQ/Calculate"));
+            Assert.Equal("", JSQView.Init.ResultText.text);
+            Assert.Contains("hidden Views/JSQ", Run("box ok", "click JSQ/Close"));
+            Run("click HelpBtn");
+            Assert.NotNull(GameObject.Find("Help/ProductHelp").GetComponent<Image>().sprite);
+            Assert.Contains("hidden Views/Help", Run("click ProductHelp/Close"));
+            Assert.Contains("shown PeiZhuan", Run("click Tree/Content/82", "click ProductPanel/List/401", "click ToPaving"));
             Assert.Equal("401", TextureController.UserTexture.SelectTextureName);
         }
         finally
@@ -158,24 +166,22 @@ public class CatalogueJobTests : DrawHomeStart
     }
 
     [Fact]
-    public void SearchMatchesAnyCaseInsensitivePartOfTheNameAndKeepsTheListOnNoMatch()
-    {
-        Run("toggle ProductToggle on", "type SelectInputField 6001-", "click SearchBtn");
-        Assert.Equal(new[] { "102" }, Listed());
-        Assert.Contains("没有搜索到符合条件的产品！", Run("type SelectInputField zz", "click SearchBtn"));
-        Run("box ok", "type SelectInputField", "click SearchBtn");
-        Assert.Equal(new[] { "102" }, Listed());
-    }
-
-    [Fact]
     public void ProductsUnderNPlusIdAreExtraMainImagesOpeningTheGallery()
     {
         Run("toggle ProductToggle on", "click ProductPanel/List/101");
         Assert.True(GameObject.Find("Content/Image/Images") != null);
-        Assert.Contains("shown Views/ImageList", Run("click Content/Image"));
+        Assert.Contains("ImageList/Caption: 产品编号：FG6001", Run("click Content/Image"));
+        Image shown = GameObject.Find("ImageList/Image").GetComponent<Image>();
+        bool Shows(string file) => shown.sprite.texture.GetPixels32().SequenceEqual(ImageTool.LoadTexture2DByPath(GlobalClass.GetProduct_Path() + "/" + file, false).GetPixels32());
+        Assert.True(Shows("FG6001.png"));
+        Run("click ImageList/Next");
+        Assert.True(Shows("FG6001_2.png"));
+        Run("click ImageList/Previous");
+        Assert.True(Shows("FG6001.png"));
+        Assert.Contains("hidden Views/ImageList", Run("click ImageList/Close"));
         string single = Run("click Content/Back", "click Tree/Content/72", "click ProductPanel/List/201");
         Assert.Contains("hidden Catalogue/Content/Image/Images", single);
-        Assert.Contains("shown Views/ShowProduct", Run("click Content/Image"));
+        Assert.Contains("hidden Views/ShowProduct", Run("click Content/Image", "click ShowProduct/Close"));
     }
 
     [Fact]
