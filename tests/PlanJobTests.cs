@@ -60,6 +60,7 @@ public class PlanJobTests : DrawHomeStart, System.IDisposable
         Assert.Contains("shown OrderPanel", order);
         Assert.Contains("hidden PeiZhuan", order);
         Assert.Matches(@"text OrderPanel/Plan: A001\w+ \| A001", order);
+        Assert.Contains("hidden OrderPanel", Run("click OrderPanel/Close"));
     }
 
     [Fact]

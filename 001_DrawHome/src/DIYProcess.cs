@@ -2,7 +2,9 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 
-// DIY界面
+/// <summary>
+/// DIY界面
+/// </summary>
 public class DIYProcess : MonoBehaviour
 {
     public static DIYProcess Init;
@@ -19,7 +21,9 @@ public class DIYProcess : MonoBehaviour
         DIYProcessToggle.onValueChanged.AddListener((bool isOn) => DIYPanel.SetActive(isOn));
     }
 
-    // 保存为用户产品(以图片名为编号和名称，尺寸取图片大小)，刷新产品目录
+    /// <summary>
+    /// 保存为用户产品(以图片名为编号和名称，尺寸取图片大小)，刷新产品目录
+    /// </summary>
     public void UpLoadImage(Texture2D texture)
     {
         EditProduct.SaveUserProduct(texture.name, texture.name, texture.width + "x" + texture.height, texture);
@@ -28,7 +32,9 @@ public class DIYProcess : MonoBehaviour
     }
 }
 
-// 图片变换：显示图片，确定后原样传回
+/// <summary>
+/// 图片变换：显示图片，确定后原样传回
+/// </summary>
 public class TransFormController : MonoBehaviour
 {
     public static TransFormController Init;
@@ -58,8 +64,10 @@ public class TransFormController : MonoBehaviour
     }
 }
 
-// 按摆放类型生成镜像拼接图：水平为上下两块，垂直为左右两块，全部为四块；
-// horizontal/vertical为每块所取原图宽/高的比例(从接缝处量起)，结果缩放到size
+/// <summary>
+/// 按摆放类型生成镜像拼接图：水平为上下两块，垂直为左右两块，全部为四块；
+/// horizontal/vertical为每块所取原图宽/高的比例(从接缝处量起)，结果缩放到size
+/// </summary>
 public static class DIYProcessApplyTexture
 {
     public static void ShowAlignment(Texture2D original, Vector2 size, AlignmentController.AlignmentType type, float horizontal, float vertical, Action<Texture2D> onResult)

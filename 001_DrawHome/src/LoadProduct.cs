@@ -3,15 +3,23 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
 
-//铺贴界面的产品列表：产品系列、保存的组合(ZDYHP)或转角波打线(ZJBDX)；点击选择贴图去铺贴
+/// <summary>
+/// 铺贴界面的产品列表：产品系列、保存的组合(ZDYHP)或转角波打线(ZJBDX)；点击选择贴图去铺贴
+/// </summary>
 public class LoadProduct : MonoBehaviour
 {
     public static LoadProduct LoadProductObject;
-    //产品库中选择去铺贴的产品
+    /// <summary>
+    /// 产品库中选择去铺贴的产品
+    /// </summary>
     public static string ProductId;
-    //public、yaoxian、beijingqiang 或组合铺贴的种类
+    /// <summary>
+    /// public、yaoxian、beijingqiang 或组合铺贴的种类
+    /// </summary>
     public string ProductType = "public";
-    //当前打开的系列
+    /// <summary>
+    /// 当前打开的系列
+    /// </summary>
     public string XilieName = string.Empty;
     public RectTransform ProductList;
 
@@ -20,7 +28,9 @@ public class LoadProduct : MonoBehaviour
         LoadProductObject = this;
     }
 
-    //系列按钮，按钮名称为系列ID或 ZDYHP、ZJBDX
+    /// <summary>
+    /// 系列按钮，按钮名称为系列ID或 ZDYHP、ZJBDX
+    /// </summary>
     public void Xilie_ValueChange(Toggle Tog)
     {
         if (Tog.isOn)
@@ -74,7 +84,9 @@ public class LoadProduct : MonoBehaviour
         return item.GetComponent<Button>();
     }
 
-    //选择产品：尺寸取产品尺寸中的前两个数字(mm)
+    /// <summary>
+    /// 选择产品：尺寸取产品尺寸中的前两个数字(mm)
+    /// </summary>
     public void SelectProduct(string id)
     {
         ProductData data = GlobalClass.Products[id];
@@ -84,7 +96,9 @@ public class LoadProduct : MonoBehaviour
         TextureController.UserTexture.SetSelectTexture(ImageTool.LoadTexture2DByPath(data.PavPath, false), int.Parse(size[0].Value), int.Parse(size[1].Value));
     }
 
-    //选择保存的组合图片，名称与保存时的 "组合铺贴@模型@产品@种类" 一致
+    /// <summary>
+    /// 选择保存的组合图片，名称与保存时的 "组合铺贴@模型@产品@种类" 一致
+    /// </summary>
     void SelectFile(string file, string name)
     {
         Texture2D tex = ImageTool.LoadTexture2DByPath(file, false);

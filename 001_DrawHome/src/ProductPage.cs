@@ -4,7 +4,9 @@ using System;
 using System.IO;
 using System.Collections;
 
-// 产品列表(项为预设"Prefabs/ProductItem"：按钮名为产品ID，子物体Image、Text)
+/// <summary>
+/// 产品列表(项为预设"Prefabs/ProductItem"：按钮名为产品ID，子物体Image、Text)
+/// </summary>
 public class ProductPage : MonoBehaviour
 {
     public delegate void ItemClickEventHandler(Button Btn);
@@ -30,7 +32,9 @@ public class ProductPage : MonoBehaviour
     }
 }
 
-// 选择产品：点击产品依次选入(最多count个)，确定后回调
+/// <summary>
+/// 选择产品：点击产品依次选入(最多count个)，确定后回调
+/// </summary>
 public class ProductViewer : MonoBehaviour
 {
     public static ProductViewer Init;
@@ -74,7 +78,9 @@ public class ProductViewer : MonoBehaviour
     }
 }
 
-// 收藏列表
+/// <summary>
+/// 收藏列表
+/// </summary>
 public class ProductFavorites : MonoBehaviour
 {
     public static ProductFavorites Init;
@@ -91,7 +97,9 @@ public class ProductFavorites : MonoBehaviour
         Page.Item_Click += Item_Click;
     }
 
-    // 点击收藏的产品：关闭收藏列表，显示该产品的详细内容
+    /// <summary>
+    /// 点击收藏的产品：关闭收藏列表，显示该产品的详细内容
+    /// </summary>
     private void Item_Click(Button Btn)
     {
         Panel.SetActive(false);

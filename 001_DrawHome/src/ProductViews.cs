@@ -5,7 +5,9 @@ using System;
 using System.IO;
 using System.Xml;
 
-// 图片列表查看(从startIndex项开始，上一张/下一张翻看)
+/// <summary>
+/// 图片列表查看(从startIndex项开始，上一张/下一张翻看)
+/// </summary>
 public class uguiShowImageList : MonoBehaviour
 {
     public class ImageItem
@@ -52,7 +54,9 @@ public class uguiShowImageList : MonoBehaviour
     }
 }
 
-// 查看单张大图
+/// <summary>
+/// 查看单张大图
+/// </summary>
 public class uguiShowProduct : MonoBehaviour
 {
     public static uguiShowProduct Init;
@@ -73,7 +77,9 @@ public class uguiShowProduct : MonoBehaviour
     }
 }
 
-// 计算器：铺贴的长、宽(米)与瓷砖的长、宽(毫米)得出所需瓷砖数
+/// <summary>
+/// 计算器：铺贴的长、宽(米)与瓷砖的长、宽(毫米)得出所需瓷砖数
+/// </summary>
 public class JSQView : MonoBehaviour
 {
     public static JSQView Init;
@@ -111,7 +117,9 @@ public class JSQView : MonoBehaviour
     }
 }
 
-// 帮助：Panel下与帮助名同名的子物体显示
+/// <summary>
+/// 帮助：Panel下与帮助名同名的子物体显示
+/// </summary>
 public class HelpController : MonoBehaviour
 {
     public static HelpController Init;
@@ -133,7 +141,9 @@ public class HelpController : MonoBehaviour
     }
 }
 
-// 打印列表
+/// <summary>
+/// 打印列表
+/// </summary>
 public class PrintListController : MonoBehaviour
 {
     public static PrintListController Init;
@@ -150,7 +160,9 @@ public class PrintListController : MonoBehaviour
     }
 }
 
-// 发起订单
+/// <summary>
+/// 发起订单
+/// </summary>
 public class ItemOrderController : MonoBehaviour
 {
     public static ItemOrderController Init;
@@ -171,7 +183,9 @@ public class ItemOrderController : MonoBehaviour
     }
 }
 
-// 主菜单
+/// <summary>
+/// 主菜单
+/// </summary>
 public class MenuController : MonoBehaviour
 {
     public static MenuController Init;
@@ -183,7 +197,9 @@ public class MenuController : MonoBehaviour
         Init = this;
     }
 
-    // 进入铺贴界面(产品为LoadProduct.ProductId)
+    /// <summary>
+    /// 进入铺贴界面(产品为LoadProduct.ProductId)
+    /// </summary>
     public void SelectPeiZhuan()
     {
         PeiZhuanToggle.isOn = true;
@@ -191,13 +207,17 @@ public class MenuController : MonoBehaviour
     }
 }
 
-// 免费用户产品编辑：名称、尺寸与相册图片存为"我的产品"(用户产品目录下的ProductData.xml)，再刷新产品目录
+/// <summary>
+/// 免费用户产品编辑：名称、尺寸与相册图片存为"我的产品"(用户产品目录下的ProductData.xml)，再刷新产品目录
+/// </summary>
 public class EditProduct : MonoBehaviour
 {
     public InputField NameField;
     public InputField SizeField;
 
-    // 没有用户自己添加的产品
+    /// <summary>
+    /// 没有用户自己添加的产品
+    /// </summary>
     public static bool IsAllDefault
     {
         get

@@ -5,7 +5,9 @@ using System.IO;
 using System.Collections;
 using System.Collections.Generic;
 
-// 二维码生成与识别(ZXing.Net)
+/// <summary>
+/// 二维码生成与识别(ZXing.Net)
+/// </summary>
 public static class QRTool
 {
     public static Texture2D CreatQRTextureForString(string text)
@@ -32,7 +34,9 @@ public static class QRTool
         return texture;
     }
 
-    // 识别贴图中的二维码，没有则返回null
+    /// <summary>
+    /// 识别贴图中的二维码，没有则返回null
+    /// </summary>
     public static string ReadStringForQRTexture(Texture2D texture)
     {
         int w = texture.width;
@@ -55,8 +59,10 @@ public static class QRTool
     }
 }
 
-// 扫一扫：每0.5秒取一帧相机画面识别二维码，识别到后关闭并回调
-// Camera stand-in: a frame is the image file named by DRAWHOME_CAMERA_IMAGE (no file, no frame).
+/// <summary>
+/// 扫一扫：每0.5秒取一帧相机画面识别二维码，识别到后关闭并回调
+/// Camera stand-in: a frame is the image file named by DRAWHOME_CAMERA_IMAGE (no file, no frame).
+/// </summary>
 public class QRViewer : MonoBehaviour
 {
     public static QRViewer Init;
@@ -102,7 +108,9 @@ public class QRViewer : MonoBehaviour
     }
 }
 
-// 生成二维码图片：白底四周留边。没有字体渲染，标题只作为贴图名称
+/// <summary>
+/// 生成二维码图片：白底四周留边。没有字体渲染，标题只作为贴图名称
+/// </summary>
 public static class CreateImageView
 {
     public static void Creat(Texture2D qrTexture, string title, Action<Texture2D> onCreated)
