@@ -15,7 +15,7 @@ class PopupScript : WebUIScript
     protected override void OnShowCreatedWebView(WebUIComponent sender, ShowCreatedWebViewEventArgs e)
     {
         if (e.TargetURL.Host != "127.0.0.1") base.OnShowCreatedWebView(sender, e);
-        Console.WriteLine("W4: " + sender.name + " opens " + e.TargetURL + ": " + (e.Cancel ? "refused" : "shown"));
+        Console.WriteLine("W4: " + e.TargetURL + " " + (e.Cancel ? "refused" : "shown"));
     }
 }
 
@@ -27,60 +27,52 @@ static class Program
         var mesh = new GameObject("Screen").AddComponent<MeshRenderer>();
         mesh.material = new Material(Shader.Find("Unlit/Texture"));
         mesh.gameObject.AddComponent<BoxCollider>().size = new Vector3(4, 2.5f, 0);
-        var screen = View(mesh.gameObject, 320, 200);
+        var screen = View(mesh.gameObject, 320);
         mesh.gameObject.AddComponent<PopupScript>();
         var image = new GameObject("Panel").AddComponent<RawImage>();
         image.transform.position = new Vector3(Screen.width / 2, Screen.height / 2, 0);
-        var panel = View(image.gameObject, 100, 100);
+        var panel = View(image.gameObject, 100);
 
         Player.Frame();
-        Console.WriteLine("W1: WebCore live " + WebCore.IsLive + "; W5: Screen shows the start image " + Size(mesh.material.mainTexture));
+        Console.WriteLine("W1: WebCore live " + WebCore.IsLive + "; W5: start image " + mesh.material.mainTexture.width);
         Player.RunUntil(() => mesh.material.mainTexture == screen.Surface.Texture && image.texture == panel.Surface.Texture, 100);
-        Console.WriteLine("W2: Screen shows its page " + Size(mesh.material.mainTexture) + ", Panel its page " + Size(image.texture));
+        Console.WriteLine("W2: pages shown " + mesh.material.mainTexture.width + ", " + image.texture.width + " wide");
 
-        Mouse(900, 500, "Screen only");
-        Mouse(1000, 580, "Panel, in front of Screen");
+        foreach (int x in new[] { 900, 1000 })
+        {
+            Player.MousePosition = new Vector3(x, 580, 0);
+            Player.Frames(2);
+            Console.WriteLine("W3: mouse on " + (x < 960 ? "Screen only" : "Panel, in front of Screen") + ": cursor " + (Player.CursorTexture ? "hand at " + Player.CursorHotspot : "system"));
+        }
         foreach (int button in new[] { 0, 1 })
         {
             Player.SetMouseButton(button, true);
             Player.Frame();
-            string down = Held(panel) + ", " + Held(screen);
+            Console.WriteLine("W3: button " + button + " down: Panel holds " + string.Join(", ", panel.WebView.Held) + ", Screen " + screen.WebView.Held.Count);
             Player.SetMouseButton(button, false);
             Player.Frame();
-            Console.WriteLine("W3: button " + button + " down: " + down + "; up: " + Held(panel));
         }
         var px = panel.Surface.Texture.GetPixels32();
         Player.SendKey(KeyCode.DownArrow);
         Player.Frame();
-        Console.WriteLine("W3: Down scrolls the clicked Panel: " + !px.SequenceEqual(panel.Surface.Texture.GetPixels32()));
+        Console.WriteLine("W3: up, " + panel.WebView.Held.Count + " held; Down scrolls Panel: " + !px.SequenceEqual(panel.Surface.Texture.GetPixels32()));
 
         screen.WebView.CreatePopup("popup.html");
         screen.WebView.CreatePopup("http://ads.example/");
-        string png = Path.Combine(Path.GetTempPath(), "webview-example.png");
-        Console.WriteLine("W2: saved " + png + " " + screen.Surface.SaveToPNG(png) + ", .jpg " + screen.Surface.SaveToJPEG(Path.ChangeExtension(png, ".jpg"), 80));
+        string file = Path.Combine(Path.GetTempPath(), "webview-example");
+        Console.WriteLine("W2: saved " + file + ".png " + screen.Surface.SaveToPNG(file + ".png") + ", .jpg " + screen.Surface.SaveToJPEG(file + ".jpg", 80));
 
         Player.Quit();
         Player.Frame();
         Console.WriteLine("W1: quit: WebCore live " + WebCore.IsLive + ", helper " + (GameObject.Find("WebCoreHelperInstance") != null));
     }
 
-    static WebUIComponent View(GameObject g, int width, int height)
+    static WebUIComponent View(GameObject g, int width)
     {
         var web = g.AddComponent<WebUIComponent>();
         web.width = width;
-        web.height = height;
+        web.height = 200;
         web.source = "http://127.0.0.1/" + g.name + ".html";
         return web;
     }
-
-    static void Mouse(int x, int y, string over)
-    {
-        Player.MousePosition = new Vector3(x, y, 0);
-        Player.Frames(2);
-        Console.WriteLine("W3: mouse on " + over + ": cursor " + (Player.CursorTexture ? "hand at " + Player.CursorHotspot : "system"));
-    }
-
-    static string Held(WebUIComponent web) { return web.name + " holds [" + string.Join(", ", web.WebView.Held) + "]"; }
-
-    static string Size(Texture t) { return t.width + "x" + t.height; }
 }
