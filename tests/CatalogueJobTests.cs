@@ -98,9 +98,10 @@ public class CatalogueJobTests : DrawHomeStart
             Assert.Contains("检索错误", Run("click ImageSearchBtn"));
             Assert.Contains("hidden Views/PrintList", Run("box ok", "call Product.PrintListShow", "click PrintList/Close"));
 
-            // Calculator: whole tiles along each side, 6 x 4; an empty field gives a message and no result.
+            // Calculator: whole tiles along each side, 6 x 4; an empty field or a zero tile size gives a message and no result.
             Assert.Contains("JSQ/Result: 24", Run("click JSQBtn", "type JSQ/Length 3.6", "type JSQ/Width 2.4", "type JSQ/TileLength 600", "type JSQ/TileWidth 600", "click JSQ/Calculate"));
             Assert.Contains("请输入正确的数字", Run("type JSQ/Width", "click JSQ/Calculate"));
+            Assert.Contains("请输入正确的数字", Run("box ok", "type JSQ/Width 2.4", "type JSQ/TileLength 0", "click JSQ/Calculate"));
             Assert.Equal("", JSQView.Init.ResultText.text);
             Assert.Contains("hidden Views/JSQ", Run("box ok", "click JSQ/Close"));
             Run("click HelpBtn");

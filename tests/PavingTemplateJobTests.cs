@@ -70,7 +70,7 @@ public class PavingTemplateJobTests : DrawHomeStart
     public void TemplateResultKeepsAProductNameThatAlreadyHoldsTags()
     {
         string paved = Run("click CombinationBtn", "click Huapian/hp01", "type SizeAndType/Width/WidthInputField 40", "type SizeAndType/Height/HeightInputField 40",
-            "click Huapian/Save", "click Templates/cg02", "surface Wall1");
+            "click Preview/Save", "click Templates/cg02", "surface Wall1");
         Assert.Contains("surface Wall1: 组合铺贴@hp01@tile1$tile2@public tiling (12.500, 25.000)", paved);
     }
 
@@ -78,7 +78,7 @@ public class PavingTemplateJobTests : DrawHomeStart
     public void D10_CombinationSlotsTakeProductsAndSaveThePieceImages()
     {
         string single = Run("toggle Xilie/71 on", "click FG6001", "click CombinationBtn", "click Huapian/hp01", "click Zjbdx/zjbdx01", "click Huapian/hp01", "toggle ButtonList/1 on",
-            "click Huapian/Change", "type SizeAndType/Width/WidthInputField 400", "type SizeAndType/Height/HeightInputField 300", "click Huapian/Save", "surface Wall1");
+            "click Huapian/Change", "type SizeAndType/Width/WidthInputField 400", "type SizeAndType/Height/HeightInputField 300", "click Preview/Save", "surface Wall1");
         Assert.Contains("text PeiZhuan/CombinationPanel/ButtonList/1/Number: 2", single);
         Assert.DoesNotContain("ButtonList/2/", single);
         Assert.Contains("file ZDYHP/hp01@tile1$101@public.jpg", single);
@@ -86,7 +86,7 @@ public class PavingTemplateJobTests : DrawHomeStart
         Assert.Equal((400, 300), (piece.width, piece.height));
         Assert.Contains("surface Wall1: 组合铺贴@hp01@tile1$101@public tiling", single);
 
-        string corner = Run("click CombinationBtn", "click Zjbdx/zjbdx01", "click Huapian/hp01", "click Zjbdx/zjbdx01", "click Zjbdx/Select", "click Viewer/List/102", "click Viewer/List/201", "click Viewer/Ok", "click Zjbdx/Save");
+        string corner = Run("click CombinationBtn", "click Zjbdx/zjbdx01", "click Huapian/hp01", "click Zjbdx/zjbdx01", "click Zjbdx/Select", "click Viewer/List/102", "click Viewer/List/201", "click Viewer/Ok", "click ZjBdxPanel/Save");
         Assert.Contains("file ZJBDX/zj01@102$201.jpg", corner);
         Texture2D border = Image(GlobalClass.GetZJBDX_Path() + "/bdx01@102$201.jpg");
         Assert.Equal((800, 200), (border.width, border.height));
@@ -94,6 +94,7 @@ public class PavingTemplateJobTests : DrawHomeStart
         Run("click CombinationBtn", "click Zjbdx/Clear");
         Assert.Equal(0, GameObject.Find("ButtonList").transform.childCount);
         Assert.Equal(0, PublicModeClass.UserMode.ZhuanjiaoCamera.childCount);
+        Assert.Null(GameObject.Find("Preview/Save") ?? GameObject.Find("ZjBdxPanel/Save"));
     }
 
     [Fact]

@@ -108,7 +108,8 @@ public class JSQView : MonoBehaviour
         decimal length, width, tileLength, tileWidth;
         ResultText.text = string.Empty;
         if (!decimal.TryParse(LengthField.text, out length) || !decimal.TryParse(WidthField.text, out width)
-            || !decimal.TryParse(TileLengthField.text, out tileLength) || !decimal.TryParse(TileWidthField.text, out tileWidth))
+            || !decimal.TryParse(TileLengthField.text, out tileLength) || !decimal.TryParse(TileWidthField.text, out tileWidth)
+            || tileLength <= 0 || tileWidth <= 0)
         {
             UguiMessageBox.Show("提示", "请输入正确的数字");
             return;
