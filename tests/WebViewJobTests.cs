@@ -51,6 +51,11 @@ public class WebViewJobTests : WebViewScene
         Player.Frame();
         Assert.True(manual == null);
 
+        // WebCore stopped and started again in the same session gets a helper that ticks again.
+        WebCore.Shutdown();
+        Player.Frame();
+        Loaded(View("Again", "http://127.0.0.1/two"));
+
         Player.Quit();
         Player.Frame();
         Assert.False(WebCore.IsLive);

@@ -26,6 +26,13 @@ namespace Awesomium.Unity {
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         protected override void OnDispose() {
+            if (this.pixelsHandle.IsAllocated) {
+                this.pixelsHandle.Free();
+            }
+            if (!Utilities.IsZero(previousPtr.Handle)) {
+                NativeMethods.delete_BitmapSurface(previousPtr);
+                previousPtr = Utilities.ToHandleRef(System.IntPtr.Zero);
+            }
             base.OnDispose();
         }
         
@@ -53,7 +60,11 @@ namespace Awesomium.Unity {
             if ((this.Width != width) || (this.Height != height)) {
                 lock (view) {
                     // The old native surface is not deleted here. It stays in previousPtr and is
-                    // freed at the start of the next Paint.
+                    // freed at the start of the next Paint; one still waiting from an earlier resize
+                    // is freed now.
+                    if (!Utilities.IsZero(previousPtr.Handle)) {
+                        NativeMethods.delete_BitmapSurface(previousPtr);
+                    }
                     this.previousPtr = base.CPtr;
                     IntPtr surfacePtr = NativeMethods.new_BitmapSurface(width, height);
                     if (Utilities.IsWindows) {
@@ -91,7 +102,7 @@ namespace Awesomium.Unity {
             this.texture.filterMode = this.FilterMode;
             this.pixels = this.texture.GetPixels32();
             // Pinned so that AddrOfPinnedObject gives native CopyTo a stable address. It stays
-            // pinned until the next resize.
+            // pinned until the next resize or until the surface is disposed.
             this.pixelsHandle = GCHandle.Alloc(this.pixels, GCHandleType.Pinned);
         }
 

@@ -108,8 +108,9 @@ namespace Awesomium.Unity
                 AweDebug.Log("Destroyed WebCoreHelper");
             }
 
-            // Clearing this lets the next StartTimer event build a fresh helper.
+            // Clearing these lets the next StartTimer event build a fresh helper that starts ticking.
             instance = null;
+            internalUpdateEnabled = false;
         }
 
         private void Tick()
