@@ -86,6 +86,7 @@ public class NetPlanJobTests : DrawHomeStart
         string open = Run("click PlanList/" + id);
         Assert.Contains("[MessageBox] 提示: 方案文件错误", open);
         Assert.DoesNotContain("加载中", open);
+        Assert.Null(UguiWaitingBox.Last);
         Assert.False(Directory.Exists(cache + "/plan_" + id) || Directory.Exists(cache + "/plan_" + id + "2") || File.Exists(cache + "/plan_" + id + ".zip"));
     }
 
@@ -119,9 +120,14 @@ public class NetPlanJobTests : DrawHomeStart
             string other = Run("click UpLoadBtn");
             Assert.DoesNotContain("MessageBox", other);
             Assert.DoesNotContain("加载列表中", other);
+            // A plan list that isn't XML, or that fails, closes its waiting box.
+            Assert.Contains("[WaitingBox] 加载列表中", Run("click NetPlanUI/Close", "click NetPlanBtn"));
+            Assert.Null(UguiWaitingBox.Last);
             fake.Stop();
             Assert.Contains("[MessageBox] 提示: 网络连接错误，请重试", Run("click UpLoadBtn"));
             Assert.True(NetPlanController.Init.NetPlanUI.activeSelf);
+            Assert.Contains("[MessageBox] 提示: 网络连接错误，请重试", Run("box ok", "click NetPlanUI/Close", "click NetPlanBtn"));
+            Assert.Null(UguiWaitingBox.Last);
         }
         finally
         {
@@ -173,7 +179,10 @@ public class NetPlanJobTests : DrawHomeStart
     [Fact]
     public void SubmitStartsAMissingVRListAndItsShareIsNoRenderToShare()
     {
-        Run("click HXShareBtn", "click HXPanel/Submit");
+        // A layout without points shares with an empty address.
+        Run("click HXShareBtn");
+        HXShare.Init.HXPoints.Clear();
+        Run("click HXPanel/Submit");
         XElement list = XElement.Load(GlobalClass.GetUser_VRPath() + "/VRList.xml");
         Assert.Equal("1", (string)list.Element("index").Attribute("vrindex"));
         Assert.Equal(("0", "H001"), ((string)list.Element("VR").Attribute("id"), (string)list.Element("VR").Attribute("title")));

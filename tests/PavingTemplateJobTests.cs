@@ -85,6 +85,8 @@ public class PavingTemplateJobTests : DrawHomeStart
         Texture2D piece = Image(GlobalClass.GetZDYHP_Path() + "/hp01@tile1$101@public.jpg");
         Assert.Equal((400, 300), (piece.width, piece.height));
         Assert.Contains("surface Wall1: 组合铺贴@hp01@tile1$101@public tiling", single);
+        // Products picked in the viewer change the piece too, so its image is written.
+        Assert.Contains("file ZDYHP/hp01@102$", Run("click CombinationBtn", "click Zjbdx/zjbdx01", "click Huapian/hp01", "click Huapian/Select", "click Viewer/List/102", "click Viewer/Ok", "click Preview/Save"));
 
         string corner = Run("click CombinationBtn", "click Zjbdx/zjbdx01", "click Huapian/hp01", "click Zjbdx/zjbdx01", "click Zjbdx/Select", "click Viewer/List/102", "click Viewer/List/201", "click Viewer/Ok", "click ZjBdxPanel/Save");
         Assert.Contains("file ZJBDX/zj01@102$201.jpg", corner);

@@ -55,6 +55,18 @@ public class PlanJobTests : DrawHomeStart, System.IDisposable
             q.Parameters.AddWithValue("$n", plan.name);
             Assert.Equal("A001", q.ExecuteScalar());
         }
+        // With the server unreachable the save says so and the main window comes back.
+        string api = GlobalClass.NetworkApi;
+        System.Net.Sockets.TcpListener probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        probe.Start();
+        GlobalClass.NetworkApi = "http://127.0.0.1:" + ((System.Net.IPEndPoint)probe.LocalEndpoint).Port + "/api";
+        probe.Stop();
+        try
+        {
+            Assert.Contains("[MessageBox] 提示: 服务器连接失败，请重试", Run("click SaveBtn"));
+            Assert.True(GameObject.Find("PeiZhuan"));
+        }
+        finally { GlobalClass.NetworkApi = api; }
         UserDataHelper.Role = "1";
         string order = Run("click SaveBtn");
         Assert.Contains("shown OrderPanel", order);
@@ -128,8 +140,20 @@ public class PlanJobTests : DrawHomeStart, System.IDisposable
     }
 
     [Fact]
-    public void OnlyVersions40And70AreRead()
+    public void AnAreaChildNamedForAnotherLayerIsSkippedAndTheRestOfTheAreaRestores()
     {
+        string child = "' texturename='w.png' productname='常规铺贴@cg01@101' tiling='(1.000, 1.000)' offset='(0.000, 0.000)' angle='0.0000' color='RGBA(1.000, 1.000, 1.000, 1.000)' zf='1,0,0,2,0' zfscale='(1.00, 1.00)' defaultTextureScale='(1.667, 1.667)' zhuanfeng='(1.667, 1.667, 0.800, 0.800)' openzf='1'";
+        WritePlan("layers", "7.0", "<xml modename='Area03*2' position='(0.0000, 0.0010, 0.0000)' rotation='(0.0000, 0.0000, 0.0000)' scale='(1.0000, 1.0000, 1.0000)' type='area' layout='2' width='1.000' height='1.000' r0width='100'>" +
+            "<xml modename='Center0" + child + " single='False'/><xml modename='R02" + child + "/></xml>");
+        Assert.Contains("surface Area03*2/R02: 常规铺贴@cg01@101", Run("call PlanController.RestorePlan layers", "frames 100"));
+    }
+
+    [Fact]
+    public void OnlyReadablePlansOfVersions40And70AreRead()
+    {
+        Assert.Contains("[MessageBox] 提示: Couldn't open file " + GlobalClass.GetUserPlan_Path() + "/nothere/plan.xml", Run("call PlanController.RestorePlan nothere"));
+        Assert.Null(UguiWaitingBox.Last);
+
         WritePlan("v7", "7", "<xml type='zhuan' modename='Wall1' texturename='w.png' productname='常规铺贴@cg01@101' tiling='(2.000, 3.000)' offset='(0.000, 0.000)' angle='0' openzf='0' zhuanfeng='(1.000, 1.000, 1.000, 1.000)' zf=''/>");
         string printed = Run("call PlanController.RestorePlan v7");
         Assert.Contains("[MessageBox] 提示: 由于系统功能更新，您当前的方案已经不可用！", printed);

@@ -25,6 +25,14 @@ public class SceneJobTests : DrawHomeStart
         Assert.Contains("surface Wall1: no texture tiling (1.000, 1.000) grout 1 (6.000, 4.000, 0.000, 0.000)", Started);
         Assert.Null(Mode.GetGameObject("Wall1_z"));
         Assert.Equal("(0.000, 0.000) (0.000, -32.005)", S(Mode.FocusToPanoramic["Wall1"]) + " " + S(Mode.FocusToPanoramic["Floor"]));
+
+        // A second scene object starting while the first holds ModeClass removes itself and builds no second UI.
+        ModeStaticClass first = Mode, second = ((GameObject)Object.Instantiate(first.gameObject)).GetComponent<ModeStaticClass>();
+        second.transform.SetParent(first.transform.parent, false);
+        Player.Frames(2);
+        Assert.Same(first, Mode);
+        Assert.True(second == null);
+        Assert.Single(Object.FindObjectsOfType<PlanController>());
     }
 
     [Fact]
@@ -151,7 +159,9 @@ public class SceneJobTests : DrawHomeStart
         Assert.Equal(Color.white, Mat("Floor").color);
         Run("click PG8001", "surface Wall2", "toggle Modes/Move on");
         Assert.EndsWith("offset (0.000, 0.563) angle 0", Line(Run("drag Wall2 Yaoxian1"), "surface Wall2"));
-        Assert.Contains("surface Yaoxian1: 腰线@@301 tiling (3.333, 1.000)", Run("toggle Modes/Move off", "toggle Xilie/81 on", "click YX3001", "surface Yaoxian1"));
+        // A strip with grout: the grout repeats once per strip texture width, as the texture does.
+        Mode.HaveZhuanFeng["Yaoxian1"] = new ZhuanFeng(0, 0, 0, 0, 0);
+        Assert.Contains("surface Yaoxian1: 腰线@@301 tiling (3.333, 1.000) grout 0 (3.333, 1.000,", Run("toggle Modes/Move off", "toggle Xilie/81 on", "click YX3001", "surface Yaoxian1"));
     }
 
     [Fact]

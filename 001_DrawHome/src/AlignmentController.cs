@@ -438,6 +438,10 @@ public class AlignmentController : MonoBehaviour
     /// </summary>
     public void AreaDrag(BaseEventData data)
     {
+        if (Area.childCount == 0)
+        {
+            return;
+        }
         //真实拖动大小
         Vector2 PointerDelta = UICS.PointToScreenPoint(((PointerEventData)data).delta);
         //子物体尺寸历史拖动大小
@@ -573,12 +577,22 @@ public class AlignmentController : MonoBehaviour
                 // The typed value covers both mirrored halves, so half of it is compared to the
                 // source width. For example, 400 typed over a 300-wide source gives 200/300, about
                 // 0.67. The result is clamped to the same 0.1 to 1 range as dragging.
-                float Width = float.Parse(field.text) * 0.5f;
+                float Width;
+                if (!float.TryParse(field.text, out Width))
+                {
+                    break;
+                }
+                Width *= 0.5f;
                 HorizontalSlider.value = Mathf.Clamp(Width / OriginalTexture.width, 0.1f, 1);
                 Debug.Log("widthInputfield：" + Width + ":" + Width / OriginalTexture.width);
                 break;
             case "HeightInputField":
-                float Height = float.Parse(field.text) * 0.5f;
+                float Height;
+                if (!float.TryParse(field.text, out Height))
+                {
+                    break;
+                }
+                Height *= 0.5f;
                 VerticalSlider.value = Mathf.Clamp(Height / OriginalTexture.height, 0.1f, 1);
                 break;
         }

@@ -144,8 +144,9 @@ public class Area03 : AreaBase
         R0Width = int.Parse(node.Attributes["r0width"].Value);
 
         foreach (XmlNode cnode in nodes) {
-            // A missing child makes .gameObject throw before the null check is reached.
-            GameObject temp = transform.Find(cnode.Attributes["modename"].Value).gameObject;
+            // A child node naming no existing part is ignored.
+            Transform child = transform.Find(cnode.Attributes["modename"].Value);
+            GameObject temp = child != null ? child.gameObject : null;
             if (temp != null) {
                 temp.GetComponent<AreaEntity>().DefaultTextureScale = GlobalClass.StringToVector2(cnode.Attributes["defaultTextureScale"].Value);
                 temp.GetComponent<AreaEntity>().ZFScale = GlobalClass.StringToVector2(cnode.Attributes["zfscale"].Value);

@@ -141,9 +141,9 @@ public class Area05 : AreaBase
         // Set after Width and Height so UpdateRect sizes the strips with the restored area.
         RWidth = int.Parse(node.Attributes["rwidth"].Value);
         foreach (XmlNode cnode in nodes) {
-            // If no child has this name, .gameObject throws, so the null check never catches a
-            // missing child.
-            GameObject temp = transform.Find(cnode.Attributes["modename"].Value).gameObject;
+            // A child node naming no existing part is ignored.
+            Transform child = transform.Find(cnode.Attributes["modename"].Value);
+            GameObject temp = child != null ? child.gameObject : null;
             if (temp != null) {
                 temp.GetComponent<AreaEntity>().DefaultTextureScale = GlobalClass.StringToVector2(cnode.Attributes["defaultTextureScale"].Value);
                 temp.GetComponent<AreaEntity>().ZFScale = GlobalClass.StringToVector2(cnode.Attributes["zfscale"].Value);

@@ -39,6 +39,7 @@ public abstract class AreaEntity : MonoBehaviour
         _mesh.uv = uvs;
         _mesh.triangles = triangles;
         _mesh.RecalculateNormals();
+        Destroy(GetComponent<MeshFilter>().sharedMesh);
         GetComponent<MeshFilter>().mesh = _mesh;
         GetComponent<MeshCollider>().sharedMesh = _mesh;
     }

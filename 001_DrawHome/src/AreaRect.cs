@@ -89,6 +89,7 @@ public class AreaRect : AreaEntity {
 		_mesh.triangles = m_triangles;
 		_mesh.RecalculateNormals();
 		
+		Destroy(GetComponent<MeshFilter>().sharedMesh);
 		GetComponent<MeshFilter>().mesh = _mesh;
 		GetComponent<MeshCollider>().sharedMesh = _mesh;
 		

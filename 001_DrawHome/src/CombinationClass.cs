@@ -308,8 +308,10 @@ public class CombinationClass : MonoBehaviour {
             if (HeightInputField.text != string.Empty)
             {
                 //先检验参数需要符合规范
-                int width = int.Parse(WidthInputField.text);
-                int height = int.Parse(HeightInputField.text);
+                // A value that isn't a whole number reads as 0 and gets the range message.
+                int width, height;
+                int.TryParse(WidthInputField.text, out width);
+                int.TryParse(HeightInputField.text, out height);
                 // Width and height must each be from 1 to 4000. Other values get a message and
                 // nothing is saved.
                 if (width > 0 && width <= 4000)
@@ -718,6 +720,7 @@ public class CombinationClass : MonoBehaviour {
                     {
                         case CombinationType.huapian:
                             CombinationHuapianMode.GetComponent<MeshRenderer>().materials[Index].mainTexture = texture;
+                            IsChangedTexture = true;
                             break;
                         case CombinationType.zjbdx:
                             CombinationZhuanjiaoMode.GetComponent<MeshRenderer>().materials[Index].mainTexture = texture;

@@ -81,6 +81,8 @@ public class ConventionController : MonoBehaviour
             }
         }
 
+        // A load still running for an earlier request is dropped, so only the newest choice lands.
+        StopAllCoroutines();
         if (name != "cg01")
         {
             StartCoroutine(LoadAssetMode(name, GlobalClass.GetAssetBunlde_Path() + "/" + name));
@@ -118,6 +120,7 @@ public class ConventionController : MonoBehaviour
                 UguiMessageBox.Show("提示", "缺少文件，加载失败");
             }
         }
+        LoadAsset.Dispose();
     }
     private void InstantiateMode(UnityEngine.Object ObjectBase, string realName)
     {

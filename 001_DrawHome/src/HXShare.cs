@@ -152,14 +152,14 @@ public class HXShare : MonoBehaviour
             ContentStr = ContentStr.Remove(ContentStr.Length - 1);
             form.AddField("content", ContentStr);
             string AddressStr = string.Empty;
-            form.AddField("content", ContentStr);
-            // Each point is sent as "Text*Position", joined by "$". With no points, the Remove on
-            // line 148 throws because AddressStr is empty.
+            // Each point is sent as "Text*Position", joined by "$". With no points the address is
+            // empty.
             for (int i = 0; i < HXPoints.Count; i++)
             {
                 AddressStr = AddressStr + HXPoints[i].Text + "*" + HXPoints[i].Position + "$";
             }
-            AddressStr = AddressStr.Remove(AddressStr.Length - 1);
+            if (AddressStr != string.Empty)
+                AddressStr = AddressStr.Remove(AddressStr.Length - 1);
             form.AddField("address", AddressStr);
             form.AddField("size", ImageSize);
             Debug.Log(ContentStr);

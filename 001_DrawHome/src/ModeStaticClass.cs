@@ -113,12 +113,14 @@ public class ModeStaticClass : MonoBehaviour
 
         UguiWaitingBox.Close();
         ClearScene();
-        // Only the first instance keeps ModeClass; a later one destroys its own object but still
-        // runs the rest of Start this frame.
+        // Only the first instance keeps ModeClass; a later one destroys its own object and stops.
         if (ModeClass == null)
             ModeClass = this;
         else
+        {
             Destroy(this.gameObject);
+            return;
+        }
         HideOldScene();
         //如果Shader数组是空的，不切换Shader
         if (ShaderNames == null || ShaderNames.Length == 0)

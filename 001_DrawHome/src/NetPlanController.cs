@@ -251,8 +251,8 @@ public class NetPlanController : MonoBehaviour {
             if (string.IsNullOrEmpty(WWWResult.error))
             {
                 string plan = WWWResult.text;
-                // Only an XML reply is parsed; anything else leaves the old list and the waiting
-                // box as they are.
+                // Only an XML reply is parsed; anything else leaves the old list as it is and closes
+                // the waiting box.
                 if (plan != null && plan.StartsWith("<?xml"))
                 {
                     var doc = new XmlDocument();
@@ -275,9 +275,14 @@ public class NetPlanController : MonoBehaviour {
                     StopAllCoroutines();
                     StartCoroutine(LoadPlanList());
                 }
+                else
+                {
+                    UguiWaitingBox.Close();
+                }
             }
             else
             {
+                UguiWaitingBox.Close();
                 UguiMessageBox.Show("提示", "网络连接错误，请重试");
             }
         });
@@ -318,7 +323,8 @@ public class NetPlanController : MonoBehaviour {
         {
             SVG.enabled = true;
         }
-        // The waiting box opened by GetPlanList is closed only here, after the list is built.
+        // After an XML reply, the waiting box opened by GetPlanList is closed here, once the list is
+        // built.
         UguiWaitingBox.Close();
     }
 
@@ -344,6 +350,7 @@ public class NetPlanController : MonoBehaviour {
             string PlanPath = data.FilePath;
             WWW DownLoadPlan = new WWW(PlanPath);
             UguiWaitingBox.Show("下载方案中...", DownLoadPlan, delegate (WWW WWWResult){
+                UguiWaitingBox.Close();
                 if (string.IsNullOrEmpty(WWWResult.error))
                 {
                     string savepath = TempPath + "/plan_" + data.Id + ".zip";

@@ -837,8 +837,8 @@ public class PlanController : MonoBehaviour
     /// <returns></returns>
     IEnumerator SavePlan()
     {
-        // WindowsUI is turned back on only in the designer branch of the server reply. For
-        // customers, and on any failure, it stays hidden here.
+        // WindowsUI is turned back on in the designer branch of the server reply and on a failure.
+        // For customers it stays hidden here.
         WindowsUI.SetActive(false);
         // The location marker's earlier state is remembered, so only a marker that was visible is
         // shown again after the screenshot.
@@ -877,6 +877,7 @@ public class PlanController : MonoBehaviour
         Texture2D ScreenShot = new Texture2D(Texturewidth, Textureheight, TextureFormat.RGB24, false);
         ScreenShot.ReadPixels(new Rect(0, 0, Texturewidth, Textureheight), 0, 0, false);
         File.WriteAllBytes(Dirpath + "/" + "SceneImage" + ".jpg", ScreenShot.EncodeToJPG(90));
+        Destroy(ScreenShot);
         // UI and marker come back right after the capture and before the slower file writing.
         if (LocationShow)
         {
@@ -889,9 +890,8 @@ public class PlanController : MonoBehaviour
         //保存方案
         CreatPlanXml(Dirpath);
 
-        // The local record uses "hh", a 12-hour clock without AM/PM, so a morning and an evening
-        // save at the same clock time look the same.
-        UserDataHelper.InsertPlan(PlanName, GlobalClass.OpenSceneName, time.ToString("yyyy-MM-dd hh:mm"));
+        // The local record uses a 24-hour clock.
+        UserDataHelper.InsertPlan(PlanName, GlobalClass.OpenSceneName, time.ToString("yyyy-MM-dd HH:mm"));
         WWWForm Data = new WWWForm();
         Data.AddField("a", "ordergetcode");
         Data.AddField("username", UserDataHelper.User_Name);
@@ -912,6 +912,7 @@ public class PlanController : MonoBehaviour
                 {
                     case "-1":
                         UguiMessageBox.Show("提示", s[1]);
+                        WindowsUI.SetActive(true);
                         break;
                     case "1":
                         OrderController.Init.SetNetInformation(s[1]);
@@ -936,6 +937,7 @@ public class PlanController : MonoBehaviour
             else
             {
                 UguiMessageBox.Show("提示", "服务器连接失败，请重试");
+                WindowsUI.SetActive(true);
             }
         });
     }
@@ -1926,6 +1928,7 @@ public class PlanController : MonoBehaviour
         }
         else
         {
+            UguiWaitingBox.Close();
             UguiMessageBox.Show("提示", LoadXml.error);
         }
         // Runs on every path, including a failed read, so the same plan is not restored again at

@@ -7,9 +7,9 @@ public class PrintItem : MonoBehaviour
     public Button MinusBtn;
     public void NumberChange(Button Btn)
     {
-        if (NumberInputField.text != string.Empty)
+        int index;
+        if (int.TryParse(NumberInputField.text, out index))
         {
-            int index = int.Parse(NumberInputField.text);
             switch (Btn.name)
             {
                 case "Add":
@@ -30,15 +30,15 @@ public class PrintItem : MonoBehaviour
     }
     public void NumberInputFieldEdit(InputField IField)
     {
-        // A zero or empty entry resets to one, where minus must be off.
-        if (IField.text == "0" || IField.text == string.Empty)
+        // A zero, negative or empty entry resets to one, where minus must be off.
+        if (IField.text == "0" || IField.text == string.Empty || IField.text.StartsWith("-"))
         {
             IField.text = "1";
             MinusBtn.interactable = false;
         }
         else
         {
-            MinusBtn.interactable = true;
+            MinusBtn.interactable = IField.text != "1";
         }
     }
 }

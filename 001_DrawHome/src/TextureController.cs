@@ -113,6 +113,8 @@ public class TextureController : MonoBehaviour {
 		// by the convention scales; others get 200–1000. The size is half the tile size in pixels
 		// and always square: a 600×1200 tile on a small screen gives 600×600.
 		float scale = (float)Screen.height / (float)768;
+		// The old render texture is only read back into copies, so it is freed before it is replaced.
+		Destroy (PublicModeClass.UserMode.ConventionCamera.GetComponent<Camera> ().targetTexture);
 		if (scale > 1) {
 			int w = Mathf.FloorToInt ((float)width * ConventionController.UserConvention.WidthScale * (float)0.5);
 			int h = Mathf.FloorToInt ((float)height * ConventionController.UserConvention.HeightScale * 0.5f);
@@ -544,7 +546,7 @@ public class TextureController : MonoBehaviour {
 						}
 						_target.GetComponent<MeshRenderer> ().material.mainTextureScale = new Vector2 (modeSCaleX, 1f);
 						if (ModeStaticClass.ModeClass.HaveZhuanFeng.ContainsKey (_target.name)) {
-							float modeSCale = 1000f / (float)width;
+							float modeSCale = 1000f / (float)SelectTexture.width;
 							_target.GetComponent<MeshRenderer> ().material.SetVector ("_ZhuanFeng", new Vector2 (modeSCale, 1f));
 						}
 						float yaoxianHeight = SelectTexture.height / 100f;
