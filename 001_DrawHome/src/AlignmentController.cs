@@ -377,12 +377,10 @@ public class AlignmentController : MonoBehaviour
     /// </summary>
     public void Save()
     {
-        // Save does nothing until both size fields hold text. A non-numeric value makes the parse
-        // throw.
-        if (WidthField.text != string.Empty && HeightField.text != string.Empty)
+        // Save does nothing until both size fields hold numbers.
+        float Width, Height;
+        if (float.TryParse(WidthField.text, out Width) && float.TryParse(HeightField.text, out Height))
         {
-            float Width = float.Parse(WidthField.text);
-            float Height = float.Parse(HeightField.text);
             DIYProcessApplyTexture.ShowAlignment(OriginalTexture, new Vector2(Width,Height), Type, HorizontalSlider.value, VerticalSlider.value, (Tex) =>
             {
                 Tex.name = OriginalTexture.name;
@@ -398,10 +396,9 @@ public class AlignmentController : MonoBehaviour
     /// </summary>
     public void Apply()
     {
-        if (WidthField.text != string.Empty && HeightField.text != string.Empty)
+        float Width, Height;
+        if (float.TryParse(WidthField.text, out Width) && float.TryParse(HeightField.text, out Height))
         {
-            float Width = float.Parse(WidthField.text);
-            float Height = float.Parse(HeightField.text);
             DIYProcessApplyTexture.ShowAlignment(OriginalTexture, new Vector2(Width, Height), Type, HorizontalSlider.value, VerticalSlider.value, (Tex) =>
             {
                 TextureController.UserTexture.SelectTextureName = OriginalTexture.name;
