@@ -13,12 +13,19 @@ public abstract class DrawHomeStart
 
     static DrawHomeStart()
     {
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        Environment.SetEnvironmentVariable("DRAWHOME_PORT", ((IPEndPoint)listener.LocalEndpoint).Port.ToString());
-        listener.Stop();
+        Environment.SetEnvironmentVariable("DRAWHOME_PORT", FreePort().ToString());
         Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", Data);
         AppDomain.CurrentDomain.ProcessExit += (s, e) => { if (Directory.Exists(Data)) Directory.Delete(Data, true); };
+    }
+
+    // A loopback port nothing listens on now.
+    protected static int FreePort()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        return port;
     }
 
     // The scene entered afresh, as the player does at start; returns what it printed.

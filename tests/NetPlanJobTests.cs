@@ -94,10 +94,7 @@ public class NetPlanJobTests : DrawHomeStart
     public void UploadShowsTheServersMessageIgnoresOtherCodesAndReportsNetworkErrors()
     {
         string api = GlobalClass.NetworkApi, reply = null;
-        System.Net.Sockets.TcpListener probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
+        int port = FreePort();
         HttpListener fake = new HttpListener();
         fake.Prefixes.Add("http://127.0.0.1:" + port + "/");
         fake.Start();

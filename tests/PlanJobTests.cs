@@ -57,10 +57,7 @@ public class PlanJobTests : DrawHomeStart, System.IDisposable
         }
         // With the server unreachable the save says so and the main window comes back.
         string api = GlobalClass.NetworkApi;
-        System.Net.Sockets.TcpListener probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-        probe.Start();
-        GlobalClass.NetworkApi = "http://127.0.0.1:" + ((System.Net.IPEndPoint)probe.LocalEndpoint).Port + "/api";
-        probe.Stop();
+        GlobalClass.NetworkApi = "http://127.0.0.1:" + FreePort() + "/api";
         try
         {
             Assert.Contains("[MessageBox] 提示: 服务器连接失败，请重试", Run("click SaveBtn"));

@@ -29,11 +29,15 @@ namespace Awesomium.Unity {
             if (this.pixelsHandle.IsAllocated) {
                 this.pixelsHandle.Free();
             }
+            this.DeletePreviousSurface();
+            base.OnDispose();
+        }
+
+        private void DeletePreviousSurface() {
             if (!Utilities.IsZero(previousPtr.Handle)) {
                 NativeMethods.delete_BitmapSurface(previousPtr);
                 previousPtr = Utilities.ToHandleRef(System.IntPtr.Zero);
             }
-            base.OnDispose();
         }
         
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -62,9 +66,7 @@ namespace Awesomium.Unity {
                     // The old native surface is not deleted here. It stays in previousPtr and is
                     // freed at the start of the next Paint; one still waiting from an earlier resize
                     // is freed now.
-                    if (!Utilities.IsZero(previousPtr.Handle)) {
-                        NativeMethods.delete_BitmapSurface(previousPtr);
-                    }
+                    this.DeletePreviousSurface();
                     this.previousPtr = base.CPtr;
                     IntPtr surfacePtr = NativeMethods.new_BitmapSurface(width, height);
                     if (Utilities.IsWindows) {
@@ -110,10 +112,7 @@ namespace Awesomium.Unity {
         protected override void Paint(IntPtr srcBuffer, int srcRowSpan, Awesomium.Core.AweRect srcRect, Awesomium.Core.AweRect destRect) {
             // This frees the surface that the last resize replaced, now that the new one is in
             // use.
-            if (!Utilities.IsZero(previousPtr.Handle)) {
-                NativeMethods.delete_BitmapSurface(previousPtr);
-                previousPtr = Utilities.ToHandleRef(System.IntPtr.Zero);
-            }
+            this.DeletePreviousSurface();
             NativeMethods.BitmapSurface_PaintExplicitBitmapSurface(base.CPtr, new HandleRef(null, srcBuffer), srcRowSpan, srcRect, destRect);
             // Copies 4 bytes per pixel as RGBA, flipped vertically, into the pinned array. The
             // destination stride is the native row span. For example, an 800-pixel row with no
