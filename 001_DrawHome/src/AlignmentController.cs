@@ -466,7 +466,6 @@ public class AlignmentController : MonoBehaviour
                 {
                     RectTransform Child = Area.GetChild(i).GetComponent<RectTransform>();
                     RawImage ChildRawImage = Area.GetChild(i).GetComponent<RawImage>();
-                    Vector2 uvRect = Child.sizeDelta;
                     float VerticalSliderValue = VerticalSlider.value;
                     switch (i)
                     {
@@ -497,7 +496,6 @@ public class AlignmentController : MonoBehaviour
                 {
                     RectTransform Child = Area.GetChild(i).GetComponent<RectTransform>();
                     RawImage ChildRawImage = Area.GetChild(i).GetComponent<RawImage>();
-                    Vector2 uvRect = Child.sizeDelta;
                     float HorizontalSliderValue = HorizontalSlider.value;
                     switch (i)
                     {
@@ -525,7 +523,6 @@ public class AlignmentController : MonoBehaviour
                 {
                     RectTransform Child = Area.GetChild(i).GetComponent<RectTransform>();
                     RawImage ChildRawImage = Area.GetChild(i).GetComponent<RawImage>();
-                    Vector2 uvRect = Child.sizeDelta;
                     float HorizontalSliderValue = HorizontalSlider.value;
                     float VerticalSliderValue = VerticalSlider.value;
                     switch (i)

@@ -59,8 +59,8 @@ public class HXShare : MonoBehaviour
             foreach (XmlNode node in SceneNodes)
             {
                 // Keys are scene numbers; a layout with the same scene listed twice throws here,
-                // since Dictionary.Add rejects duplicates. The value is "scene*title", and line
-                // 105 reads the title back as field [1].
+                // since Dictionary.Add rejects duplicates. The value is "scene*title", and the Type
+                // below reads the title back as field [1].
                 SceneList.Add(node.Attributes["scene"].Value, (node.Attributes["scene"].Value + "*" + node.Attributes["title"].Value));
                 Debug.Log(node.Attributes["scene"].Value);
             }

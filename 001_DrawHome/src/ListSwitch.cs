@@ -73,8 +73,7 @@ public class ListSwitch : MonoBehaviour {
             p = (SAll - 1) * glg.spacing.y;
         }
         float Height2 = SAll * glg.cellSize.y;
-        float Height = glg.padding.top + glg.padding.bottom + p + Height2;
-        return Height;
+        return glg.padding.top + glg.padding.bottom + p + Height2;
     }
     private IEnumerator IMoveBottom(float ListHeight)
     {

@@ -45,8 +45,7 @@ public class LoadProduct : MonoBehaviour
                 {
                     if (data.ParentId == XilieName)
                     {
-                        string id = data.Id;
-                        AddItem(data.Name, data.MinPath).onClick.AddListener(() => SelectProduct(id));
+                        AddItem(data.Name, data.MinPath).onClick.AddListener(() => SelectProduct(data.Id));
                     }
                 }
             }

@@ -189,7 +189,7 @@ public class NetPlanController : MonoBehaviour {
     {
         if (Tog.isOn)
         {
-            ((Text)Tog.transform.Find("Text").GetComponent<Text>()).color = Color.red;
+            Tog.transform.Find("Text").GetComponent<Text>().color = Color.red;
             for (int i = 0; i < PlanList.childCount; i++)
             {
                 PlanList.GetChild(i).Find("Close").gameObject.SetActive(true);
@@ -197,7 +197,7 @@ public class NetPlanController : MonoBehaviour {
         }
         else
         {
-            ((Text)Tog.transform.Find("Text").GetComponent<Text>()).color = Color.white;
+            Tog.transform.Find("Text").GetComponent<Text>().color = Color.white;
             for (int i = 0; i < PlanList.childCount; i++)
             {
                 PlanList.GetChild(i).Find("Close").gameObject.SetActive(false);
@@ -213,8 +213,8 @@ public class NetPlanController : MonoBehaviour {
         WWWForm message = new WWWForm();
         message.AddField("a", "userDelPlan");
         message.AddField("id", Btn.name);
-        WWW WWWWWWResult = new WWW(GlobalClass.NetworkApi, message);
-        UguiWaitingBox.Show("删除中...", WWWWWWResult, delegate (WWW WWWResult) {
+        WWW WWWDeletePlan = new WWW(GlobalClass.NetworkApi, message);
+        UguiWaitingBox.Show("删除中...", WWWDeletePlan, delegate (WWW WWWResult) {
             UguiWaitingBox.Close();
             if (string.IsNullOrEmpty(WWWResult.error))
             {

@@ -5,9 +5,7 @@ using System;
 using System.Xml;
 using System.Collections.Generic;
 using UnityEngine.UI;
-using UnityEngine.Events;
 using DrawHome;
-using System.Collections;
 
 /// <summary>
 /// Keeps one scene's tiling design in step with a folder on disk. It writes plan.xml, paving.xml, a
@@ -899,7 +897,7 @@ public class PlanController : MonoBehaviour
         Data.AddField("uuid", GlobalClass.MD5Encrypt(GlobalClass.GetDeviceId()));
         WWW www = new WWW(GlobalClass.NetworkApi, Data);
         // The waiting box closes in the callback, whatever the result.
-        UguiWaitingBox.Show("处理中...", www, (UnityAction<WWW>)delegate (WWW ResultWWW)
+        UguiWaitingBox.Show("处理中...", www, delegate (WWW ResultWWW)
         {
             UguiWaitingBox.Close();
             if (string.IsNullOrEmpty(ResultWWW.error))

@@ -7,25 +7,25 @@ public class PrintItem : MonoBehaviour
     public Button MinusBtn;
     public void NumberChange(Button Btn)
     {
-        int index;
-        if (int.TryParse(NumberInputField.text, out index))
+        int count;
+        if (int.TryParse(NumberInputField.text, out count))
         {
             switch (Btn.name)
             {
                 case "Add":
-                    index++;
+                    count++;
                     break;
                 case "Minus":
                     // The count never drops below one; a minus press at 1 leaves it unchanged.
-                    if (index > 1)
+                    if (count > 1)
                     {
-                        index--;
+                        count--;
                     }
                     break;
             }
             // Recomputed after every press, so stepping from 2 down to 1 disables minus.
-            MinusBtn.interactable = index > 1;
-            NumberInputField.text = index.ToString();
+            MinusBtn.interactable = count > 1;
+            NumberInputField.text = count.ToString();
         }
     }
     public void NumberInputFieldEdit(InputField IField)

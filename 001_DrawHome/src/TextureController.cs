@@ -112,11 +112,11 @@ public class TextureController : MonoBehaviour {
 		// Screens taller than 768 px get a larger render texture, clamped to 300–2000 and scaled
 		// by the convention scales; others get 200–1000. The size is half the tile size in pixels
 		// and always square: a 600×1200 tile on a small screen gives 600×600.
-		float scale = (float)Screen.height / (float)768;
+		float scale = (float)Screen.height / 768f;
 		// The old render texture is only read back into copies, so it is freed before it is replaced.
 		Destroy (PublicModeClass.UserMode.ConventionCamera.GetComponent<Camera> ().targetTexture);
 		if (scale > 1) {
-			int w = Mathf.FloorToInt ((float)width * ConventionController.UserConvention.WidthScale * (float)0.5);
+			int w = Mathf.FloorToInt ((float)width * ConventionController.UserConvention.WidthScale * 0.5f);
 			int h = Mathf.FloorToInt ((float)height * ConventionController.UserConvention.HeightScale * 0.5f);
 			if (w > h) {
 				h = w;
@@ -221,10 +221,10 @@ public class TextureController : MonoBehaviour {
 					}
 				} else if (PM == ProductModel.SuperCreat) {
 					if (hit.collider.tag == "wall" || hit.collider.tag == "floor" || hit.collider.tag == "beijingqiang") {
-						GameObject a = AreaController.Init.CreatSuperHP (hit);
+						GameObject area = AreaController.Init.CreatSuperHP (hit);
 						// The new area's centre object is looked up a frame later, inside
 						// ISetNewTex.
-						StartCoroutine (ISetNewTex (a));
+						StartCoroutine (ISetNewTex (area));
 					}	
 				}
 			}
@@ -291,11 +291,11 @@ public class TextureController : MonoBehaviour {
 										// with ro = 0 the delta passes through unchanged as (x,
 										// z).
 										Vector2 offsetV2 = new Vector2 (offset.x * Mathf.Cos (ro) - offset.z * Mathf.Sin (ro), offset.x * Mathf.Sin (ro) + offset.z * Mathf.Cos (ro));
-										Vector2 tempVector2 = MoveGO.GetComponent<Renderer> ().material.mainTextureScale;
+										Vector2 textureScale = MoveGO.GetComponent<Renderer> ().material.mainTextureScale;
 										// The delta is in world units, so multiplying by
 										// mainTextureScale turns it into UV units; at scale 5 a
 										// 0.1 drag moves the offset by 0.5, one half tile.
-										offsetV2 = new Vector2 (offsetV2.x * tempVector2.x, offsetV2.y * tempVector2.y);
+										offsetV2 = new Vector2 (offsetV2.x * textureScale.x, offsetV2.y * textureScale.y);
 										// Floors built by the DrawHome drawer take the opposite
 										// sign here, so the texture still moves with the cursor on
 										// them.
@@ -330,20 +330,20 @@ public class TextureController : MonoBehaviour {
 										offsetY -= Mathf.Abs (offset.y) * mousPos.y;
 										//移动UV
 										Vector2 offsetV2 = new Vector2 (offsetX * Mathf.Cos (ro) - offsetY * Mathf.Sin (ro), offsetX * Mathf.Sin (ro) + offsetY * Mathf.Cos (ro));
-										Vector2 tempVector2 = MoveGO.GetComponent<Renderer> ().material.mainTextureScale;
+										Vector2 textureScale = MoveGO.GetComponent<Renderer> ().material.mainTextureScale;
 											// A feature-wall scale holds the repeats across the
 											// whole wall, so it is divided by the wall size in
 											// metres to get repeats per metre; the larger of the X
 											// and Z sizes decides which way the wall runs.
 											if (MoveGO.tag == "beijingqiang") {
 												if (hit.collider.GetComponent<MeshRenderer> ().bounds.size.x > 1) {
-													tempVector2.x = 1 / (hit.collider.GetComponent<MeshRenderer> ().bounds.size.x / tempVector2.x);
+													textureScale.x = 1 / (hit.collider.GetComponent<MeshRenderer> ().bounds.size.x / textureScale.x);
 												}else{
-													tempVector2.x = 1 / (hit.collider.GetComponent<MeshRenderer> ().bounds.size.z / tempVector2.x);
+													textureScale.x = 1 / (hit.collider.GetComponent<MeshRenderer> ().bounds.size.z / textureScale.x);
 												}
-												tempVector2.y = 1 / (hit.collider.GetComponent<MeshRenderer> ().bounds.size.y / tempVector2.y);
+												textureScale.y = 1 / (hit.collider.GetComponent<MeshRenderer> ().bounds.size.y / textureScale.y);
 											}
-										offsetV2 = new Vector2 (offsetV2.x * tempVector2.x, offsetV2.y * tempVector2.y);
+										offsetV2 = new Vector2 (offsetV2.x * textureScale.x, offsetV2.y * textureScale.y);
 										MoveGO.GetComponent<Renderer> ().material.mainTextureOffset = oldMainTextureOffset + offsetV2;	
 										OldMoveScreenPosition = MouseScreenPosition;
 										OldMovePosition = newPos;

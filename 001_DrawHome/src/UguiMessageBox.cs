@@ -32,13 +32,12 @@ public static class UguiMessageBox
         box.transform.Find("RightButton").gameObject.SetActive(style == UguiMessageButtonStyle.OkAndCanel);
         foreach (UguiMessageButton button in new UguiMessageButton[] { UguiMessageButton.LeftButton, UguiMessageButton.RightButton })
         {
-            UguiMessageButton pressed = button;
             box.transform.Find(button.ToString()).GetComponent<Button>().onClick.AddListener(() =>
             {
                 Object.Destroy(box);
                 if (onClose != null)
                 {
-                    onClose(pressed);
+                    onClose(button);
                 }
             });
         }
