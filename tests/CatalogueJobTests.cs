@@ -14,7 +14,7 @@ public class CatalogueJobTests : DrawHomeStart
     static string[] Listed() => Product.Init.PPage.List.Cast<Transform>().Select(t => t.name).ToArray();
 
     [Fact]
-    public void D12_CatalogueListsSeriesSearchesAndShowsProductDetails()
+    public void CatalogueListsSeriesSearchesAndShowsProductDetails()
     {
         string opened = Run("toggle ProductToggle on");
         Assert.Contains("Tree/Content/99/Text: 我的产品", opened);
@@ -50,7 +50,7 @@ public class CatalogueJobTests : DrawHomeStart
     }
 
     [Fact]
-    public void D13_ProductActionsForAPaidOnlineUser()
+    public void ProductActionsForAPaidOnlineUser()
     {
         string folder = Path.Combine(Data, "Picked");
         string server = Path.Combine(Data, "Server");
@@ -147,7 +147,7 @@ public class CatalogueJobTests : DrawHomeStart
     }
 
     [Fact]
-    public void D14_ListSwitchOpensAndClosesAndPrintStepperCounts()
+    public void ListSwitchOpensAndClosesAndPrintStepperCounts()
     {
         Toggle tog = GameObject.Find("XilieSwitch").GetComponent<Toggle>();
         LayoutElement list = GameObject.Find("Xilie").GetComponent<LayoutElement>();

@@ -10,7 +10,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// D7 plans on the server (NetPlanController) and D8 layout sharing (HXShare), against the server stand-in.
+// Plans on the server (NetPlanController) and layout sharing (HXShare), against the server stand-in.
 public class NetPlanJobTests : DrawHomeStart
 {
     public NetPlanJobTests()
@@ -22,7 +22,7 @@ public class NetPlanJobTests : DrawHomeStart
     static string Uploaded() => Directory.GetDirectories(Data + "/Server/plans").Single();
 
     [Fact]
-    public void D7_UploadOpenAndDeleteAPlanOnTheServer()
+    public void UploadOpenAndDeleteAPlanOnTheServer()
     {
         Run("toggle Xilie/71 on", "click FG6001", "surface Wall1", "click NetPlanBtn");
         string up = Run("click UpLoadBtn"), plan = Uploaded(), id = Path.GetFileName(plan);
@@ -143,7 +143,7 @@ public class NetPlanJobTests : DrawHomeStart
     }
 
     [Fact]
-    public void D8_ShareTheNewestRenderOfEachSceneOfTheLayout()
+    public void ShareTheNewestRenderOfEachSceneOfTheLayout()
     {
         foreach (string id in new[] { "0", "1", "2" }) Render(id);
         File.WriteAllText(GlobalClass.GetUser_VRPath() + "/VRList.xml", "<note><index vrindex='3'/>" +

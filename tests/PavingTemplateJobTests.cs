@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// D9 regular paving templates (ConventionController), D10 combination paving (CombinationClass), D11 DIY alignment (AlignmentController).
+// Regular paving templates (ConventionController), combination paving (CombinationClass), DIY alignment (AlignmentController).
 public class PavingTemplateJobTests : DrawHomeStart
 {
     static string Bundles => GlobalClass.GetAssetBunlde_Path();
@@ -36,7 +36,7 @@ public class PavingTemplateJobTests : DrawHomeStart
     }
 
     [Fact]
-    public void D9_TemplateTakesTheProductAndGroutAndNamesItsResult()
+    public void TemplateTakesTheProductAndGroutAndNamesItsResult()
     {
         File.Delete(Bundles + "/cg03");
         Assert.Contains("[MessageBox] 提示: 缺少文件，加载失败", Run("toggle Xilie/71 on", "click FG6001", "click Templates/cg03", "box ok"));
@@ -75,7 +75,7 @@ public class PavingTemplateJobTests : DrawHomeStart
     }
 
     [Fact]
-    public void D10_CombinationSlotsTakeProductsAndSaveThePieceImages()
+    public void CombinationSlotsTakeProductsAndSaveThePieceImages()
     {
         string single = Run("toggle Xilie/71 on", "click FG6001", "click CombinationBtn", "click Huapian/hp01", "click Zjbdx/zjbdx01", "click Huapian/hp01", "toggle ButtonList/1 on",
             "click Huapian/Change", "type SizeAndType/Width/WidthInputField 400", "type SizeAndType/Height/HeightInputField 300", "click Preview/Save", "surface Wall1");
@@ -120,7 +120,7 @@ public class PavingTemplateJobTests : DrawHomeStart
     }
 
     [Fact]
-    public void D11_AlbumNeedsThePermissionThenTheLayoutIsDraggedAndSaved()
+    public void AlbumNeedsThePermissionThenTheLayoutIsDraggedAndSaved()
     {
         string shown = Run("toggle DIYToggle on", "click DIYPanel/Album", "box ok");
         Assert.Contains("[MessageBox] 提示: 您的账号没有该功能权限，是否获取权限？", shown);

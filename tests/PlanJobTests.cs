@@ -34,7 +34,7 @@ public class PlanJobTests : DrawHomeStart, System.IDisposable
     }
 
     [Fact]
-    public void D5_SavePlanKeepsItLocalForAFreeUserAndOrdersForOthers()
+    public void SavePlanKeepsItLocalForAFreeUserAndOrdersForOthers()
     {
         Assert.Contains("必须使用一种产品才可以保存方案", Run("click SaveBtn", "box ok"));
         // A typed action can't make the free user a customer.
@@ -73,7 +73,7 @@ public class PlanJobTests : DrawHomeStart, System.IDisposable
     }
 
     [Fact]
-    public void D6_RestorePlanBringsBackTexturesGroutBorderLinesAndAreas()
+    public void RestorePlanBringsBackTexturesGroutBorderLinesAndAreas()
     {
         Run("click ZFBtn", "slide ZFWidth 3", "toggle Colors/1 on", "click ZFPanel/ApplyAll", "click ZFPanel/Close",
             "toggle Xilie/71 on", "click FG6001", "surface Wall1", "surface Bodaxian1", "toggle Modes/Rotate on", "surface Wall1", "toggle Modes/Rotate off",

@@ -18,7 +18,7 @@ public class SceneJobTests : DrawHomeStart
     }
 
     [Fact]
-    public void D1_EnteringTheSceneRegistersPatternedWallsAndShowsVR()
+    public void EnteringTheSceneRegistersPatternedWallsAndShowsVR()
     {
         Assert.Contains("patterned walls Wall1", Started);
         Assert.Contains("VR button shown", Started);
@@ -36,7 +36,7 @@ public class SceneJobTests : DrawHomeStart
     }
 
     [Fact]
-    public void D2_GroutPanelSetsSurfacesAndAreasAndCloses()
+    public void GroutPanelSetsSurfacesAndAreasAndCloses()
     {
         Assert.Contains("surface Wall2: no texture tiling (1.000, 1.000) grout 1 (1.000, 1.000, 1.000, 1.000) width 1", Started);
         Assert.Contains("shown PeiZhuan/ZFPanel", Run("click ZFBtn"));
@@ -91,7 +91,7 @@ public class SceneJobTests : DrawHomeStart
     }
 
     [Fact]
-    public void D3_AreaModeBuildsAreasOnClickedWallsAndFloors()
+    public void AreaModeBuildsAreasOnClickedWallsAndFloors()
     {
         Run("toggle Xilie/71 on", "click FG6001", "toggle Modes/5 on");
         string made = Run("surface Wall1");
@@ -145,7 +145,7 @@ public class SceneJobTests : DrawHomeStart
     }
 
     [Fact]
-    public void D4_ProductsGoOnSurfacesByClickDragAndMove()
+    public void ProductsGoOnSurfacesByClickDragAndMove()
     {
         Run("toggle Xilie/71 on", "click FG6001");
         string wall = Run("surface Wall1");

@@ -40,7 +40,7 @@ public abstract class WebViewScene : IDisposable
 public class WebViewJobTests : WebViewScene
 {
     [Fact]
-    public void W1_HelperTicksWebCoreEveryPeriodAndQuitShutsItDown()
+    public void HelperTicksWebCoreEveryPeriodAndQuitShutsItDown()
     {
         var web = View("Page", "http://127.0.0.1/one");
         Player.Frame();
@@ -64,7 +64,7 @@ public class WebViewJobTests : WebViewScene
     }
 
     [Fact]
-    public void W2_PageBecomesTheTargetTextureAndIsSaved()
+    public void PageBecomesTheTargetTextureAndIsSaved()
     {
         var web = View("Page", "http://127.0.0.1/page", 16, 40);
         Loaded(web);
@@ -94,7 +94,7 @@ public class WebViewJobTests : WebViewScene
     }
 
     [Fact]
-    public void W3_MouseKeyboardAndFocusReachTheViewUnderTheMouse()
+    public void MouseKeyboardAndFocusReachTheViewUnderTheMouse()
     {
         var focus = new List<string>();
         ComponentFocusedEventHandler onFocus = e => focus.Add(e.View.name + (e.Unfocus ? "-" : "+"));
@@ -154,7 +154,7 @@ public class WebViewJobTests : WebViewScene
     class RefusingScript : WebUIScript { }
 
     [Fact]
-    public void W4_PopupsAreRefusedUnlessAScriptAcceptsThem()
+    public void PopupsAreRefusedUnlessAScriptAcceptsThem()
     {
         var web = View("Page", "http://127.0.0.1/page");
         var refusing = web.gameObject.AddComponent<RefusingScript>();
@@ -174,7 +174,7 @@ public class WebViewJobTests : WebViewScene
     }
 
     [Fact]
-    public void W5_BuiltInImagesLoad()
+    public void BuiltInImagesLoad()
     {
         Assert.Equal(FilterMode.Point, InternalTextures.GetLogo().filterMode);
         Vector2 hotspot;
@@ -194,7 +194,7 @@ public class WebViewJobTests : WebViewScene
     }
 
     [Fact]
-    public void W6_MessagesAreOverridableAndResetSendsAdded()
+    public void MessagesAreOverridableAndResetSendsAdded()
     {
         var probe = new GameObject("Probe").AddComponent<MessageProbe>();
         object sender = null;

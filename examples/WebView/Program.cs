@@ -9,13 +9,13 @@ using UnityEngine.UI;
 
 class PopupScript : WebUIScript
 {
-    protected override void Start() { Console.WriteLine("W6: PopupScript's Start runs"); }
+    protected override void Start() { Console.WriteLine("PopupScript's Start runs"); }
 
     // Windows of the page's own site open; others are refused.
     protected override void OnShowCreatedWebView(WebUIComponent sender, ShowCreatedWebViewEventArgs e)
     {
         if (e.TargetURL.Host != "127.0.0.1") base.OnShowCreatedWebView(sender, e);
-        Console.WriteLine("W4: " + e.TargetURL + " " + (e.Cancel ? "refused" : "shown"));
+        Console.WriteLine("" + e.TargetURL + " " + (e.Cancel ? "refused" : "shown"));
     }
 }
 
@@ -34,37 +34,37 @@ static class Program
         var panel = View(image.gameObject, 100);
 
         Player.Frame();
-        Console.WriteLine("W1: WebCore live " + WebCore.IsLive + "; W5: start image " + mesh.material.mainTexture.width);
+        Console.WriteLine("WebCore live " + WebCore.IsLive + "; start image " + mesh.material.mainTexture.width);
         Player.RunUntil(() => mesh.material.mainTexture == screen.Surface.Texture && image.texture == panel.Surface.Texture, 100);
-        Console.WriteLine("W2: pages shown " + mesh.material.mainTexture.width + ", " + image.texture.width + " wide");
+        Console.WriteLine("pages shown " + mesh.material.mainTexture.width + ", " + image.texture.width + " wide");
 
         foreach (int x in new[] { 900, 1000 })
         {
             Player.MousePosition = new Vector3(x, 580, 0);
             Player.Frames(2);
-            Console.WriteLine("W3: mouse on " + (x < 960 ? "Screen only" : "Panel, in front of Screen") + ": cursor " + (Player.CursorTexture ? "hand at " + Player.CursorHotspot : "system"));
+            Console.WriteLine("mouse on " + (x < 960 ? "Screen only" : "Panel, in front of Screen") + ": cursor " + (Player.CursorTexture ? "hand at " + Player.CursorHotspot : "system"));
         }
         foreach (int button in new[] { 0, 1 })
         {
             Player.SetMouseButton(button, true);
             Player.Frame();
-            Console.WriteLine("W3: button " + button + " down: Panel holds " + string.Join(", ", panel.WebView.Held) + ", Screen " + screen.WebView.Held.Count);
+            Console.WriteLine("button " + button + " down: Panel holds " + string.Join(", ", panel.WebView.Held) + ", Screen " + screen.WebView.Held.Count);
             Player.SetMouseButton(button, false);
             Player.Frame();
         }
         var px = panel.Surface.Texture.GetPixels32();
         Player.SendKey(KeyCode.DownArrow);
         Player.Frame();
-        Console.WriteLine("W3: up, " + panel.WebView.Held.Count + " held; Down scrolls Panel: " + !px.SequenceEqual(panel.Surface.Texture.GetPixels32()));
+        Console.WriteLine("up, " + panel.WebView.Held.Count + " held; Down scrolls Panel: " + !px.SequenceEqual(panel.Surface.Texture.GetPixels32()));
 
         screen.WebView.CreatePopup("popup.html");
         screen.WebView.CreatePopup("http://ads.example/");
         string file = Path.Combine(Path.GetTempPath(), "webview-example");
-        Console.WriteLine("W2: saved " + file + ".png " + screen.Surface.SaveToPNG(file + ".png") + ", .jpg " + screen.Surface.SaveToJPEG(file + ".jpg", 80));
+        Console.WriteLine("saved " + file + ".png " + screen.Surface.SaveToPNG(file + ".png") + ", .jpg " + screen.Surface.SaveToJPEG(file + ".jpg", 80));
 
         Player.Quit();
         Player.Frame();
-        Console.WriteLine("W1: quit: WebCore live " + WebCore.IsLive + ", helper " + (GameObject.Find("WebCoreHelperInstance") != null));
+        Console.WriteLine("quit: WebCore live " + WebCore.IsLive + ", helper " + (GameObject.Find("WebCoreHelperInstance") != null));
     }
 
     static WebUIComponent View(GameObject g, int width)
