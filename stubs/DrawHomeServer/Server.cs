@@ -213,7 +213,7 @@ namespace DrawHomeServer
                         sig[cell * 3 + c] += img.Data[i + c];
                     count[cell]++;
                 }
-            for (int k = 0; k < 48; k++)
+            for (int k = 0; k < sig.Length; k++)
                 sig[k] /= Math.Max(1, count[k / 3]);
             return sig;
         }

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using StbImageSharp;
-using W = StbImageWriteSharp;
+using StbWrite = StbImageWriteSharp;
 
 namespace UnityEngine
 {
@@ -267,13 +267,13 @@ namespace UnityEngine
         {
             int comp = format == TextureFormat.RGB24 ? 3 : 4;
             using var s = new MemoryStream();
-            new W.ImageWriter().WritePng(TopDown(comp), w, h, comp == 3 ? W.ColorComponents.RedGreenBlue : W.ColorComponents.RedGreenBlueAlpha, s);
+            new StbWrite.ImageWriter().WritePng(TopDown(comp), w, h, comp == 3 ? StbWrite.ColorComponents.RedGreenBlue : StbWrite.ColorComponents.RedGreenBlueAlpha, s);
             return s.ToArray();
         }
         public byte[] EncodeToJPG(int quality = 75)
         {
             using var s = new MemoryStream();
-            new W.ImageWriter().WriteJpg(TopDown(3), w, h, W.ColorComponents.RedGreenBlue, s, quality);
+            new StbWrite.ImageWriter().WriteJpg(TopDown(3), w, h, StbWrite.ColorComponents.RedGreenBlue, s, quality);
             return s.ToArray();
         }
     }

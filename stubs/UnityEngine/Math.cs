@@ -6,9 +6,9 @@ namespace UnityEngine
 {
     static class Fmt
     {
-        public static string J(string f, params float[] v) => string.Join(", ", Array.ConvertAll(v, a => Z(a.ToString(f, CultureInfo.InvariantCulture))));
+        public static string Join(string f, params float[] v) => string.Join(", ", Array.ConvertAll(v, a => WithoutNegativeZero(a.ToString(f, CultureInfo.InvariantCulture))));
         // Unity's Mono prints a value that rounds to zero without a minus sign.
-        static string Z(string s) => s.StartsWith('-') && s.IndexOfAny("123456789".ToCharArray()) < 0 ? s.Substring(1) : s;
+        static string WithoutNegativeZero(string s) => s.StartsWith('-') && s.IndexOfAny("123456789".ToCharArray()) < 0 ? s.Substring(1) : s;
     }
 
     public partial struct Vector2
@@ -29,7 +29,7 @@ namespace UnityEngine
         public override bool Equals(object o) => o is Vector2 v && x.Equals(v.x) && y.Equals(v.y);
         public override int GetHashCode() => HashCode.Combine(x, y);
         public override string ToString() => ToString("F1");
-        public string ToString(string format) => "(" + Fmt.J(format, x, y) + ")";
+        public string ToString(string format) => "(" + Fmt.Join(format, x, y) + ")";
     }
 
     public partial struct Vector3
@@ -68,7 +68,7 @@ namespace UnityEngine
         public override bool Equals(object o) => o is Vector3 v && x.Equals(v.x) && y.Equals(v.y) && z.Equals(v.z);
         public override int GetHashCode() => HashCode.Combine(x, y, z);
         public override string ToString() => ToString("F1");
-        public string ToString(string format) => "(" + Fmt.J(format, x, y, z) + ")";
+        public string ToString(string format) => "(" + Fmt.Join(format, x, y, z) + ")";
     }
 
     public partial struct Vector4
@@ -78,7 +78,7 @@ namespace UnityEngine
         public static Vector4 one => new Vector4(1, 1, 1, 1);
         public static implicit operator Vector4(Vector2 v) => new Vector4(v.x, v.y, 0, 0);
         public override string ToString() => ToString("F1");
-        public string ToString(string format) => "(" + Fmt.J(format, x, y, z, w) + ")";
+        public string ToString(string format) => "(" + Fmt.Join(format, x, y, z, w) + ")";
     }
 
     public partial struct Quaternion
@@ -170,15 +170,15 @@ namespace UnityEngine
         public static implicit operator Vector4(Color c) => new Vector4(c.r, c.g, c.b, c.a);
         public static implicit operator Color(Vector4 v) => new Color(v.x, v.y, v.z, v.w);
         public override string ToString() => ToString("F3");
-        public string ToString(string format) => "RGBA(" + Fmt.J(format, r, g, b, a) + ")";
+        public string ToString(string format) => "RGBA(" + Fmt.Join(format, r, g, b, a) + ")";
     }
 
     public partial struct Color32
     {
         public byte r, g, b, a;
         public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
-        static byte B(float f) => (byte)Math.Round(Mathf.Clamp01(f) * 255);
-        public static implicit operator Color32(Color c) => new Color32(B(c.r), B(c.g), B(c.b), B(c.a));
+        static byte ToByte(float f) => (byte)Math.Round(Mathf.Clamp01(f) * 255);
+        public static implicit operator Color32(Color c) => new Color32(ToByte(c.r), ToByte(c.g), ToByte(c.b), ToByte(c.a));
         public static implicit operator Color(Color32 c) => new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
         public override string ToString() => "RGBA(" + r + ", " + g + ", " + b + ", " + a + ")";
     }

@@ -47,7 +47,7 @@ namespace UnityEngine
         public static void DontDestroyOnLoad(Object target)
         {
             var g = target as GameObject ?? (target as Component)?.gameObject;
-            if (g) g.transform.root.gameObject.sceneData = Player.ddol;
+            if (g) g.transform.root.gameObject.sceneData = Player.dontDestroyOnLoad;
         }
         static IEnumerable<Object> Live() => Player.objects.Where(g => g.activeInHierarchy).SelectMany(g => g.comps.Cast<Object>().Prepend(g));
         public static Object FindObjectOfType(Type type) => Live().FirstOrDefault(type.IsInstanceOfType);
@@ -217,16 +217,16 @@ namespace UnityEngine
         {
             if (f.IsDefined(typeof(NonSerializedAttribute), false)) return false;
             if (f.DeclaringType.Assembly == typeof(Object).Assembly) return true;
-            return !f.IsInitOnly && (f.IsPublic || f.IsDefined(typeof(SerializeField))) && SerType(f.FieldType);
+            return !f.IsInitOnly && (f.IsPublic || f.IsDefined(typeof(SerializeField))) && IsSerializedType(f.FieldType);
         }
 
-        static bool SerType(Type t) =>
+        static bool IsSerializedType(Type t) =>
             t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || (t.IsValueType && t.Namespace == "UnityEngine")
-            || (t.IsArray ? SerType(t.GetElementType())
-            : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? SerType(t.GetGenericArguments()[0])
-            : User(t));
+            || (t.IsArray ? IsSerializedType(t.GetElementType())
+            : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? IsSerializedType(t.GetGenericArguments()[0])
+            : IsUserSerializable(t));
 
-        static bool User(Type t) => t.IsDefined(typeof(SerializableAttribute), false) && t.Assembly != typeof(object).Assembly && !typeof(Delegate).IsAssignableFrom(t);
+        static bool IsUserSerializable(Type t) => t.IsDefined(typeof(SerializableAttribute), false) && t.Assembly != typeof(object).Assembly && !typeof(Delegate).IsAssignableFrom(t);
 
         static object Copy(object v, Dictionary<object, object> map)
         {
@@ -246,7 +246,7 @@ namespace UnityEngine
                 foreach (var e in l) r.Add(Copy(e, map));
                 return r;
             }
-            if (!User(t)) return v;
+            if (!IsUserSerializable(t)) return v;
             if (map.TryGetValue(v, out var done)) return done;
             var c = memberwise.Invoke(v, null);
             map[v] = c;

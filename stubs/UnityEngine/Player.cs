@@ -30,7 +30,7 @@ namespace UnityEngine
         internal static readonly List<Invocation> invokes = new List<Invocation>();
         internal static readonly List<(Object o, float at)> doomed = new List<(Object, float)>();
         internal static readonly Queue<Event> events = new Queue<Event>();
-        internal static readonly SceneData ddol = new SceneData { name = "DontDestroyOnLoad" };
+        internal static readonly SceneData dontDestroyOnLoad = new SceneData { name = "DontDestroyOnLoad" };
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         static bool inEnd;
 

@@ -72,19 +72,19 @@ namespace UnityEngine
             };
             if (df != null && typeof(Delegate).IsAssignableFrom(df.FieldType))
             {
-                var fn = typeof(Listeners).GetMethod(nameof(Fn), BindingFlags.Static | BindingFlags.NonPublic).MakeGenericMethod(df.FieldType.GetGenericArguments());
+                var fn = typeof(Listeners).GetMethod(nameof(ActionOf), BindingFlags.Static | BindingFlags.NonPublic).MakeGenericMethod(df.FieldType.GetGenericArguments());
                 df.SetValue(comp, Delegate.Combine((Delegate)ev, (Delegate)fn.Invoke(null, new object[] { call })));
                 return;
             }
             var et = ev.GetType();
             while (!et.IsGenericType && et.BaseType != typeof(UnityEventBase)) et = et.BaseType;
             Delegate d = et.IsGenericType
-                ? (Delegate)typeof(Listeners).GetMethod(nameof(Act), BindingFlags.Static | BindingFlags.NonPublic).MakeGenericMethod(et.GetGenericArguments()).Invoke(null, new object[] { call })
+                ? (Delegate)typeof(Listeners).GetMethod(nameof(UnityActionOf), BindingFlags.Static | BindingFlags.NonPublic).MakeGenericMethod(et.GetGenericArguments()).Invoke(null, new object[] { call })
                 : new UnityAction(() => call(null));
             ev.GetType().GetMethod("AddListener").Invoke(ev, new object[] { d });
         }
 
-        static UnityAction<T> Act<T>(Action<object> call) => v => call(v);
-        static Action<T> Fn<T>(Action<object> call) => v => call(v);
+        static UnityAction<T> UnityActionOf<T>(Action<object> call) => v => call(v);
+        static Action<T> ActionOf<T>(Action<object> call) => v => call(v);
     }
 }
