@@ -259,12 +259,12 @@ public class NetPlanController : MonoBehaviour {
                     doc.LoadXml(plan);
                     XmlNodeList nodes = doc.SelectSingleNode("note").ChildNodes;
                     Datas.Clear();
-                    foreach (XmlNode i in nodes)
+                    foreach (XmlNode node in nodes)
                     {
-                        string id = i.Attributes["id"].Value;
-                        string title = i.Attributes["title"].Value;
-                        string imagepath = i.Attributes["thumb"].Value;
-                        string filepath = i.Attributes["file"].Value;
+                        string id = node.Attributes["id"].Value;
+                        string title = node.Attributes["title"].Value;
+                        string imagepath = node.Attributes["thumb"].Value;
+                        string filepath = node.Attributes["file"].Value;
                         // Duplicate ids from the server keep only the first entry.
                         if (!Datas.ContainsKey(id))
                             Datas.Add(id, new NetPlanData(id, title, imagepath, filepath));

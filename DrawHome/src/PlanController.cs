@@ -324,13 +324,13 @@ public class PlanController : MonoBehaviour
                 // Example: "常规铺贴@cg01@A$B" gives number cg01 and products "A$B".
                 if (Texturename[0] == "不规则铺贴" || Texturename[0] == "组合铺贴" || Texturename[0] == "常规铺贴" || Texturename[0] == "背景墙" || Texturename[0] == "腰线")
                 {
-                    string sx = string.Empty;
+                    string hv = string.Empty;
                     // hv is left empty when the object has no FocusToPanoramic entry.
                     if (ModeStaticClass.ModeClass.FocusToPanoramic.ContainsKey(All.name))
                     {
-                        sx = ModeStaticClass.ModeClass.FocusToPanoramic[All.name].ToString("0.000");
+                        hv = ModeStaticClass.ModeClass.FocusToPanoramic[All.name].ToString("0.000");
                     }
-                    XmlStr2 += "\n<xml objectname='" + All.name + "' pavingname='" + Texturename[0] + "' pavingnum='" + Texturename[1] + "' productnames='" + Texturename[2] + "' hv='" + sx + "'/>";
+                    XmlStr2 += "\n<xml objectname='" + All.name + "' pavingname='" + Texturename[0] + "' pavingnum='" + Texturename[1] + "' productnames='" + Texturename[2] + "' hv='" + hv + "'/>";
                 }
             }
         }
@@ -338,15 +338,15 @@ public class PlanController : MonoBehaviour
         {
             BodaxianData bdx = BodaxianController.Init.BodaxianList[j];
             string text = bdx.LineTexture.name;
-            string[] This = text.Split('@');
+            string[] Texturename = text.Split('@');
             // A combined border line keeps its own number and product list. Any other non-empty
             // name is written in full as a regular tile with number cg01. A combined name must
             // still have two '@'.
-            if (This[0] == "组合铺贴")
+            if (Texturename[0] == "组合铺贴")
             {
-                XmlStr2 += "\n<xml objectname='" + bdx.Name + "' pavingname='" + This[0] + "' pavingnum='" + This[1] + "' productnames='" + This[2] + "' />";
+                XmlStr2 += "\n<xml objectname='" + bdx.Name + "' pavingname='" + Texturename[0] + "' pavingnum='" + Texturename[1] + "' productnames='" + Texturename[2] + "' />";
             }
-            else if (This[0] != String.Empty)
+            else if (Texturename[0] != String.Empty)
             {
                 XmlStr2 += "\n<xml objectname='" + bdx.Name + "' pavingname='常规铺贴' pavingnum='cg01' productnames='" + text + "' />";
             }
@@ -612,21 +612,21 @@ public class PlanController : MonoBehaviour
         {
             BodaxianData bdx = BodaxianController.Init.BodaxianList[i];
             string text = bdx.LineTexture.name;
-            string[] This = text.Split('@');
-            if (This[0] == "组合铺贴")
+            string[] Texturename = text.Split('@');
+            if (Texturename[0] == "组合铺贴")
             {
-                for (int j = 0; j < This[2].Split('$').Length; j++)
+                for (int j = 0; j < Texturename[2].Split('$').Length; j++)
                 {
-                    if (IsNotDefaultTextrue(This[2].Split('$')[j]))
+                    if (IsNotDefaultTextrue(Texturename[2].Split('$')[j]))
                     {
                         IsUseNeedProduct = true;
                         return IsUseNeedProduct;
                     }
                 }
             }
-            else if (This[0] != String.Empty)
+            else if (Texturename[0] != String.Empty)
             {
-                if (IsNotDefaultTextrue(This[0]))
+                if (IsNotDefaultTextrue(Texturename[0]))
                 {
                     IsUseNeedProduct = true;
                     return IsUseNeedProduct;
